@@ -1,0 +1,38 @@
+using System;
+using System.Data.Common;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Alvovio.Diag.Framework
+{
+    public enum DBType { Access, SQLite, SQLServer }
+    public enum FieldIndex { None, Index, Primary, PrimaryIntegerKey }
+    public enum FieldNull { None, Null, NotNull }
+    public enum FieldType {fblob, fbool, fdatetime, fint32, fint64, fintegerPrimaryKey, frowid, fstring, ftimestamp}
+
+    internal interface IDbFactory {
+        string ConnectionString(string DataSource, string DBName = null, string user = null, string password = null, bool read_only = false);
+        DbCommand CreateCommand();
+        DbConnection CreateConnection();
+        DbDataAdapter CreateDataAdaptor();
+        DbParameter CreateParameter();
+        string GetValidTableQuery(string tablename);
+        long GetLastInsertRowID(DbConnection conn);
+    }
+    #region Database Object Interfaces
+    public interface IGetMissingDirXRef<T> : IGetMissingXRef<T> where T : TableRow {
+        ICollection<T> LookupMissingDirXRefList(Db db);
+        long DirId { get; }
+    }
+    public interface IGetMissingFileXRef<T> : IGetMissingXRef<T> where T : TableRow {
+        ICollection<T> LookupMissingFileXRefList(Db db);
+        long FileId { get; }
+    }
+    #endregion // Database Object Interfaces
+    /// <summary>
+    /// Interface for a View
+    /// </summary>
+    internal interface IDbView {
+        string ViewSql { get; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Alvovio.Diag.Framework
+{
+	public enum SigStatusType
+	{
+		/// <summary>
+		/// Zero is the default, so an unset status reads as not checked.
+		/// </summary>
+		NotChecked = 0x00,
+		ErrorDuringCheck,
+		NotPresent,
+		Invalid,
+		Valid
+	}
+}

@@ -1,0 +1,18 @@
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Files.SystemProfile.Data.Network;
+using Alvovio.Diag.Framework.Files.SystemProfile.Data.Network.WinsockCatalog;
+using Alvovio.Diag.Framework.WinApi;
+
+using Alvovio.Diag.Os;
+
+namespace Alvovio.Diag.Os {
+	/// <summary>
+	/// Network configuration commands; only the Winsock catalog listing exists.
+	/// </summary>
+	public enum NetworkConfigCmd {
+		WinsockShowCatalog
+		}
+
+
+
+	}

@@ -1,0 +1,2 @@
+namespace Alvovio.Diag.Os {
+	}

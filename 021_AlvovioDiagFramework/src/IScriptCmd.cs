@@ -1,0 +1,12 @@
+using Alvovio.Diag.Tables.SdCmdTbl;
+
+namespace Alvovio.Diag.Framework
+{
+    public interface IScriptCmd
+    {
+        /// <summary>
+        /// Runs the command on the given object and returns its result.
+        /// </summary>
+        object Run(object obj);
+    }
+}

@@ -1,0 +1,28 @@
+using Alvovio.Diag.Tables;
+namespace Alvovio.Diag.Framework
+{
+  /// <summary>
+  /// A grid column heading with translatable text and a width.
+  /// </summary>
+  public class TestColHeader
+  {
+    public LtString Title { get; set; }
+
+    public int Width { get; set; }
+
+    public TestColHeader() { }
+
+    public TestColHeader(string title, int width)
+    {
+      Title = new LtString(title);
+      Width = width;
+    }
+
+    public void Translate(DbLang dbLang, string isoLang)
+    {
+      // Title is null after the parameterless constructor, so call this only when a title is
+      // present.
+      Title.SetTranslation(isoLang, dbLang);
+    }
+  }
+}

@@ -1,0 +1,27 @@
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
+
+namespace Alvovio.Diag.Os
+{
+    ///
+    ///BASH
+    ///
+    class EPClientBASHDefs : HawkingDef
+    {
+        /// <summary>
+        /// Found under the definitions root given by the client's path expansion map.
+        /// </summary>
+        internal override bool IsDefInstalled()
+        {
+            return IsDefInstalledPEM("DEFINITIONSROOT", @"\Definitions\BASHDefs");
+        }
+
+        /// <summary>
+        /// Registry settings come from this set's own subkey under SharedDefs.
+        /// </summary>
+        internal override void CollectDefReg(HawkingDefReg hawkingDefReg)
+        {
+            hawkingDefReg.CollectFromRegKey(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Alvovio Endpoint Protection\CurrentVersion\SharedDefs\BASHDefs");
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Tables
+{
+    public class IISDir : TableRow<IISDir, IISDirTbl>
+    {
+        [FieldPropertyAttribute(typeof(IISDirTbl), IISDirTbl.Fields.RowId)]
+        public long RowId { get; set; }
+
+        [FieldPropertyAttribute(typeof(IISDirTbl), IISDirTbl.Fields.ParentIdFK)]
+        public long ParentId { get; set; }
+
+        [FieldPropertyAttribute(typeof(IISDirTbl), IISDirTbl.Fields.Name)]
+        public string Name { get; set; }
+
+        [FieldPropertyAttribute(typeof(IISDirTbl), IISDirTbl.Fields.Path)]
+        public string Path { get; set; }
+
+        /// <summary>
+        /// Text columns start empty rather than null, and ParentId starts at 0.
+        /// </summary>
+        public IISDir()
+        {
+            ParentId = 0;
+            Name = string.Empty;
+            Path = string.Empty;
+        }
+
+        /// <summary>
+        /// Finds a directory by its RowId, which is the table's auto-increment column.
+        /// </summary>
+        public static IISDir LookupByRowId(Db db, long rowID)
+        {
+
+                SqlWhere where = new SqlWhere();
+                where.And(IISDirTbl.RowId, SqlWhere.Operator.EQ, rowID);
+                return IISDir.Lookup(db, where);
+        }
+
+        /// <summary>
+        /// Matches Path exactly; Path has no index in IISDirTbl.
+        /// </summary>
+        public static IISDir LookupByPath(Db db, string path)
+        {
+            SqlWhere where = new SqlWhere();
+            where.And(IISDirTbl.Path, SqlWhere.Operator.EQ, path);
+            return IISDir.Lookup(db, where, null);
+        }
+
+        public IISProperty LookupProperty(Db db, string PropertyName, bool bSearchParents)
+        {
+            IISProperty prop = null;
+            try
+            {
+                SqlWhere where = new SqlWhere();
+                where.And(IISPropertyTbl.ParentIdFK, SqlWhere.Operator.EQ, RowId);
+                where.And(IISPropertyTbl.Name, SqlWhere.Operator.EQ, PropertyName);
+
+                prop = IISProperty.Lookup(db, where);
+            }
+            catch (NullReferenceException)
+            {
+                IISDir parent = IISDir.LookupByRowId(db, ParentId);
+                // If the property query throws NullReferenceException, the same lookup is repeated
+                // on the parent directory found through ParentId. This recurses upward one level
+                // per failure.
+                prop = parent.LookupProperty(db, PropertyName, bSearchParents);
+            }
+            return prop;
+        }
+
+    }
+}

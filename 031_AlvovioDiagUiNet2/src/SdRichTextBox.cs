@@ -1,0 +1,6 @@
+#region Using Directives
+
+
+using System.Windows.Forms;
+
+#endregion

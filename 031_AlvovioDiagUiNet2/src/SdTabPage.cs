@@ -1,0 +1,31 @@
+#region Using Directives
+
+
+using System.Windows.Forms;
+using Alvovio.Diag.Analysis.Tables;
+using Alvovio.Diag.Tables;
+
+#endregion
+namespace Alvovio.Diag.Ui.Net2
+{
+    /// <summary>
+    /// Tab page that holds an arbitrary data context object.
+    /// </summary>
+    class SdTabPage : TabPage, IDataContext
+    {
+        #region IDataContext Members
+        object _DataContext;
+        public object DataContext
+        {
+            get
+            {
+                return _DataContext;
+            }
+            set
+            {
+                _DataContext = value;
+            }
+        }
+        #endregion
+    }
+}

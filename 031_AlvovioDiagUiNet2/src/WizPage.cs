@@ -1,0 +1,175 @@
+namespace Alvovio.Diag.Ui.Net2
+{
+using System;
+using System.Windows.Forms;
+using System.ComponentModel;
+
+    /// <summary>
+    /// Binds a wizard page to a UserControl of type T, created through its parameterless
+    /// constructor.
+    /// </summary>
+    public class WizPageViewModel<T> : Alvovio.Diag.Ui.WizPageViewModel where T : UserControl
+    {
+        T _UserControl;
+
+        public override object Control { get { return _UserControl; } }
+
+        /// <summary>
+        /// Empty by default; each page overrides these with its own text.
+        /// </summary>
+        public override string DisplayName { get { return String.Empty; } }
+
+        public override string Title { get { return String.Empty; } }
+
+        public WizPageViewModel()
+        {
+            _UserControl = Activator.CreateInstance(typeof(T)) as T;
+
+            // Only controls implementing IDataContext get this view model as their data context.
+            if (typeof(IDataContext).IsAssignableFrom(_UserControl.GetType()))
+            {
+                (_UserControl as IDataContext).DataContext = this;
+            }
+
+            // Focus entering and leaving the control stands for the page being loaded and
+            // unloaded.
+            _UserControl.Enter += new EventHandler(base.ControlLoaded);
+            _UserControl.Leave += new EventHandler(base.ControlUnloaded);
+        }
+
+    }
+
+    public class PageProductViewModel : WizPageViewModel<PageProduct>
+    {
+        public override string DisplayName { get { return @"Select Product"; } }
+        public override string Title { get { return @"Select the Product to Scan"; } }
+
+        // Controls
+        public DataGridView DataGridView { get; set; }
+
+        // Fields
+        private SortableBindingList<ProductModel> ProductModelList
+        {
+            get;
+            set;
+        }
+
+        internal PageProductViewModel()
+        {
+            // Columns are built on Created rather than here because DataGridView is assigned after
+            // construction and is read by CreateGridColumns.
+            Created += PageProductViewModel_Created;
+        }
+
+        void PageProductViewModel_Created(object sender, object eventArgs)
+        {
+            CreateGridColumns();
+        }
+
+        private void CreateGridColumns()
+        {
+            // Columns are added by hand, so each DataPropertyName must match a property name on
+            // the bound items.
+            DataGridView.AutoGenerateColumns = false;
+
+            var ScanColumn = new DataGridViewCheckBoxColumn();
+            ScanColumn.DataPropertyName = "IsScan";
+            ScanColumn.HeaderText = "Scan";
+            ScanColumn.SortMode = DataGridViewColumnSortMode.NotSortable;
+            ScanColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.ColumnHeader;
+            DataGridView.Columns.Add(ScanColumn);
+
+            var DebugLevelColumn = new DataGridViewComboBoxColumn();
+            DebugLevelColumn.DataPropertyName = "DebugStr";
+            DebugLevelColumn.HeaderText = "Debug";
+            // Values are matched by Name, so a bound DebugStr must equal one of those names.
+            DebugLevelColumn.DataSource = SimpleDebugStr.Create();
+            DebugLevelColumn.DisplayMember = "Name";
+            DebugLevelColumn.ValueMember = "Name";
+            DebugLevelColumn.SortMode = DataGridViewColumnSortMode.Automatic;
+            DebugLevelColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.DisplayedCells;
+            // Debug and Settings columns start hidden; only Scan and Product show.
+            DebugLevelColumn.Visible = false;
+
+            DataGridView.Columns.Add(DebugLevelColumn);
+
+            var SettingsLinkColumn = new DataGridViewLinkColumn();
+            SettingsLinkColumn.DataPropertyName = "Settings";
+            SettingsLinkColumn.Name = "Settings";
+            SettingsLinkColumn.HeaderText = "Settings";
+            SettingsLinkColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.ColumnHeader;
+            SettingsLinkColumn.Visible = false;
+            DataGridView.Columns.Add(SettingsLinkColumn);
+
+            var NameColumn = new DataGridViewTextBoxColumn();
+            NameColumn.DataPropertyName = "DisplayName";
+            NameColumn.HeaderText = "Product";
+            // Fill lets the product name take the width left by the other columns.
+            NameColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            NameColumn.ReadOnly = true;
+            NameColumn.SortMode = DataGridViewColumnSortMode.Automatic;
+            DataGridView.Columns.Add(NameColumn);
+        }
+
+        private void FillGrid()
+        {
+        }
+    }
+
+    public class ProductModel
+    {
+        public bool IsScan { get; set; }
+        public string Debug { get; set; }
+        public string ProductName { get; set; }
+        public string Settings { get; set; }
+
+        public ProductModel(string productName)
+        {
+            IsScan = false;
+            // A new product starts unselected with debugging "Disabled".
+            Debug = "Disabled";
+            ProductName = productName;
+        }
+    }
+
+    public class SaveViewModel : WizPageViewModel<Save>
+    {
+        public override string DisplayName { get { return @"Save"; } }
+        public override string Title { get { return @"Save the Report"; } }
+
+        /// <summary>
+        /// Back is turned off on this page.
+        /// </summary>
+        public override bool IsBackEnabled { get { return false; } }
+
+        // Control
+        internal Label SaveFileName { get; set; }
+        internal TextBox DestFolder { get; set; }
+
+        internal SaveViewModel()
+        {
+            Created += SaveViewModel_Created;
+        }
+
+        void SaveViewModel_Created(object sender, object eventArgs)
+        {
+            // The file name is shown on Created, after SaveFileName has been assigned.
+            SaveFileName.Text = Alvovio.Diag.Framework.App.Current.GetSaveFilename();
+        }
+
+        internal void Save()
+        {
+        }
+
+
+        internal void ButtonBrowseClicked()
+        {
+            string folder = SdFolderBrowserDialog.ShowDialog();
+            // A cancelled dialog returns null or empty, leaving the previous folder in place.
+            if (!String.IsNullOrEmpty(folder))
+            {
+                DestFolder.Text = folder;
+            }
+        }
+    }
+}
