@@ -81,7 +81,7 @@ namespace Alvovio.Diag.Framework
             _Fields.AppendFormat("{0} {1}", fieldName, field.GetFieldTypeStr());
             if (field.FieldNull != FieldNull.Not)
             {
-                _Fields.AppendFormat(" {0}", field.GetFieldTypeStr());
+                _Fields.Append(field.FieldNull == FieldNull.NotNull ? " NOT NULL" : " NULL");
             }
             if (field.Index == FieldIndex.Primary)
             {

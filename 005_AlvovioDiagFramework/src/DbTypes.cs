@@ -7,7 +7,7 @@ namespace Alvovio.Diag.Framework
 {
     public enum DBType { Access, SQLite, SQLServer }
     public enum FieldIndex { None, Index, Primary, PrimaryIntegerKey }
-    public enum FieldNull { None, Null, NotNull }
+    public enum FieldNull { None, Null, NotNull, Not = None }
     public enum FieldType {fblob, fbool, fdatetime, fint32, fint64, fintegerPrimaryKey, frowid, fstring, ftimestamp}
 
     internal interface IDbFactory {
@@ -20,6 +20,8 @@ namespace Alvovio.Diag.Framework
         long GetLastInsertRowID(DbConnection conn);
     }
     #region Database Object Interfaces
+    public interface IGetMissingXRef<T> where T : TableRow {
+    }
     public interface IGetMissingDirXRef<T> : IGetMissingXRef<T> where T : TableRow {
         ICollection<T> LookupMissingDirXRefList(Db db);
         long DirId { get; }
@@ -29,10 +31,4 @@ namespace Alvovio.Diag.Framework
         long FileId { get; }
     }
     #endregion // Database Object Interfaces
-    /// <summary>
-    /// Interface for a View
-    /// </summary>
-    internal interface IDbView {
-        string ViewSql { get; }
-    }
 }

@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Framework {
         /// <para>Adds the field names.</para>
         /// </summary>
         /// <param name="fieldNames">Array of field names. Null item(s) not allowed.</param>
-        public new void AddFields(string[] fieldNames) {
+        public new void AddFields(params string[] fieldNames) {
             // Re-declared to make the internal base overload public.
             base.AddFields(fieldNames);
         }

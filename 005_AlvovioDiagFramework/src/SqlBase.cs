@@ -253,9 +253,9 @@ namespace Alvovio.Diag.Framework {
             // byte[] results take the blob path, since the string read below cannot carry binary
             // data.
             if (typeof(T) == typeof(byte[])) {
-                return (T)Convert.ChangeType(_Db.ExecuteScalarBlob(sql, IsDisplayError), typeof(T));
+                return (T)Convert.ChangeType(_Db.ExecuteScalarBlob(sql, IsDisplayError, 0), typeof(T));
             }
-            s = _Db.ExecuteScalar(sql, IsDisplayError);
+            s = _Db.ExecuteScalar(sql, IsDisplayError, 0);
             // Enums are converted from their integer value when the text parses as Int32. Any
             // other text falls through to the general conversion.
             if (typeof(T).IsEnum) {

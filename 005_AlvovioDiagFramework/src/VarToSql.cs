@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Alvovio.Util;
 
 namespace Alvovio.Diag.Framework {
     public class VarToSql {

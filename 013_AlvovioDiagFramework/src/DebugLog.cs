@@ -23,7 +23,15 @@ namespace Alvovio.Diag.Framework
 			Exception,
 			Info,
 			Enter,
-			Exit
+			Exit,
+			Critical = Error,
+			Warning = Error,
+			InfoSummary = Info,
+			Advisory = Info,
+			Debug = Info,
+			Trace = Info,
+			Log = Info,
+			Blank = Info
 		};
 
 		public static DebugLog Current

@@ -7,6 +7,8 @@ namespace Alvovio.Diag.Framework {
 			LT,		// Language Text
 			LTH,	// Language Text Help string
 			LTHD,	// Language Text Help data
+			Base = LT,	// Language Text key delimiter
+			Float = LT,	// Enum text stored as a Language Text key
 		}
 
 		const string _LT	= "_LT";
