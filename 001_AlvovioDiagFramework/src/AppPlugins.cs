@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using Alvovio.Diag.Form;
 using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
@@ -39,7 +38,8 @@ namespace Alvovio.Diag.Framework
         public enum MessageType
         {
             Total,
-            Loaded
+            Loaded,
+            Summary = Total
         }
 
         #endregion Constants
@@ -132,9 +132,8 @@ namespace Alvovio.Diag.Framework
 
         void Plugins(XmlNode node)
         {
-            // The same list instance is cleared and reused. Each level added to _PluginListLevels
-            // is that one instance, so all entries end up the same list.
-            _PluginList.Clear();
+            // Each level gets its own list.
+            _PluginList = new List<string>();
             ParseXmlNodes(node);
             // An empty Plugins element adds no level.
             if ( _PluginList.Count > 0)

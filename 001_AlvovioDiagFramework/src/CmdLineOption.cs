@@ -29,6 +29,18 @@ namespace Alvovio.Diag.Framework
         teldebug,
         wizno,
         wizprod,
-        wizqa
+        wizqa,
+        ep_debug,
+        ep_nodebug,
+
+        LPA = lpa,
+        SPE = spe,
+        AutoLaunch = relaunch,
+        EpDebug = ep_debug,
+        EpNoDebug = ep_nodebug,
+        IsWizard = wizprod,
+        WizScan = wizqa,
+        Debug_DisableAll = disable,
+        Debug_EnableDefault = enable
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Diag.DbTable;
 
 namespace Alvovio.Diag.Framework
 {

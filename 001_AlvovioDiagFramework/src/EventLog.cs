@@ -15,7 +15,9 @@ namespace Alvovio.Diag.Framework
             Direct = 0,
             ScanRequest = 1,
             ScanStart = 2,
-            ScanCompleted = 3
+            ScanCompleted = 3,
+            EventId_2 = ScanStart,
+            EventId_3 = ScanCompleted
         }
 
         /// <summary>

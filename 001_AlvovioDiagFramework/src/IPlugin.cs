@@ -1,5 +1,3 @@
-using LibShared;
-
 namespace Alvovio.Diag.Framework
 {
 	public interface IPlugin

@@ -1,7 +1,44 @@
-using LibShared;
-
 namespace Alvovio.Diag.Framework
 {
+    /// <summary>
+    /// Base of this tool's telemetry pings. It fills in the product, the running version, the
+    /// machine id and the id of this run; a subclass sets Module, Error and the parameters, then
+    /// calls SendSilentPing.
+    /// </summary>
+    public class Ping : PingBase
+    {
+        /// <summary>
+        /// The product name telemetry knows this tool by, the same name as its registry key
+        /// (see TelemetryMachineId).
+        /// </summary>
+        const string ProductName = "BrileRo";
+
+        /// <summary>
+        /// One id for every ping of this run
+        /// </summary>
+        static readonly string _SessionId = SdGuid.Guid();
+
+        public override string Product
+        {
+            get { return ProductName; }
+        }
+
+        public override string Version
+        {
+            get { return App.Current != null ? App.Current.Version : string.Empty; }
+        }
+
+        public override string MachineId
+        {
+            get { return App.Current != null ? App.Current.MachineId : TelemetryMachineId.Get(); }
+        }
+
+        public override string SessionId
+        {
+            get { return _SessionId; }
+        }
+    }
+
     /// <summary>
     /// Each report is sent from the constructor, so creating an instance is enough to send it; the
     /// object needs no further call.

@@ -11,7 +11,12 @@ namespace Alvovio.Diag.Framework
         {
             Ok,
             Canceled,
-            Error
+            Error,
+            Succeeded = Ok,
+            ScanComplete = Ok,
+            success = Ok,
+            UserCanceled = Canceled,
+            user_cancel = Canceled
         }
 
         public PingStop(Enum operation, string uniqueId, StatusType status, double totalSeconds)

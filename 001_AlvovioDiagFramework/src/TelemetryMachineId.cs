@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using System;
-using Alvovio.DisasterRecovery.v2.Util;
 
 namespace Alvovio.Diag.Framework
 {

@@ -20,7 +20,14 @@ namespace Alvovio.Diag.Framework
             /// <summary>
             /// Throw an exception
             /// </summary>
-            Yes = 1
+            Yes = 1,
+            Always = Yes,
+            Default = Yes,
+            /// <summary>
+            /// Same as No: an insert that repeats a unique key, like any other failure, is not
+            /// raised.
+            /// </summary>
+            SuppressDuplicateKeyError = No
         }
 
         /// <summary>

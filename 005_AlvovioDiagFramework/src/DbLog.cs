@@ -9,7 +9,10 @@ namespace Alvovio.Diag.Framework
             Exception = 0,
             PluginLoad = 1,
             Rebooting = 2,
-            ReturnFromReboot = 3
+            ReturnFromReboot = 3,
+            Error = Exception,
+            Info = PluginLoad,
+            UserScan = ReturnFromReboot
         };
 
         /// <summary>

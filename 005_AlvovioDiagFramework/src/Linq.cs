@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Framework
 		private StringBuilder _Clause = new StringBuilder();
 		public SqlWhere() { }
 		public SqlWhere(string clauseString) { Clause = clauseString; }
-		public enum Operator { Equal, NotEqual, GreaterThan, GreaterThanEqual, In, NotIn, Like, LessThan, LessThanEqual, IsNull, IsNotNull}
+		public enum Operator { Equal, NotEqual, GreaterThan, GreaterThanEqual, In, NotIn, Like, LessThan, LessThanEqual, IsNull, IsNotNull, EQ = Equal, Equals = Equal, IsEqual = Equal, NotEquals = NotEqual, NotEqualTo = NotEqual, IsEqualNoCase = Like, IsNot = NotEqual, InList = In}
 		public string ClauseWithWhere {
 			get {
 				if (_Clause.Length == 0) return string.Empty;
@@ -60,6 +60,14 @@ namespace Alvovio.Diag.Framework
 		public SqlWhere And<T>(Field fieldName, Operator equality, T fieldValue)
 		{
 			return Where(Condition.And, fieldName, equality, fieldValue);
+		}
+
+		/// <summary>
+		/// Equality test: And(field, value) is And(field, Operator.Equal, value).
+		/// </summary>
+		public SqlWhere And<T>(Field fieldName, T fieldValue)
+		{
+			return Where(Condition.And, fieldName, Operator.Equal, fieldValue);
 		}
 		
 		public SqlWhere AndNot(string fieldName, Operator equality, string fieldValue)

@@ -19,6 +19,10 @@ namespace Alvovio.Diag.Framework {
     /// </summary>
     public class Sql : SqlInst {
 
+        /// <summary>Operators under the names the script commands use.</summary>
+        public const SqlWhere.Operator EQUALS_OP = SqlWhere.Operator.Equal;
+        public const SqlWhere.Operator NOT_EQUALS_OP = SqlWhere.Operator.NotEqual;
+
         /// <summary>
         /// Shortened version of the sqlBase contructor deferring
         /// the database usage at a later point in time.

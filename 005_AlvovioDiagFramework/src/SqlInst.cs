@@ -358,7 +358,7 @@ namespace Alvovio.Diag.Framework {
         /// <summary>Adds the fields with their table names used by Select functions.
         /// </summary>
         /// <param name="fieldNames">Names of fields to add.</param>
-        public void AddFields(Field[] fieldNames) {
+        public void AddFields(params Field[] fieldNames) {
             foreach (Field type in fieldNames) {
                 // The table name and field are joined with a dot, the same way AddOrderBy builds
                 // its names.
@@ -482,7 +482,7 @@ namespace Alvovio.Diag.Framework {
         }
 
         /// <summary>Sql join type.</summary>
-        public enum JoinType { Join, Left, Right, Full }
+        public enum JoinType { Join, Left, Right, Full, Inner = Join, InnerJoin = Join }
 
         /// <summary>Creates a join field with the values specified.
         /// </summary>
@@ -616,7 +616,12 @@ namespace Alvovio.Diag.Framework {
             /// <summary>Ascending order</summary>
             asc,
             /// <summary>Descending order</summary>
-            desc
+            desc,
+            Asc = asc,
+            Desc = desc,
+            Ascending = asc,
+            Descending = desc,
+            Descend = desc
         }
 
         /// <summary>Keyword to use in a Select or Insert statement</summary>
@@ -626,7 +631,8 @@ namespace Alvovio.Diag.Framework {
             /// <summary>Distinct key word used in sql statement</summary>
             Distinct,
             /// <summary>Sum function in a Select statement which is used to find the total # of records</summary>
-            Sum
+            Sum,
+            DISTINCT = Distinct
         }
     }
 }

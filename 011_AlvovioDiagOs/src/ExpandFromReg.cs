@@ -12,7 +12,7 @@ namespace Alvovio.Diag.Os
      {
        string value = Value(db, expandBy, strValue);
        if( string.IsNullOrEmpty( value ) )
-         new SdCmdLog( cmdIdFk, source, SdCmdLog.EntryType.Warning, "Unable to expand type "+expandBy.ToString()+" value: "+strValue ).Write(db);
+         new SdCmdLog( cmdIdFk, source, SdCmdLogTbl.EntryType.Warning, "Unable to expand type "+expandBy.ToString()+" value: "+strValue ).Write(db);
        return value;
      }
      

@@ -247,7 +247,7 @@ namespace Alvovio.Diag.Os
 						{
 							Blob  blob  =  Blob.GetBlob (m_db, ContentsID);
 							// A blob with no encoding is treated as binary and gives no text.
-							if (blob.Encoding  !=  Blob.EncodingType.None)
+							if (blob.Encoding  !=  Blob.EncodingType.Binary)
 							{
 								_collected_text  =  blob.ToString ();
 							}
@@ -276,16 +276,16 @@ namespace Alvovio.Diag.Os
       Blob.EncodingType  encoding  =  Blob.DetectEncoding (file_content);
       switch (encoding)
       {
-        case  Blob.EncodingType.Ascii:
-        case  Blob.EncodingType.ExtAscii:
+        case  Blob.EncodingType.ASCII:
+        case  Blob.EncodingType.ANSI:
         {
           return  Encoding.Default.GetString (file_content);
         }
-        case  Blob.EncodingType.Utf8:
+        case  Blob.EncodingType.UTF8:
         {
           return  Encoding.UTF8.GetString (file_content);
         }
-        case  Blob.EncodingType.Utf16:
+        case  Blob.EncodingType.Unicode:
         {
           return  Encoding.Unicode.GetString (file_content);
         }
@@ -348,8 +348,8 @@ namespace Alvovio.Diag.Os
 			FsFiles.Filename_LTH,
 			FsFiles.ShortName_LTH,
 			FsFiles.TimeCreated_LTH,
-			FsFiles.TimeModified_LTH,
 			FsFiles.TimeAccessed_LTH,
+			FsFiles.TimeModified_LTH,
 			FsFiles.Attributes_LTH,
 			FsFiles.ReparseTag_LTH,
 			FsFiles.Exists_LTHD,
@@ -659,7 +659,7 @@ namespace Alvovio.Diag.Os
           try
           {
             Sql<PermissionsOwner>  perms  =  new Sql<PermissionsOwner> (m_db);
-            perms.Where.And (PermissionsOwner.ItemType_LTHD,  SqlWhere.Operator.Equal,  (int)(Fentefen.ItemType.File))
+            perms.Where.And (PermissionsOwner.ItemType_LTHD,  SqlWhere.Operator.Equal,  (int)(FileType.File))
                        .And (PermissionsOwner.ItemUID_LTH,  SqlWhere.Operator.Equal,  UID);
             _has_permissions  =  perms.RowCount() > 0;
           }
@@ -766,7 +766,7 @@ namespace Alvovio.Diag.Os
         if (DirectoryInfo.IsPresentInRow (r, col))
         {
           // Directory is present in the row, construct it before checking presence of other tables
-          DirectoryInfo	 dir  =  new DirectoryInfo (db, r, columns: col);
+          DirectoryInfo	 dir  =  new DirectoryInfo (db, r, offset: col);
           fi.Parent =  dir;
         }
 
@@ -797,7 +797,7 @@ namespace Alvovio.Diag.Os
       sql.AddField (FsFiles.UID);
       // This condition drops unmatched left-join rows, so only files with a file-type permissions
       // owner set a flag to true.
-      sql.Where.And (PermissionsOwner.ItemType_LTHD, SqlWhere.Operator.Equal, (int)(Fentefen.ItemType.File));
+      sql.Where.And (PermissionsOwner.ItemType_LTHD, SqlWhere.Operator.Equal, (int)(FileType.File));
       sql.Where.And (clause);
 
       Dictionary<long, bool>  hasPerms  =  new Dictionary<long,bool>();
@@ -837,7 +837,7 @@ namespace Alvovio.Diag.Os
 
       // Filtering on the joined owner table keeps only files that have file permissions, which is
       // why each result gets HasPermissions set to true.
-      sql.Where.And (PermissionsOwner.ItemType_LTHD,  SqlWhere.Operator.Equal,  (int)(Fentefen.ItemType.File));
+      sql.Where.And (PermissionsOwner.ItemType_LTHD,  SqlWhere.Operator.Equal,  (int)(FileType.File));
 
       List <FileInfo>  files  =  new List <FileInfo>();
       foreach (DataRow r in sql.ExecuteRows().Rows)
@@ -848,7 +848,7 @@ namespace Alvovio.Diag.Os
         if (DirectoryInfo.IsPresentInRow (r, col))
         {
           // Directory is present in the row, construct it before checking presence of other tables
-          DirectoryInfo	 dir  =  new DirectoryInfo (db, r, columns: col);
+          DirectoryInfo	 dir  =  new DirectoryInfo (db, r, offset: col);
           fi.Parent =  dir;
         }
 

@@ -621,7 +621,7 @@ namespace Alvovio.Diag.Os
 		public void CollectFilesInfo (string wildcard_expr)
 		{
 			CollectFilesInfo (wildcard_expr, SystemView.x86);
-			if (App.Current.Architecture == SdOs.OsArchitecture.X64) {
+			if (App.Current.Architecture == Framework.SdOs.OsArchitecture.X64) {
 				CollectFilesInfo (wildcard_expr, SystemView.x64);
 			}
 		}
@@ -633,7 +633,7 @@ namespace Alvovio.Diag.Os
 		public void CollectAllFilesInDirectory (string path)
 		{
 			CollectAllFilesInDirectory (path, SystemView.x86);
-			if (App.Current.Architecture == SdOs.OsArchitecture.X64) {
+			if (App.Current.Architecture == Framework.SdOs.OsArchitecture.X64) {
 				CollectAllFilesInDirectory (path, SystemView.x64);
 			}
 		}
@@ -644,7 +644,7 @@ namespace Alvovio.Diag.Os
 		public void CollectDirectoryTree (string path)
 		{
 			CollectDirectoryTree (path, SystemView.x86);
-			if (App.Current.Architecture == SdOs.OsArchitecture.X64) {
+			if (App.Current.Architecture == Framework.SdOs.OsArchitecture.X64) {
 				CollectDirectoryTree (path, SystemView.x64);
 			}
 		}
@@ -1251,7 +1251,7 @@ namespace Alvovio.Diag.Os
 			IntPtr find_handle = IntPtr.Zero;
 			try {
 				FileSystem.WIN32_FIND_DATA data = new FileSystem.WIN32_FIND_DATA();
-				if (FileSystem.TryFindFirstFile (path_enum, ref data, disable_wow64, ref find_handle) == WinError.Success) {
+				if (FileSystem.TryFindFirstFile (path_enum, out data, disable_wow64, out find_handle) == WinError.Success) {
 					do {
 						if ((data.dwFileAttributes & FileAttributes.Directory) == FileAttributes.Directory) {
 							// "." and ".." are returned by the find API and must be skipped, or
@@ -1271,7 +1271,7 @@ namespace Alvovio.Diag.Os
 							stats.LargestFileSize = (long)Math.Max (file_size, (ulong)stats.LargestFileSize);
 							stats.TotalFileSize += (long)file_size;
 						}
-					} while (FileSystem.FindNextFile (find_handle, ref data, disable_wow64));
+					} while (FileSystem.FindNextFile (find_handle, out data, disable_wow64));
 				}
 				// FindClose runs on both the normal and the exception path, since the raw handle
 				// is managed by hand instead of through a wrapper.
@@ -1313,7 +1313,7 @@ namespace Alvovio.Diag.Os
 			IntPtr find_handle = IntPtr.Zero;
 			try {
 				FileSystem.WIN32_FIND_DATA data = new FileSystem.WIN32_FIND_DATA();
-				if (FileSystem.TryFindFirstFile (wildcard_expr, ref data, disable_wow64, ref find_handle) == WinError.Success) {
+				if (FileSystem.TryFindFirstFile (wildcard_expr, out data, disable_wow64, out find_handle) == WinError.Success) {
 					do {
 						if ((data.dwFileAttributes & FileAttributes.Directory) == FileAttributes.Directory) {
 							if (out_directories != null && data.cFileName != "." && data.cFileName != "..") {
@@ -1323,7 +1323,7 @@ namespace Alvovio.Diag.Os
 						else {
 							file_list.Add (directory + "\\" + data.cFileName);
 						}
-					} while (FileSystem.FindNextFile (find_handle, ref data, disable_wow64));
+					} while (FileSystem.FindNextFile (find_handle, out data, disable_wow64));
 				}
 				FileSystem.FindClose (find_handle);
 			} catch (Exception) {
@@ -1590,7 +1590,7 @@ namespace Alvovio.Diag.Os
 		{
 			// The comparison is lowercase and the list holds lowercase entries, so "APP.EXE"
 			// matches ".exe".
-			string ext = Path.GetExtension(path).ToLower();
+			string ext = System.IO.Path.GetExtension(path).ToLower();
 			if (String.IsNullOrEmpty(ext)) {
 				return ExecutableFileType.NotExecutable;
 			}
@@ -1603,7 +1603,7 @@ namespace Alvovio.Diag.Os
 		/// <summary> True if Os is 64-bit.
 		/// 
 		/// </summary>
-		private static bool _is_64bit_os = App.Current.Architecture == SdOs.OsArchitecture.X64;
+		private static bool _is_64bit_os = App.Current.Architecture == Framework.SdOs.OsArchitecture.X64;
 
 		public bool DisplayProgress { private get; set; }
 		public bool CollectOnlyExecutables { private get; set; }
@@ -1658,13 +1658,17 @@ namespace Alvovio.Diag.Os
 		public enum CollectionResult {
 			ContentsCollected = 0,
 			ContentsDidNotMatch,
-			ErrorCollecting
+			ErrorCollecting,
+			NotCollected = ErrorCollecting
 		}
 
 		public enum HashType {
 			MD5 = 0,
 			SHA1,
-			SHA256
+			SHA256,
+			Md5 = MD5,
+			Sha1 = SHA1,
+			Sha256 = SHA256
 		}
 
 		public enum SizeExceededAction {

@@ -377,5 +377,13 @@ namespace Alvovio.Diag.Os
 
             return true;
         }
+
+        /// <summary>
+        /// True when this object exists, as IsPresent(this).
+        /// </summary>
+        public bool IsPresent()
+        {
+            return IsPresent(this);
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Os
         {
             // Registration runs first. If it reports an error the entry stops and collects
             // nothing.
-            if (Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.RanError)
+            if (Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.Error)
             {
                 _CmdStatus = SdCmdTbl.Status.RanError;
                 return;

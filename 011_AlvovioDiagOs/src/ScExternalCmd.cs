@@ -41,9 +41,9 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public void Collect(Collector scriptCmd)
         {
-            if (Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.RanError)
+            if (Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.Error)
             {
-                DebugLog.Current.Write(DebugLog.EntryType.Advisory, "this.Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.RanError)");
+                DebugLog.Current.Write(DebugLog.EntryType.Advisory, "this.Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.Error)");
                 _CmdStatus = SdCmdTbl.Status.RanError;
                 return;
             }

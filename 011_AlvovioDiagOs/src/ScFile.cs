@@ -73,7 +73,7 @@ namespace Alvovio.Diag.Os
         internal void Collect(FileInfoCollector collector, Collector scriptCmd)
         {
             // A failed registration stops this item before any expansion or collection.
-            if (this.Register(scriptCmd, new ObjectName(this), this._CmdStatus) == SdCmdTbl.Status.Fail)
+            if (this.Register(scriptCmd, new ObjectName(this), this._CmdStatus) == SdCmdTbl.Status.Error)
             {
                 this._CmdStatus = SdCmdTbl.Status.Fail;
                 return;

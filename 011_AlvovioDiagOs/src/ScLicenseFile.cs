@@ -58,18 +58,17 @@ namespace Alvovio.Diag.Os
                             licence.Count = GetIntValue(childxmlnode, "count");                            
                             //Default Values
                             string warnPolicy = GetInnerText(childxmlnode, "warn_policy");
-                            // When the policy has more than one comma-separated part, the period
-                            // is -1; a single part reaches index 1 and throws, which the outer
-                            // catch handles.
+                            // The period is the second comma-separated part of the policy; a
+                            // policy without one gives -1.
                             if (!string.IsNullOrEmpty(warnPolicy))
                             {
                                 char[] delimiters = { ',' };
                                 string[] warnPeriod = warnPolicy.Split(delimiters);
                                 if (warnPeriod != null && warnPeriod.Length > 1)
                                 {
-                                    licence.WarnPeriod = -1;
+                                    licence.WarnPeriod = Int32.Parse(warnPeriod[1]);
                                 }
-                                else { licence.WarnPeriod = Int32.Parse(warnPeriod[1]); }
+                                else { licence.WarnPeriod = -1; }
                             }
 
                             String gracePolicy = GetInnerText(childxmlnode, "grace_policy");
@@ -80,9 +79,9 @@ namespace Alvovio.Diag.Os
                                 string[] gracePeriod = gracePolicy.Split(delimiters);
                                 if (gracePeriod != null && gracePeriod.Length > 1)
                                 {
-                                    licence.GracePeriod = -1;
+                                    licence.GracePeriod = Int32.Parse(gracePeriod[1]);
                                 }
-                                else { licence.GracePeriod = Int32.Parse(gracePeriod[1]); }
+                                else { licence.GracePeriod = -1; }
                             }
                                                        
                             // A missing or unreadable end date parses to MinValue, which is

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Lib;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os
@@ -63,7 +62,7 @@ namespace Alvovio.Diag.Os
             // Runs before Register so a subclass can rewrite File and ExpandBy first.
             this.GetPathFromConfig(collector);  // No Collection, just to get file path.
 
-            if (this.Register(scriptCmd, new ObjectName(this), this._CmdStatus) == SdCmdTbl.Status.Fail)
+            if (this.Register(scriptCmd, new ObjectName(this), this._CmdStatus) == SdCmdTbl.Status.Error)
             {
                 this._CmdStatus = SdCmdTbl.Status.Fail;
                 return;

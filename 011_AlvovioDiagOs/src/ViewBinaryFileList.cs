@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Tables.FsFiles;
+using FormatType = Alvovio.Diag.Tables.FsFiles.FormatType;
 
 namespace Alvovio.Diag.Os
 {

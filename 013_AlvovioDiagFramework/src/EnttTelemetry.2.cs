@@ -37,10 +37,16 @@ namespace Alvovio.Diag.Framework
         public string Error { get; set; }
         public string Module { get; set; }
         public List<Parameter> ParameterList { get; set; }
+        /// <summary>
+        /// With true, a repeated parameter name replaces the first entry's value; with false, each
+        /// entry is sent.
+        /// </summary>
+        public bool ReplaceFirstOccurrence { get; set; }
 
         public PingBase()
         {
             ParameterList = new List<Parameter>();
+            ReplaceFirstOccurrence = true;
         }
 
         public void SendSilentPing()
@@ -49,9 +55,8 @@ namespace Alvovio.Diag.Framework
             EnttTelemetry entt = new EnttTelemetry(Product, Version, Error, Module, this.SessionId, this.Language);
             foreach (Parameter param in ParameterList)
             {
-                // Reserved names are refused silently; a repeated name replaces the first entry's
-                // value.
-                entt.addExtendedParameter(param.Name, param.Value, true);
+                // Reserved names are refused silently.
+                entt.addExtendedParameter(param.Name, param.Value, ReplaceFirstOccurrence);
             }
 
             // Fire and forget over HTTP; the result is never checked.

@@ -9,6 +9,7 @@ namespace Alvovio.Diag.Framework {
 			LTHD,	// Language Text Help data
 			Base = LT,	// Language Text key delimiter
 			Float = LT,	// Enum text stored as a Language Text key
+			Constante = LT,	// Enum constant name stored as a Language Text key
 		}
 
 		const string _LT	= "_LT";

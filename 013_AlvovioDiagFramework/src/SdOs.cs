@@ -30,6 +30,29 @@ namespace Alvovio.Diag.Framework
             Win8Client       = 15,
             Win2012          = 16,    
             OsX              = 100,
+            Os_Unknown       = Unknown,
+            Os_95            = Win95,
+            Os_98            = Win98,
+            Os_98SE          = Win98SE,
+            Os_Me            = WinMe,
+            Os_NT351         = NT351,
+            Os_NT40          = NT40,
+            Os_2000          = NT2000,
+            W2k              = NT2000,
+            W2kSp1           = NT2000,
+            W2kSp4           = NT2000,
+            Os_XP            = WinXP,
+            Wxp              = WinXP,
+            XpSp2            = WinXP,
+            WxpSp3           = WinXP,
+            Os_2003          = Win2003,
+            Os_2003_R2       = Win2003R2,
+            Os_Vista         = WinVista,
+            Os_2008          = Win2008,
+            Os_7             = Win7,
+            Os_2008_R2       = Win2008R2,
+            Os_8             = Win8Client,
+            Os_2012          = Win2012,
         };
 
         public enum OsArchitecture
@@ -39,6 +62,17 @@ namespace Alvovio.Diag.Framework
             /// </summary>
             Win32            = 32,
             Win64            = 64,
+            x86              = Win32,
+            Arch_32          = Win32,
+            Bit32            = Win32,
+            x64              = Win64,
+            X64              = Win64,
+            amd64            = Win64,
+            Arch_64          = Win64,
+            Architecture64bit = Win64,
+            Bit64            = Win64,
+            Os64             = Win64,
+            Sixty_Four       = Win64,
         };
 
         public enum OsPlatformType

@@ -10,6 +10,9 @@ namespace Alvovio.Diag.Framework
         public enum Type
         {
             Dotted,
+            ProductVersion = Dotted,
+            Major = Dotted,
+            NumDots = Dotted,
         }
 
         public enum Result
@@ -18,7 +21,9 @@ namespace Alvovio.Diag.Framework
             NotInstalled,
             LessThan,
             Equal,
-            GreaterThan
+            GreaterThan,
+            Greater = GreaterThan,
+            Less = LessThan
         }
 
         SdVersion.Type _Type;

@@ -9,6 +9,11 @@ namespace Alvovio.Diag.Framework
 		ErrorDuringCheck,
 		NotPresent,
 		Invalid,
-		Valid
+		Valid,
+		Unknown = NotChecked,
+		LibraryError = ErrorDuringCheck,
+		NotSigned = NotPresent,
+		Unsigned = NotPresent,
+		Signed = Valid
 	}
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace Alvovio.Diag.Framework
 {
-    public class Smr
+    public partial class Smr
     {
         public static String Convert(Smr.ProgramType type)
         {
@@ -50,6 +50,10 @@ namespace Alvovio.Diag.Framework
             File = 9000,
             BootRecord = 9250,
             SystemSettings = 10000,
+            AlvovioWhitelist = 10500,
+            AlvovioBlacklist = 10750,
+            ProductUpdate = 11000,
+            Unknown = Unspecified,
         }
     }
 }

@@ -8,11 +8,7 @@ using Microsoft.Win32;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.DalreLinUtils;
-using Alvovio.Diag.NativeApi.Core;
-using Alvovio.Diag.NativeApi;
-using Alvovio.Diag.NativeApi.Cmd;
-using Alvovio.Diag.Win;
+using GroupAffinity = Alvovio.Diag.Framework.WinApi.Cpu.GroupAffinity;
 
 namespace Alvovio.Diag.Os
 {

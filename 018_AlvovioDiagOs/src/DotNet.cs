@@ -2,12 +2,9 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Microsoft.Win32;
-using Alvovio.Diag.DalreLinUtils;
 using System.Collections.Generic;
 using System.ServiceProcess;
 using System.Management;
-using Alvovio.Cpi;
-using Alvovio.Cpi.DataAccess;
 using System.Security;
 
 namespace Alvovio.Diag.Os

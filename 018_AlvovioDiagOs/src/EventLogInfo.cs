@@ -103,8 +103,7 @@ namespace Alvovio.Diag.Os
 		{
 			m_log_name = row [1].ToString ();
 			m_index = SdConvert.ChangeType<int> (row [2], 0);
-			// Column 3 is EventType_LTHD in the columns array, so this converts that column's
-			// stored value to an int.
+			// Column 3 is EventTypeI in the columns array, the entry type as a number.
 			m_event_type = (EventLogEntryType)SdConvert.ChangeType<int> (row [3], 0);
 			m_source = row [4].ToString ();
 			m_computer = row [5].ToString ();
@@ -189,7 +188,7 @@ namespace Alvovio.Diag.Os
 		static Field[] columns = { EventLogTbl.UID_LTH,
 			EventLogTbl.LogName_LTH,
 			EventLogTbl.Index_LTH,
-			EventLogTbl.EventType_LTHD,
+			EventLogTbl.EventTypeI,
 			EventLogTbl.Source_LTH,
 			EventLogTbl.Computer_LTH,
 			EventLogTbl.User_LTH,

@@ -1,10 +1,6 @@
 using System;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data.KnownPortTable;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data;
-using Alvovio.Diag.Framework.Files.SystemProfile;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data.NetworkInterface;
 
 
 namespace Alvovio.Diag.Os {

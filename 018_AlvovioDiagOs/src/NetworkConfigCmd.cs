@@ -1,6 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data.Network;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data.Network.WinsockCatalog;
 using Alvovio.Diag.Framework.WinApi;
 
 using Alvovio.Diag.Os;

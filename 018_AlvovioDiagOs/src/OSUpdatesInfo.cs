@@ -5,6 +5,8 @@ using Microsoft.Win32;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
+using SdOs = Alvovio.Diag.Framework.SdOs;
+using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 
 namespace Alvovio.Diag.Os
 {

@@ -12,7 +12,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.NativeApi;
 using Alvovio.Diag.Framework.NativeApi.Cmd;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.DalreLinUtils;
 
 using Microsoft.Win32;
 
@@ -65,7 +64,7 @@ namespace Alvovio.Diag.Os
             current_culture.Write(Db);
 
             // Get AnsiCodePage mapping
-            DbVar.Set<string>(Db, "AnsiCodePageMap", GetAnsiMapString());
+            DbVar.Set<string>(Db, "AnsiCodePageMap", GetAnsiMapString(), new ObjectName(this));
             
             Sql.TransactionEnd(Db);
 
@@ -218,7 +217,7 @@ namespace Alvovio.Diag.Os
             sql.AddOrderBy(OsVarTbl.Name_LTH, Sql.OrderBy.Asc);
 
             // Limits the view to the four variable types named here.
-            sql.Where.And(OsVarTbl.TypeI, SqlWhere.Operator.In, SqlWhere.InString(OsVarTbl.VarType.Machine, OsVarTbl.VarType.Process, OsVarTbl.VarType.User, OsVarTbl.VarType.Volatile));
+            sql.Where.And(OsVarTbl.TypeI, SqlWhere.Operator.In, SqlWhere.InString((int)OsVarTbl.VarType.Machine, (int)OsVarTbl.VarType.Process, (int)OsVarTbl.VarType.User, (int)OsVarTbl.VarType.Volatile));
 
             new ScGridView(sql, source, "Os_LT\\Variables_LT").Write(db);
         }

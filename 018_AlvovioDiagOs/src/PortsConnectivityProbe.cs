@@ -1,8 +1,6 @@
 using System;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data;
-using Alvovio.Diag.Framework.Files.SystemProfile.Data.KnownPortTable;
 
 namespace Alvovio.Diag.Os {
 	[Flags] public enum PortConnectivity {

@@ -2,7 +2,6 @@ using System;
 using System.Management;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.CommonApi;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 
@@ -92,11 +91,9 @@ namespace Alvovio.Diag.Os {
                     DcomInfoTbl.Write(Db);
                 }
             } catch (Exception ex) {
-                // Logged as an Info entry with the full exception text. The method then carries on
-                // to the final write.
+                // Logged as an Info entry with the full exception text.
                 Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Info, ex.ToString()), false);
             }
-            DcomInfoTbl.Write(Db);
 		}
 	}
 }

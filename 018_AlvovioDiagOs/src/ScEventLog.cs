@@ -209,14 +209,14 @@ namespace Alvovio.Diag.Os
 		private void Collect()
 		{
 			// Throws so that the outer Collect rolls back and Run reports Error.
-			if (!EventLog.Exists(this.LogName))
+			if (!System.Diagnostics.EventLog.Exists(this.LogName))
 			{
 				String message = "The event log \"" + LogName + "\" doesn't exist.";
 				Log(new Td.CmdLogEntry(new ObjectName(this, this.LogName), Td.SdCmdLogTbl.EntryType.Error, message));
 				throw new Exception(message);
 			}
 
-			EventLog log = new EventLog(this.LogName);
+			System.Diagnostics.EventLog log = new System.Diagnostics.EventLog(this.LogName);
 
 			App.Current.ProgressSubItem.Reset(Progress.ModeType.Circular,
 				String.Format("Collecting {0} event log", this.LogName), 100);

@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Os
 
 		public override SdCmdTbl.Status Run ()
 		{
-			var eventLogs = EventLog.GetEventLogs();
+			var eventLogs = System.Diagnostics.EventLog.GetEventLogs();
 			foreach(var log in eventLogs){
 				ScEventLog scEvLog = new ScEventLog{LogName = log.Log, MaxEntries = this.MaxEntries, MaxHours = this.MaxHours};
 				scEvLog.DirectCmd(new ObjectName(this,log.Log),log.Log);

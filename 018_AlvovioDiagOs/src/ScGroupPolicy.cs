@@ -6,6 +6,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 
 using Alvovio.Diag.Tables;
+using Process = Alvovio.Diag.Framework.WinApi.Process;
 
 namespace Alvovio.Diag.Os {
 	/// <summary>
@@ -49,14 +50,14 @@ namespace Alvovio.Diag.Os {
 		/// Run still checks that the file exists.
 		/// </summary>
 		private string TrySaveToHTML() {
-			var filename = Path.Combine(App.Current.PrivateTempDir, "GPReport.html");
+			var filename = System.IO.Path.Combine(App.Current.PrivateTempDir, "GPReport.html");
 			var output = Process.RunNonElevated("gpresult.exe", new string[] {"/h", filename}, null);
 			return null == output ? null : filename;
 		}
 		
 		private string TrySaveToText() {
 			// Save the report in text
-			var filename = Path.Combine(App.Current.PrivateTempDir, "GPReport.txt");
+			var filename = System.IO.Path.Combine(App.Current.PrivateTempDir, "GPReport.txt");
 			// /Z prints the report to standard output, so the text is saved here. StreamWriter
 			// replaces any earlier GPReport.txt.
 			var output = Process.RunNonElevated("gpresult.exe", new string[] {"/Z"}, null);

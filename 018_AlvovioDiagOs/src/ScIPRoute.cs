@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Management;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Os
 

@@ -8,6 +8,8 @@ using System.Runtime.InteropServices;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using RegKey = Alvovio.Diag.Framework.Win.RegKey;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 
 namespace Alvovio.Diag.Os {
     /// <summary>

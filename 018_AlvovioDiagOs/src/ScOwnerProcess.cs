@@ -4,6 +4,7 @@ using Alvovio.Diag.Tables;
 using System;
 using System.Windows.Markup;
 using System.Diagnostics;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Os
 {

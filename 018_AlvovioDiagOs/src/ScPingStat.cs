@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Os {
 		/// </summary>
 		private void CollectnPingStatistics() {
 			PingStat PingStatTbl = new PingStat();
-			Ping p = new Ping();
+			System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping();
             PingOptions pingoptions = new PingOptions();
             pingoptions.DontFragment = true;
             // A 32-byte ASCII payload, sent with DontFragment set.

@@ -9,6 +9,7 @@ using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using NA = Alvovio.Diag.Framework.NativeApi;
 using Alvovio.Diag.Tables;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Os {
     public class ScProcessAll : Collector {
@@ -626,8 +627,8 @@ namespace Alvovio.Diag.Os {
                                 } catch { }
                                 try {
                                     FileInfoCollector.CollectionResult result =
-                                        dcFile.CollectWholeFile(ref dumpFileUid, pid.name,
-                                            SystemView.SystemDrive, "Minidumps", null);                    
+                                        dcFile.CollectWholeFile(out dumpFileUid, pid.name,
+                                            SystemView.SystemDrive, "Minidumps", (byte[])null);                    
                                     // A dump file that could not be stored in the database is
                                     // deleted so it does not stay in TEMP. Only names ending in
                                     // ".dmp" are deleted, which keeps other paths from being

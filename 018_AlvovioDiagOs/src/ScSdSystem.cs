@@ -5,11 +5,9 @@ using System.Management;
 using System.DirectoryServices;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Nt.Registry;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Framework.NativeApi;
 using Alvovio.Diag.Framework.NativeApi.Cmd;
-using Alvovio.Diag.Collector.NativeApi;
 using OsType = Alvovio.Diag.Framework.SdOs.OsType;
 using OsArchitecture = Alvovio.Diag.Framework.SdOs.OsArchitecture;
 using OsPlatformType = Alvovio.Diag.Framework.SdOs.OsPlatformType;
@@ -173,7 +171,7 @@ namespace Alvovio.Diag.Os
 		private string GetProductName() {
 
 			RegistryCollector col = new RegistryCollector(Db);
-			StString valueName;
+			long valueName;
 
 			// Any failure reading the registry value returns an empty string rather than failing
 			// the collector.

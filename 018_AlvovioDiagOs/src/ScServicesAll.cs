@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Progress;
-using Alvovio.Diag.Str;
+using ModeType = Alvovio.Diag.Framework.Progress.ModeType;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using Sd = Alvovio.Diag;
@@ -332,7 +331,7 @@ namespace Alvovio.Diag.Os
         {
             try
             {
-                service.ServiceStatus = serviceController.Status;
+                service.ServiceStatus = (ServiceTbl.ServiceStatus)serviceController.Status;
             }
             catch
             {
@@ -352,7 +351,7 @@ namespace Alvovio.Diag.Os
                 ServiceType type = serviceController.ServiceType;
 
                 // Need to keep the ServiceType property in order to filter in Dump mode
-                service.ServiceType = serviceController.ServiceType;
+                service.ServiceType = (ServiceTbl.ServiceType)serviceController.ServiceType;
 
                 // ServiceTypeBasic groups the raw flags for the views. Values that combine flags,
                 // such as Win32OwnProcess with InteractiveProcess (0x110), match no case and
@@ -605,7 +604,7 @@ namespace Alvovio.Diag.Os
                 if (Path.IsPathRooted(serviceFile))
                 {
                     // Get file from WOW.
-                    if (App.Current.Architecture == SdOs.OsArchitecture.Os64)
+                    if (App.Current.Architecture == Framework.SdOs.OsArchitecture.Os64)
                     {
                         if (FileInfoCollector.DoesFileExist(serviceFile, SystemView.Native))
                         {
@@ -876,8 +875,8 @@ namespace Alvovio.Diag.Os
                     // Finally, get its settings
                     try
                     {
-                        Win.RegPath registryPath = new Win.RegPath(@"HKLM\System\CurrentControlSet\Control\Terminal Server");
-                        Win.RegKey termServiceReg = Win.RegKey.Open(registryPath, SystemView.Native);
+                        Sd.Framework.Win.RegPath registryPath = new Sd.Framework.Win.RegPath(@"HKLM\System\CurrentControlSet\Control\Terminal Server");
+                        Sd.Framework.Win.RegKey termServiceReg = Sd.Framework.Win.RegKey.Open(registryPath, SystemView.Native);
                         if (termServiceReg != null)
                         {
                             termServices.IsDenyTsConnections = termServiceReg.GetBoolValue("fDenyTSConnections", false);

@@ -232,8 +232,8 @@ namespace Alvovio.Diag.Os
                 // Get the Users for the services
                 foreach (ScService ss in Services)
                 {
-                    Service service = null;
-                    service = Service.Lookup(Db, ss.ServiceName);
+                    Tables.Service service = null;
+                    service = Tables.Service.Lookup(Db, ss.ServiceName);
                     if (service != null)
                     {
                         string logonUser = service.LogonAs;
@@ -294,8 +294,8 @@ namespace Alvovio.Diag.Os
         }
 
         /// <summary>
-        /// Errors are logged per group and the loop goes on. The final line still sets Succeeded,
-        /// so a failed insert does not end as Failed.
+        /// Errors are logged per group and the loop goes on. A failed insert leaves the status
+        /// Failed; otherwise it ends as Succeeded.
         /// </summary>
         private void WriteGroupsToDb(string _UserName, string _DomainName, List<string> _GroupList, string _GroupType, string _LocalSystemName)
         {
@@ -318,7 +318,8 @@ namespace Alvovio.Diag.Os
                     _scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Informational, "Exception Caught: " + exception.ToString() + '\n' + exception.StackTrace));
                 }
             }
-            _CmdStatus = Tables.SdCmdTbl.Status.Succeeded;
+            if (_CmdStatus != Tables.SdCmdTbl.Status.Failed)
+                _CmdStatus = Tables.SdCmdTbl.Status.Succeeded;
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Os
             {
                 Sql SqlCmd = new Sql(Db, OsVarTbl.ToString());
                 SqlCmd.AddFields(OsVarTbl.Name_LTH, OsVarTbl.Value_LTH);
-                SqlCmd.AddOrderBy(OsVarTbl.Name_LTH);
+                SqlCmd.AddOrderBy(OsVarTbl.Name_LTH, Sql.OrderBy.defaultOrder);
                 // The filter string must match the name of OsVarTbl.VarType.UserObjectName_LT set
                 // above, or the view comes out empty.
                 SqlCmd.Where.And(OsVarTbl.Type_LTHD, SqlWhere.Operator.IsEqual, "UserObjectName_LT");

@@ -105,10 +105,12 @@ namespace Alvovio.Diag.Os
 
 		internal void WriteView()
 		{
-			Sql sql = new Sql(Db, OsVarTbl.ToString());
-			sql.AddFields(OsVarTbl.Name_LTH, OsVarTbl.Value_LTH);
-			sql.AddOrderBy(OsVarTbl.Name_LTH, Sql.OrderBy.Asc);
-			sql.AddOrderBy(OsVarTbl.Value_LTH, Sql.OrderBy.Asc);
+			Sql sql = new Sql(Db, SdVarTbl.ToString());
+			sql.AddFields(SdVarTbl.Name, SdVarTbl.Value);
+			// Only the variables Run wrote under this collector's source.
+			sql.Where.And(SdVarTbl.Source, SqlWhere.Operator.Equal, new ObjectName(this).Name);
+			sql.AddOrderBy(SdVarTbl.Name, Sql.OrderBy.Asc);
+			sql.AddOrderBy(SdVarTbl.Value, Sql.OrderBy.Asc);
 			new ScGridView(sql, new ObjectName(this), @"Os_LT\Info_LT\SystemMetrics_LT").Write(Db);
 		}
 	}

@@ -1,13 +1,11 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Alvovio.Diag.Collector.NativeApi;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.NativeApi;
 using Alvovio.Diag.Framework.NativeApi.Cmd;
 using Alvovio.Diag.Tables;
 using ST = Alvovio.Diag.Tables.SdCmdTbl.Status;
-using Sf = Alvovio.Diag.Framework.SystemFile;
 using OsArchitecture = Alvovio.Diag.Framework.SdOs.OsArchitecture;
 
 namespace Alvovio.Diag.Os

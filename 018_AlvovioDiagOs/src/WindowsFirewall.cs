@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework.CommandTasks;
 using Alvovio.Diag.Framework.WinApi.WindowsFirewall;
 using Alvovio.Diag.Framework.WinApi.WindowsFirewall.V1;
 using Alvovio.Diag.Framework.WinApi.WindowsFirewall.V2;
-using Alvovio.Diag.Framework.WinApi.WindowsFirewall.V2.ATL;
 
 namespace Alvovio.Diag.Os
 {
@@ -312,14 +311,14 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private static Field[] columns = new Field[]
 		{
-			Tables.WinFw1OpenPortsTbl.Profile_LTHD,
+			Tables.WinFw1OpenPortsTbl.ProfileI,
 			Tables.WinFw1OpenPortsTbl.ServiceId,
 			Tables.WinFw1OpenPortsTbl.BuiltIn,
 			Tables.WinFw1OpenPortsTbl.Enabled,
 			Tables.WinFw1OpenPortsTbl.IpVersionI,
 			Tables.WinFw1OpenPortsTbl.Name_LTH,
 			Tables.WinFw1OpenPortsTbl.Port,
-			Tables.WinFw1OpenPortsTbl.Protocol_LTHD,
+			Tables.WinFw1OpenPortsTbl.ProtocolI,
 			Tables.WinFw1OpenPortsTbl.RemoteAddresses_LTH,
 			Tables.WinFw1OpenPortsTbl.ScopeI,
 			Tables.WinFw1OpenPortsTbl.Scope_LTHD,

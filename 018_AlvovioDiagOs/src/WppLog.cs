@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Os {
 		/// + ".etl", with no separator between them.
 		/// </summary>
 		static string CreateFilename (IWppParameters settings) {
-			string filename = Path.Combine (settings.OutputDirectory, settings.BaseFilename);
+			string filename = System.IO.Path.Combine (settings.OutputDirectory, settings.BaseFilename);
 			filename += DateTime.Now.ToString ("yyyyMMdd_HHmmss");
 			return filename + ".etl";
 			}

@@ -13,7 +13,8 @@ namespace Alvovio.Diag.Os
     }
 
 		/// <summary>
-		/// Replaces each delimited token with a registry value; if any token cannot be resolved,
+		/// Replaces each delimited token with a registry value (the value's text, or for the path
+		/// schemes the canonical path of the directory it names); if any token cannot be resolved,
 		/// the whole result is empty rather than partly expanded.
 		/// </summary>
 		public static string Value(Db db, Alvovio.Diag.Tables.Expand.By expandBy, string strValue, string delimStart, string delimEnd)
@@ -33,6 +34,12 @@ namespace Alvovio.Diag.Os
             case Alvovio.Diag.Tables.Expand.By.RegValue64:
               v.Value = GetRegValue(db, v.Var, SystemView.x64);
               break;
+            case Alvovio.Diag.Tables.Expand.By.RegExactValue:
+              v.Value = GetFolderPathFromRegValue(db, v.Var, SystemView.Native);
+              break;
+            case Alvovio.Diag.Tables.Expand.By.RegExactValueWow64:
+              v.Value = GetFolderPathFromRegValue(db, v.Var, SystemView.Emulated);
+              break;
           }
         }
 
@@ -51,12 +58,12 @@ namespace Alvovio.Diag.Os
       return ret;
 		}
 
-    private static string GetRegValue(Db db, string reg, SystemView systemView)
+    internal static string GetRegValue(Db db, string reg, SystemView systemView)
     {
-      string value = string.Empty;
+      string value;
       // Splits at the last backslash into key path and value name, e.g. "A\\B\\Name" gives key
       // "A\\B" and value "Name".
-      string key = SdString.BisectAtLast(reg, '\\', ref value);
+      string key = SdString.BisectAtLast(reg, '\\', out value);
       try
       {
         StRegValue stRegValue = StRegValue.LookupByPath(db, key, value, systemView);        
@@ -66,6 +73,23 @@ namespace Alvovio.Diag.Os
       {
         return "";
       }
+    }
+
+    internal static string GetFolderPathFromRegValue(Db db, string reg, SystemView systemView)
+    {
+      // The last path segment is the value name and the rest is the key. For example,
+      // "HKLM\Soft\Dir" gives key "HKLM\Soft" and value "Dir".
+      string strValueName;
+      string strKey = SdString.BisectAtLast(reg, '\\', out strValueName);
+      try
+      {
+        DirectoryInfo dirInfo = DirectoryInfo.LookupFromRegistryValue(db, strKey, strValueName, systemView);
+        return dirInfo.NativePath;
+      }
+      catch
+      {
+      }
+      return "";
     }
 
     public static string Value(Db db, Alvovio.Diag.Tables.Expand.By expandBy, string strValue, long cmdIdFk, ObjectName source)

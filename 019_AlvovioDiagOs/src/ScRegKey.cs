@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Os
       {
         // Expansion replaces Key in place, so the view paths written below and any second call see
         // the expanded path, not the script's original.
-        Key = Alvovio.Diag.Tables.ExpandFromReg.Value(reg.Db, ExpandBy, Key);
+        Key = ExpandFromReg.Value(reg.Db, ExpandBy, Key);
       }
       //----------------------------------------------------------------------
       // Collect the registry key values

@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Os
       Alvovio.Diag.Framework.Sql.TransactionEnd(Db);
       if (_CmdStatus == SdCmdTbl.Status.Running)
         _CmdStatus = SdCmdTbl.Status.Ok;
-      return SdCmdTbl.Status.Ok;
+      return _CmdStatus;
     }
   }
 }

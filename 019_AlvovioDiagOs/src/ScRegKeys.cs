@@ -59,11 +59,10 @@ namespace Alvovio.Diag.Os
       }
 
       Alvovio.Diag.Framework.Sql.TransactionEnd(Db);
-      // _CmdStatus is only ever Running here, but the returned value is Ok whatever happened to
-      // the individual keys.
+      // A key that cannot be read is stored as not existing, so the command itself is Ok.
       if (_CmdStatus == SdCmdTbl.Status.Running)
         _CmdStatus = SdCmdTbl.Status.Ok;
-      return SdCmdTbl.Status.Ok;
+      return _CmdStatus;
     }
   }
 

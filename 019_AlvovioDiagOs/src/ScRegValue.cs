@@ -66,6 +66,12 @@ namespace Alvovio.Diag.Os
     public List<string> Groups {get; set;}
 
     //------------------------------------------------------------------------
+    /// <summary>
+    /// Running until a value fails to register, is missing or cannot be read.
+    /// </summary>
+    internal SdCmdTbl.Status CmdStatus { get { return _CmdStatus; } }
+
+    //------------------------------------------------------------------------
     public ScRegValue()
     {
       Groups = new List<string>();
@@ -254,14 +260,15 @@ namespace Alvovio.Diag.Os
         // both lists.
         val.Groups.AddRange(Groups);
         val.CollectValue(reg, this);
+        // The command reports the status of the last value that failed, or Ok.
+        if (val.CmdStatus != SdCmdTbl.Status.Running)
+          _CmdStatus = val.CmdStatus;
       }
 
       Alvovio.Diag.Framework.Sql.TransactionEnd(Db);
       if (_CmdStatus == SdCmdTbl.Status.Running)
         _CmdStatus = SdCmdTbl.Status.Ok;
-      // The command always reports Ok; per-value failures are only recorded in the log and the
-      // per-value status.
-      return SdCmdTbl.Status.Ok;
+      return _CmdStatus;
     }
   }
 }

@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Os
 	{
 		private Db m_db;
 
-		internal StRegKey(RegKey key,
+		internal StRegKey(Framework.Win.RegKey key,
 						long parent_uid,
 						long wow64parent_uid,
 						long link_uid,
@@ -77,7 +77,7 @@ namespace Alvovio.Diag.Os
 		/// LinkUID is set to this key's own hash, so IsValidLink is false and subkey lookups use
 		/// this key's UID as the parent.
 		/// </summary>
-		internal StRegKey(RegKey key, long parent_uid, long wow64parent_uid, string wow64_name)
+		internal StRegKey(Framework.Win.RegKey key, long parent_uid, long wow64parent_uid, string wow64_name)
 			: this(key, parent_uid, wow64parent_uid, key.Path.Hash, wow64_name, "", RegLinkType.None, false, false)
 		{
 		}
@@ -118,21 +118,21 @@ namespace Alvovio.Diag.Os
 			// Columns are read by position, so the order of the static columns array must match
 			// these indexes; LookupParentKeys uses the same array with DISTINCT on the first field
 			// only.
-			UID = row[0].ChangeType<long>(0);
-			LinkUID = row[1].ChangeType<long>(0);
-			ParentUID = row[2].ChangeType<long>(0);
-			Wow64ParentUID = row[3].ChangeType<long>(0);
+			UID = SdConvert.ChangeType<long>(row[0], 0);
+			LinkUID = SdConvert.ChangeType<long>(row[1], 0);
+			ParentUID = SdConvert.ChangeType<long>(row[2], 0);
+			Wow64ParentUID = SdConvert.ChangeType<long>(row[3], 0);
 
-			RegHive hive = row[4].ChangeType<RegHive>(RegHive.LocalMachine);
+			RegHive hive = (RegHive)(uint)SdConvert.ChangeType<int>(row[4], unchecked((int)RegHive.LocalMachine));
 			Path = new RegPath(hive, row[5].ToString());
 			Wow64Name = row[6].ToString();
-			LastModifiedTime = row[7].ChangeType<DateTime>(DateTime.MinValue);
+			LastModifiedTime = SdConvert.ChangeType<DateTime>(row[7], DateTime.MinValue);
 			Symlink = row[8].ToString();
-			LinkType = (RegLinkType)row[9].ChangeType<int>(0);
-			AllSubkeysCollected = row[10].ChangeType<bool>(false);
-			AllValuesCollected = row[11].ChangeType<bool>(false);
-			Exists = row[12].ChangeType<bool>(false);
-			Error = (WinError)row[13].ChangeType<int>(0);
+			LinkType = (RegLinkType)SdConvert.ChangeType<int>(row[9], 0);
+			AllSubkeysCollected = SdConvert.ChangeType<bool>(row[10], false);
+			AllValuesCollected = SdConvert.ChangeType<bool>(row[11], false);
+			Exists = SdConvert.ChangeType<bool>(row[12], false);
+			Error = (WinError)SdConvert.ChangeType<int>(row[13], 0);
 			// TraversedPath follows the route the lookup took: under a parent reached through a
 			// link it is the parent's traversed path plus this key's name, not the stored path.
 			if (traversed_parent == null)
@@ -271,7 +271,7 @@ namespace Alvovio.Diag.Os
 					try
 					{
 						Sql<PermissionsOwner> cmd = new Sql<PermissionsOwner>(m_db);
-						cmd.Where.And(PermissionsOwner.ItemType_LTHD, FileType.RegKey).And(PermissionsOwner.ItemUID_LTH, UID);
+						cmd.Where.And(PermissionsOwner.ItemType_LTHD, (int)FileType.RegKey).And(PermissionsOwner.ItemUID_LTH, UID);
 						_has_permissions = (cmd.RowCount() > 0);
 					}
 					catch
@@ -467,8 +467,9 @@ namespace Alvovio.Diag.Os
 			cmd.AddField(RegistryKeyTbl.Hive_LTH, (int)Hive);
 			cmd.AddField(RegistryKeyTbl.HiveName_LTH, StRegEnum.GetShortName(Hive));
 			cmd.AddField(RegistryKeyTbl.Path_LTH, Path.KeyPath);
-			cmd.AddField(RegistryKeyTbl.Name_LTH, Name);
-			cmd.AddField(RegistryKeyTbl.Wow64Name_LTH, Wow64Name);
+			// Names are stored in lower case, as the lookups by name compare them.
+			cmd.AddField(RegistryKeyTbl.Name_LTH, Name.ToLowerInvariant());
+			cmd.AddField(RegistryKeyTbl.Wow64Name_LTH, Wow64Name.ToLowerInvariant());
 			cmd.AddField(RegistryKeyTbl.TimeModified_LTH, LastModifiedTime);
 			cmd.AddField(RegistryKeyTbl.SymLink_LTH, Symlink);
 			cmd.AddField(RegistryKeyTbl.LinkTarget_LTH, LinkUID);
@@ -555,7 +556,7 @@ namespace Alvovio.Diag.Os
 			// Conditional enum
 			List<StRegKey> keys = new List<StRegKey>();
 			Sql<RegistryKeyTbl> cmd = new Sql<RegistryKeyTbl>(db);
-			cmd.Join(SqlInst.JoinType.LeftOuter, RegistryValueTbl.ParentKey_LTH, RegistryKeyTbl.UID_LTH);
+			cmd.Join(SqlInst.JoinType.Left, RegistryValueTbl.ParentKey_LTH, RegistryKeyTbl.UID_LTH);
 			bool first = true;
 			foreach (Field field in columns)
 			{
@@ -665,7 +666,7 @@ namespace Alvovio.Diag.Os
 			cmd.And(view == SystemView.Native ? RegistryKeyTbl.ParentKey_LTH : RegistryKeyTbl.Wow64ParentKey_LTH, pkey.LinkUID);
 			// In the 32-bit view, the parent column and the name column both switch to their
 			// Wow6432Node counterparts.
-			cmd.And(view == SystemView.Native ? RegistryKeyTbl.Name_LTH : RegistryKeyTbl.Wow64Name_LTH, path.KeyName);
+			cmd.And(view == SystemView.Native ? RegistryKeyTbl.Name_LTH : RegistryKeyTbl.Wow64Name_LTH, path.KeyName.ToLowerInvariant());
 			return LookupSingleItem(db, cmd, pkey.TraversedPath);
 		}
 
@@ -747,16 +748,16 @@ namespace Alvovio.Diag.Os
 
 			// Assign permission flags
 			cmd = new Sql<RegistryKeyTbl>(db);
-			cmd.Join(SqlInst.JoinType.LeftOuter, PermissionsOwner.ItemUID_LTH, RegistryKeyTbl.UID_LTH);
+			cmd.Join(SqlInst.JoinType.Left, PermissionsOwner.ItemUID_LTH, RegistryKeyTbl.UID_LTH);
 			cmd.AddField(RegistryKeyTbl.UID_LTH);
-			cmd.Where.And(PermissionsOwner.ItemType_LTHD, FileType.RegKey).And(clause);
+			cmd.Where.And(PermissionsOwner.ItemType_LTHD, (int)FileType.RegKey).And(clause);
 			dt = cmd.ExecuteRows();
 			{
 				Dictionary<long, bool> permission_present = new Dictionary<long, bool>();
 				foreach (DataRow row in dt.Rows)
 				{
 					// A dictionary removes duplicates when one key has several permission rows.
-					permission_present[row[0].ChangeType<long>()] = true;
+					permission_present[SdConvert.ChangeType<long>(row[0])] = true;
 				}
 				foreach (StRegKey key in keys)
 				{
@@ -778,10 +779,10 @@ namespace Alvovio.Diag.Os
 			Sql<RegistryKeyTbl> cmd = new Sql<RegistryKeyTbl>(db);
 			// Every row comes from a join filtered on the permissions item type, so each returned
 			// key is marked as having permissions.
-			cmd.Join(SqlInst.JoinType.LeftOuter, PermissionsOwner.ItemUID_LTH, RegistryKeyTbl.UID_LTH);
+			cmd.Join(SqlInst.JoinType.Left, PermissionsOwner.ItemUID_LTH, RegistryKeyTbl.UID_LTH);
 			cmd.AddFields(columns);
 			// A key with several permission rows may be returned more than once.
-			cmd.Where.And(PermissionsOwner.ItemType_LTHD, FileType.RegKey);
+			cmd.Where.And(PermissionsOwner.ItemType_LTHD, (int)FileType.RegKey);
 			DataTable dt = cmd.ExecuteRows();
 
 			// Enumerate
@@ -815,8 +816,8 @@ namespace Alvovio.Diag.Os
 				// Query
 
 				Sql<SdGroupsTbl> cmd = new Sql<SdGroupsTbl>(db);
-				cmd.AddFields(SdGroupsTbl.ItemUID_LTH);
-				cmd.Where.And(SdGroupsTbl.TypeI_LTHD, ManageUtils.GROUPS.GROUP_SID);
+				cmd.AddField(SdGroupsTbl.ItemUID_LTH);
+				cmd.Where.And(SdGroupsTbl.TypeI_LTHD, (int)SdGroupsTbl.ItemType.RegistryKey);
 				StringBuilder strValues = new StringBuilder();
 				foreach (string SidItem in Groups)
 				{

@@ -2,7 +2,6 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System.Collections.Generic;
 using System.Windows.Markup;
-using Alvovio.Diag.Cmd;
 
 
 /// <summary>

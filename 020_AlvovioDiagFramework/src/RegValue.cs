@@ -1,4 +1,3 @@
-using MonoXaml;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

@@ -1,4 +1,3 @@
-using MonoXaml;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
@@ -168,6 +167,10 @@ namespace Alvovio.Diag.Framework
 		public override void InitReport()
 		{
 			_Title = TitleForRpt.FindTitle(TitleList, SdRptTbl.StatusType.Pass);
+			// Rpt.Write looks a missing title up in RptTitleList by the final status, so the
+			// titles are listed there as well.
+			foreach (TitleForRpt title in TitleList)
+				RptTitleList.Add(new RptTitle(title.Status, title.IsoTitle));
 		}
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using MonoXaml;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System.Windows.Markup;

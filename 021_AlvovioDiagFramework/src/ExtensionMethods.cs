@@ -10,5 +10,12 @@ namespace Alvovio.Diag.Framework {
         public static void CheckForCancel(this BackgroundWorker worker) {
             if (worker.CancellationPending) throw new OperationCanceledException();
         }
+
+        /// <summary>
+        /// The enum name as a language text key, e.g. "Success_LT" (Language.Append).
+        /// </summary>
+        public static string Append(this Enum value) {
+            return Language.Append(value);
+        }
     }
 }

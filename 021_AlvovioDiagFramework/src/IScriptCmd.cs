@@ -1,4 +1,4 @@
-using Alvovio.Diag.Tables.SdCmdTbl;
+using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework
 {

@@ -1,7 +1,6 @@
 using Alvovio.Diag.Tables;
 using System;
 using System.Collections.Generic;
-using SdcDataFormatter;
 using System.Xml;
 using System.IO;
 using System.Reflection;

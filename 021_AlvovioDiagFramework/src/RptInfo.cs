@@ -3,6 +3,7 @@ namespace Alvovio.Diag.Framework {
     using System.Collections.Generic;
     using System.Text;
     using Alvovio.Diag.Tables;
+    using Alvovio.Diag.Framework.MovedToApp;
 
     public class RptInfo {
 
@@ -13,9 +14,9 @@ namespace Alvovio.Diag.Framework {
             Overview = reporter.Overview;
             Problem = reporter.Problem;
             Solution = string.Empty;
-            // True when RptTestList is empty, which matches the branch Rpt.Write uses to write
-            // RptTestResultsList.
-            IsUsingTestResults = reporter.RptTestList.Count == 0;
+            // True when RptTestResultsList has entries, the same test Rpt.Write uses to write
+            // RptTestResultsList instead of RptTestList.
+            IsUsingTestResults = reporter.RptTestResultsList.Count != 0;
         }
 
         public string Overview { get; set; }

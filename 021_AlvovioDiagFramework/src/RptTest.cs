@@ -57,9 +57,9 @@ namespace Alvovio.Diag.Framework {
             _SdRpt.ForProduct = reporter.ForProduct;
             _SdRpt.Source = reporter.DecoratedSource;
             _SdRpt.Status = reporter.Status;
-            // With no Title, uses the first title entry whose Status matches; Find returns null
-            // when none matches, and reading Title then throws.
-            _SdRpt.Title = !string.IsNullOrEmpty(reporter.Title) ? reporter.Title : reporter.RptTitleList.Find(p => p.Status == _SdRpt.Status).Title;
+            // With no Title, uses the first title entry whose Status matches; with none matching
+            // the title stays null.
+            _SdRpt.Title = !string.IsNullOrEmpty(reporter.Title) ? reporter.Title : reporter.RptTitleList.Find(p => p.Status == _SdRpt.Status)?.Title;
         }
 
         private void WriteRptTestList(Db db, Reporter reporter) {

@@ -2,6 +2,7 @@ namespace Alvovio.Diag.Framework {
     using System;
     using System.Collections.Generic;
     using System.Text;
+    using Alvovio.Diag.Framework.MovedToApp;
     using S = Alvovio.Diag.Tables.SdRptTbl;
 
     public class RptTestMultipleCol : RptTest {

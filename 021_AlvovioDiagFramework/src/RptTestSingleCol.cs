@@ -1,4 +1,5 @@
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Framework.MovedToApp;
 using System.Text;
 using System.Xml.Serialization;
 

@@ -1,7 +1,6 @@
 using Alvovio.Diag.Framework;
 using System.Windows.Markup;
-using Alvovio.Diag.Tables.SdCmdTbl;
-using Alvovio.Diag.SdSqlTbl;
+using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Alvovio.Diag.Tables.SdCmdTbl;
+using Alvovio.Diag.Tables;
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
 namespace Alvovio.Diag.Framework
@@ -23,7 +23,7 @@ namespace Alvovio.Diag.Framework
         /// Each view definition becomes one query saved as a grid view in Db, in list order. It
         /// always reports success, and an empty list writes nothing.
         /// </summary>
-        public override Status Run()
+        public override SdCmdTbl.Status Run()
         {
             foreach (ScSqlView sv in ScSqlViews)
             {
@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Framework
                     sv.Path);
                 view.Write(Db);
             }
-            return Status.Success;
+            return SdCmdTbl.Status.Success;
         }
     }
 }

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.SdObjTbl;
 
 namespace Alvovio.Diag.Framework
 {

@@ -1,7 +1,6 @@
 using System.Reflection;
 
 using Alvovio.Diag.Tables;
-using Alvovio.CWoC;
 
 namespace Alvovio.Diag.Framework
 {

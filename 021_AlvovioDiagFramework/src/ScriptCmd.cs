@@ -38,8 +38,9 @@ namespace Alvovio.Diag.Framework
 
     /// <summary>
     /// Cmd response accessible during and at every new cmd that runs
+    /// (the same worker as WorkerThread, which Script.RunStatements sets)
     /// </summary>
-    public BackgroundWorker BackgroundWorker { get; set; }
+    public BackgroundWorker BackgroundWorker { get { return WorkerThread; } set { WorkerThread = value; } }
 
     /// <summary>
     /// If true a Cmd with same name and running status will prevent the cmd from starting

@@ -6,7 +6,7 @@ namespace Alvovio.Diag.Framework {
     using System.Xaml;
     using Alvovio.Diag.Tables;
 
-    class ScriptFile {
+    public class ScriptFile {
 
         private SdProdScriptFile _SdProdScriptFile;
         private string _ProductShortName;
@@ -14,6 +14,44 @@ namespace Alvovio.Diag.Framework {
         internal ScriptFile(SdProdScriptFile sdProdScriptFile, string productShortName) {
             _SdProdScriptFile = sdProdScriptFile;
             _ProductShortName = productShortName;
+        }
+
+        /// <summary>
+        /// A script file element of a product's XML (ProductFromXml). Write stores it as an
+        /// SdProdScriptFile row, ReadyToRun like its scan, so ScriptEngine runs it once the scan
+        /// is enabled.
+        /// </summary>
+        public ScriptFile(string resourceFile, string resourceName, int level, string description, double progressWeight) {
+            _SdProdScriptFile = new SdProdScriptFile();
+            _SdProdScriptFile.ResourceFile = resourceFile;
+            _SdProdScriptFile.ResourceName = resourceName;
+            _SdProdScriptFile.Level = level;
+            _SdProdScriptFile.Description = description;
+            _SdProdScriptFile.ProgressWeight = progressWeight;
+            _SdProdScriptFile.Status = SdProdScanTbl.StatusType.ReadyToRun;
+        }
+
+        /// <summary>
+        /// An optional script file the user ticks or not: a ticked one is written WaitingToStart
+        /// (enabled), an unticked one stays ReadyToRun like a scan that was not chosen.
+        /// </summary>
+        public ScriptFile(string resourceFile, string resourceName, int level, string description, double progressWeight, bool isChecked)
+            : this(resourceFile, resourceName, level, description, progressWeight) {
+            if (isChecked) _SdProdScriptFile.Status = SdProdScanTbl.StatusType.WaitingToStart;
+        }
+
+        /// <summary>
+        /// Writes the file row for the scan scanRowIdFK of product prodRowIdFK.
+        /// </summary>
+        public void Write(Db db, long prodRowIdFK, long scanRowIdFK, string forProduct) {
+            _SdProdScriptFile.ProdRowIdFK = prodRowIdFK;
+            _SdProdScriptFile.ProdScanRowId = scanRowIdFK;
+            _SdProdScriptFile.ForProduct = forProduct;
+            Write(db);
+        }
+
+        public void Write(Db db) {
+            _SdProdScriptFile.Write(db);
         }
 
         /// <summary>

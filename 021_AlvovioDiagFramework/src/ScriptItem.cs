@@ -8,7 +8,12 @@ namespace Alvovio.Diag.Framework
     {
         public string Name { get; set; }
 
-        public enum ErrorHandling { ErrorNotPresent, ErrorAccessing, Code }
+        public enum ErrorHandling { ErrorNotPresent, ErrorAccessing, Code,
+            // Names the collectors use: a missing item, an item that cannot be read, and modes
+            // that leave errors to the reporter's code.
+            NotPresent = ErrorNotPresent, ErrorIfFalse = ErrorNotPresent, No = ErrorNotPresent,
+            Fail = ErrorAccessing, ErrorIfTrue = ErrorAccessing,
+            Silent = Code, Ignore = Code, ErrorIfError = Code }
         public ErrorHandling AutoError { get; set; }
 
 

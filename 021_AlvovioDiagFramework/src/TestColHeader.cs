@@ -1,4 +1,5 @@
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Framework.MovedToApp;
 namespace Alvovio.Diag.Framework
 {
   /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
-using Alvovio.Diag.ChmodDb;
-using Alvovio.Diag.Tables.SdCmdTbl;
+using Alvovio.Diag.Tables;
 using System.Windows.Markup;
 
 namespace Alvovio.Diag.Framework

@@ -9,6 +9,35 @@ namespace Alvovio.Diag.Framework.Win
 	public class
 	SdCom
 	{
+		/// <summary>
+		///   Sets the COM security of the process: calls are authenticated at packet privacy and
+		///   servers may impersonate this program, as WMI and the Task Scheduler need.
+		/// </summary>
+		///
+		/// <remarks>
+		///   Must be called before the process makes any COM call; a second call, or one after
+		///   COM has set the defaults (RPC_E_TOO_LATE), leaves the security as it is.
+		/// </remarks>
+		public static void
+		InitializeSecurity ()
+		{
+			const Int32 RPC_C_AUTHN_LEVEL_PKT_PRIVACY = 6;
+			const Int32 RPC_C_IMP_LEVEL_IMPERSONATE = 3;
+			const Int32 EOAC_NONE = 0;
+			const Int32 RPC_E_TOO_LATE = unchecked((Int32)0x80010119);
+
+			Int32 hr = CoInitializeSecurity(IntPtr.Zero, -1, IntPtr.Zero, IntPtr.Zero, RPC_C_AUTHN_LEVEL_PKT_PRIVACY,
+			                                RPC_C_IMP_LEVEL_IMPERSONATE, IntPtr.Zero, EOAC_NONE, IntPtr.Zero);
+			if (hr < 0 && hr != RPC_E_TOO_LATE) {
+				Marshal.ThrowExceptionForHR(hr);
+			}
+		}
+
+		[DllImport("ole32.dll")]
+		private static extern Int32 CoInitializeSecurity (IntPtr pSecDesc, Int32 cAuthSvc, IntPtr asAuthSvc, IntPtr pReserved1,
+		                                                  Int32 dwAuthnLevel, Int32 dwImpLevel, IntPtr pAuthList,
+		                                                  Int32 dwCapabilities, IntPtr pReserved3);
+
 		protected delegate Int32 GetFn<T> (out T value);
 
 		protected static T

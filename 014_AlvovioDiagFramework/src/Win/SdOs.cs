@@ -29,7 +29,7 @@ namespace Alvovio.Diag.Framework.Win
 
 					// A 32-bit process under WOW64 means the OS is 64-bit; if the call fails the
 					// OS is taken as x86.
-					if (Process.IsWow64Process(Process.GetCurrentProcess(), out iswow64)) {
+					if (Process.IsWow64Process(Process.GetCurrentProcess(), ref iswow64)) {
 						if (iswow64) {
 							_architecture = OsArchitecture.x64;
 							return OsArchitecture.x64;

@@ -64,7 +64,7 @@ namespace Alvovio.Diag.Framework.Win
 				return true;
 			}
 
-			String[] pathParts = dirPath.Split(Path.DirectorySeparatorChar);
+			String[] pathParts = dirPath.Split(System.IO.Path.DirectorySeparatorChar);
 			String fullParentPath = String.Empty;
 			foreach (String s in pathParts) {
 				if (String.IsNullOrEmpty(fullParentPath)) {
@@ -73,10 +73,10 @@ namespace Alvovio.Diag.Framework.Win
 					if (Directory.Exists(s) == false) {
 						return false;
 					}
-					fullParentPath = s + Path.DirectorySeparatorChar;
+					fullParentPath = s + System.IO.Path.DirectorySeparatorChar;
 				}
 				else {
-					fullParentPath = Path.Combine(fullParentPath, s);
+					fullParentPath = System.IO.Path.Combine(fullParentPath, s);
 					if (Directory.Exists(fullParentPath) == false) {
 						try {
 							Directory.CreateDirectory(fullParentPath);

@@ -379,7 +379,7 @@ namespace Alvovio.Diag.Framework.Win
 
 		private static String GetExeDir()
 		{
-			return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+			return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 		}
 	}
 }

@@ -11,12 +11,18 @@ namespace Alvovio.Diag.Framework.Win
         ERROR_SUCCESS = 0,
         ERROR_FILE_NOT_FOUND = 2,
         ERROR_PATH_NOT_FOUND = 3,
+        ERROR_ACCESS_DENIED = 5,
+        ERROR_INVALID_HANDLE = 6,
         ERROR_NO_MORE_FILES = 18,
+        ERROR_INVALID_PARAMETER = 87,
         ERROR_INSUFFICIENT_BUFFER = 122,
         ERROR_INVALID_NAME = 123,
         ERROR_BAD_EXE_FORMAT = 193,
         ERROR_MORE_DATA = 234,
-        ERROR_NO_MORE_ITEMS = 259
+        ERROR_NO_MORE_ITEMS = 259,
+        ERROR_REGISTRY_IO_FAILED = 1016,
+        Success = ERROR_SUCCESS,
+        NotFound = ERROR_FILE_NOT_FOUND
     }
 
     public static class WinErrorExtensions

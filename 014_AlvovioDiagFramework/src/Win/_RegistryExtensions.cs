@@ -15,7 +15,8 @@ namespace Alvovio.Diag.Framework.Win
         CurrentUser = 0x80000001,
         LocalMachine = 0x80000002,
         Users = 0x80000003,
-        CurrentConfig = 0x80000005
+        CurrentConfig = 0x80000005,
+        Local = LocalMachine
     }
 
     /// <summary>
@@ -34,6 +35,9 @@ namespace Alvovio.Diag.Framework.Win
         ResourceList = Winx.REG_RESOURCE_LIST,
         FullResourceDescriptor = Winx.REG_FULL_RESOURCE_DESCRIPTOR,
         ResourceRequirementsList = Winx.REG_RESOURCE_REQUIREMENTS_LIST,
-        Qword = Winx.REG_QWORD
+        Qword = Winx.REG_QWORD,
+        DWORD = Dword,
+        DWord = Dword,
+        SZ = String
     }
 }

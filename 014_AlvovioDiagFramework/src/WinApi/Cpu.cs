@@ -190,6 +190,33 @@ namespace Alvovio.Diag.Framework.WinApi
 				}
 				this.Group = BitConverter.ToUInt16(b, offset + UIntPtr.Size);
 			}
+
+			/// <summary>
+			/// An affinity made from a group number and a mask, e.g. one read back from the
+			/// database.
+			/// </summary>
+			public GroupAffinity(int group, ulong bitmask)
+			{
+				this.Group = (UInt16)group;
+				this.Bitmask = bitmask;
+			}
+
+			/// <summary>
+			/// Mask as a 64-bit number. A 32-bit process can only hold the low 32 bits.
+			/// </summary>
+			public ulong Bitmask
+			{
+				get { return Mask.ToUInt64(); }
+				set { Mask = (UIntPtr)value; }
+			}
+
+			/// <summary>
+			/// Group and mask, e.g. "0:0000000000000003".
+			/// </summary>
+			public override string ToString()
+			{
+				return string.Format("{0}:{1:X16}", Group, Bitmask);
+			}
 			
 
 			/// <summary>

@@ -276,6 +276,8 @@ namespace Alvovio.Diag.Framework.WinApi
 			// Flush the buffers of an existing session to a log file.
 			// This is supported only on Windows XP and later versions.
 			Flush = 3,
+
+			STOP_TRACE = Stop,
 		}
 		#endregion
 		#region public class Properties

@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Tables
         {
             Boolean rtn = false;
             SqlWhere whereClause = new SqlWhere();
-            whereClause.And(CurrentUserGroupsTbl.GroupSID_LTH, SqlWhere.Operator.Equals, sid);
+            whereClause.And(CurrentUserGroupsTbl.GroupSID_LTH, SqlWhere.Operator.Equal, sid);
             try
             {
                 // A NullReferenceException from Lookup is taken to mean the table holds no data,

@@ -25,7 +25,20 @@ namespace Alvovio.Diag.Tables
             StringFromNativeRegValue,
             StringFromWow64RegValue,
             ProductVarMulti,
-            FsRegMapMulti
+            FsRegMapMulti,
+            Resource = NoExpansion,
+            None = NoExpansion,
+            NoExpand = NoExpansion,
+            Literal = NoExpansion,
+            Value = NoExpansion,
+            RegExactValue = PathFromNativeRegValue,
+            RegExactValueWow64 = PathFromWow64RegValue,
+            RegKey = PathFromNativeRegValue,
+            RegVal = StringFromNativeRegValue,
+            RegValue64 = StringFromNativeRegValue,
+            RegValue32 = StringFromWow64RegValue,
+            RegExpSm = StringFromNativeRegValue,
+            RegExpRd = StringFromWow64RegValue
         };
 
         /// <summary> Expand lookUpName into value using By scheme type</summary>
@@ -73,8 +86,8 @@ namespace Alvovio.Diag.Tables
                 //fill in all variable value.
                 foreach(var strVar in strVars)
                 {
-                    // These schemes assign no value here, so any variable they find stays empty
-                    // and the whole expansion returns an empty string. The Multi schemes are only
+                    // The Multi schemes assign no value here, so any variable they find stays
+                    // empty and the whole expansion returns an empty string; they are only
                     // expanded through ValueSet.
                     switch(expandBy)
                     {
@@ -100,12 +113,16 @@ namespace Alvovio.Diag.Tables
                             strVar.Value = GetFolderPath(db, strVar.Var);
                             break;
                         case By.PathFromNativeRegValue:
+                            strVar.Value = Os.ExpandFromReg.GetFolderPathFromRegValue(db, strVar.Var, SystemView.Native);
                             break;
                         case By.PathFromWow64RegValue:
+                            strVar.Value = Os.ExpandFromReg.GetFolderPathFromRegValue(db, strVar.Var, SystemView.Wow64);
                             break;
                         case By.StringFromNativeRegValue:
+                            strVar.Value = Os.ExpandFromReg.GetRegValue(db, strVar.Var, SystemView.Native);
                             break;
                         case By.StringFromWow64RegValue:
+                            strVar.Value = Os.ExpandFromReg.GetRegValue(db, strVar.Var, SystemView.Wow64);
                             break;
                         case By.ProductVarMulti:
                             break;

@@ -22,6 +22,7 @@ namespace Alvovio.Diag.Tables
              VtInt32 = 1,
              VtBool = 2,
              VtString = 3,
+             Other = VtUnknown,
          }
          public Fields Columns { get; private set; }
          public enum Fields

@@ -128,7 +128,8 @@ namespace Alvovio.Diag.Tables
             RecognizerDriver		= 8,
             Win32OwnProcess			= 16,
             Win32ShareProcess		= 32,
-            InteractiveProcess		= 256
+            InteractiveProcess		= 256,
+            NotAvailable			= Unknown
         };
 
         /// <summary>
@@ -139,7 +140,10 @@ namespace Alvovio.Diag.Tables
             Unknown					= 0,
             Service					= 1,
             KernelDriver			= 2,
-            FileSystemDriver		= 3
+            FileSystemDriver		= 3,
+            NotAvailable			= Unknown,
+            Win32					= Service,
+            Driver					= KernelDriver
         };
 
         /// <summary>
@@ -155,7 +159,8 @@ namespace Alvovio.Diag.Tables
             Running					= 4,
             ContinuePending			= 5,
             PausePending			= 6,
-            Paused					= 7
+            Paused					= 7,
+            NotAvailable			= Unknown
         };
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Alvovio.Diag.Tables
         public static List<SmrFile> LookupListSorted(Db db)
         {
             Sql sql = new Sql(db, SmrFileTbl.ToString());
-            sql.AddOrderBy(SmrFileTbl.Name, Sql.OrderBy.Ascending);
+            sql.AddOrderBy(SmrFileTbl.Name, Framework.Sql.OrderBy.Ascending);
             return (new List<SmrFile>(LookupList(sql)));
         }
     }

@@ -89,7 +89,7 @@ namespace Alvovio.Diag.Tables
         }			
 
         public Fields Columns { get; private set; }
-        public static Field RowId { get { return (new Field(_tableName, EPClientManagerTbl.Fields.RowId)); } }
+        public static Field RowId { get { return (new Field(_tableName, Fields.RowId)); } }
         /// <summary>
         /// Each property builds a new Field on every access.
         /// </summary>

@@ -122,7 +122,7 @@ namespace Alvovio.Diag.Tables
         public static List<SmrLpFile> LookupListSorted(Alvovio.Diag.Framework.Db db)
         {
             Sql sql = new Sql(db, SmrLpFileTbl.ToString());
-            sql.AddOrderBy(SmrLpFileTbl.FileName_LTH, Sql.OrderBy.Ascending);
+            sql.AddOrderBy(SmrLpFileTbl.FileName_LTH, Framework.Sql.OrderBy.Ascending);
             return (new List<SmrLpFile>(LookupList(sql)));
         }
     }

@@ -19,7 +19,22 @@ namespace Alvovio.Diag.Tables
             Good = 2,
             Investigate = 3,
             Bad = 4,
-            Submit = 5
+            Submit = 5,
+            NoReputation = WaitingRep,
+            NeedRep = WaitingRep,
+            Infected = Good,
+            Trusted = Good,
+            New = Good,
+            LowRiskUnknown = Investigate,
+            Unverified = Investigate,
+            Modified = Investigate,
+            Malware = Bad,
+            Suspicious = Bad,
+            Untrusted = Bad,
+            Flagged = Bad,
+            HighRiskUnknown = Submit,
+            Submitted = Submit,
+            ModifiedCopy = Submit
         }
 
         /// <summary>
@@ -30,7 +45,9 @@ namespace Alvovio.Diag.Tables
             None = 0,
             Signature = 1,
             Reputation = 2,
-            LpaTests = 3
+            LpaTests = 3,
+            File = Signature,
+            Calculated = LpaTests
         }
 
         public enum Fields

@@ -27,7 +27,12 @@ namespace Alvovio.Diag.Tables
             Ok,
             Error,
             Sha1NotAvailable,
-            FileNotPresent
+            FileNotPresent,
+            OK = Ok,
+            ValidSha1Found = Ok,
+            CHANGED = Error,
+            NOT_PRESENT = Sha1NotAvailable,
+            DELETED = FileNotPresent
         }
 
         /// <summary>

@@ -121,6 +121,7 @@ namespace Alvovio.Diag.Tables
             EPClientEfaVTDefs,
             EPClientSRTSPSettingsDefs,
             EPClientNTPDefs,
+            EPClientEFAVTDefs = EPClientEfaVTDefs,
         }
         public enum Fields
         {

@@ -1,4 +1,3 @@
-using Alvovio.Diag.Shared;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Tables

@@ -1,6 +1,5 @@
 using System;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Shared;
 
 namespace Alvovio.Diag.Tables
 {
