@@ -32,6 +32,8 @@ namespace Alvovio.Diag.Framework
         wizqa,
         ep_debug,
         ep_nodebug,
+        extractfiles,
+        extractevtlogs,
 
         LPA = lpa,
         SPE = spe,

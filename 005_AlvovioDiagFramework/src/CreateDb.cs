@@ -127,14 +127,14 @@ namespace Alvovio.Diag.Framework
                 {
                     foreach (Type Type in Types)
                     {
-                        if (typeof(Table).IsAssignableFrom(Type))
+                        if (typeof(Table).IsAssignableFrom(Type) && !Type.IsAbstract)
                         {
                             TableCreate(Activator.CreateInstance(Type) as Table);
                         }
                     }
                     foreach (Type Type in Types)
                     {
-                        if (typeof(IDbView).IsAssignableFrom(Type))
+                        if (typeof(IDbView).IsAssignableFrom(Type) && !Type.IsAbstract)
                         {
                             CreateView(Activator.CreateInstance(Type) as IDbView);
                         }

@@ -27,7 +27,15 @@ namespace Alvovio.Diag.Framework
             /// Same as No: an insert that repeats a unique key, like any other failure, is not
             /// raised.
             /// </summary>
-            SuppressDuplicateKeyError = No
+            SuppressDuplicateKeyError = No,
+            OnError = Yes,
+            OnErrorOrNoRows = Yes,
+            ExceptionAndStop = Yes,
+            OneExceptionStopFurther = Yes,
+            eYes = Yes,
+            All = Yes,
+            Exception = Yes,
+            DbException = Yes
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Framework
 		private StringBuilder _Clause = new StringBuilder();
 		public SqlWhere() { }
 		public SqlWhere(string clauseString) { Clause = clauseString; }
-		public enum Operator { Equal, NotEqual, GreaterThan, GreaterThanEqual, In, NotIn, Like, LessThan, LessThanEqual, IsNull, IsNotNull, EQ = Equal, Equals = Equal, IsEqual = Equal, NotEquals = NotEqual, NotEqualTo = NotEqual, IsEqualNoCase = Like, IsNot = NotEqual, InList = In}
+		public enum Operator { Equal, NotEqual, GreaterThan, GreaterThanEqual, In, NotIn, Like, LessThan, LessThanEqual, IsNull, IsNotNull, EQ = Equal, Equals = Equal, IsEqual = Equal, NotEquals = NotEqual, NotEqualTo = NotEqual, IsEqualNoCase = Like, IsNot = NotEqual, InList = In, EqualTo = Equal, Unequal = NotEqual, NEQ = NotEqual, Eq = Equal, EqualT = Equal, NotEqualT = NotEqual}
 		public string ClauseWithWhere {
 			get {
 				if (_Clause.Length == 0) return string.Empty;

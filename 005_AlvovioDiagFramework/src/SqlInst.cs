@@ -482,7 +482,7 @@ namespace Alvovio.Diag.Framework {
         }
 
         /// <summary>Sql join type.</summary>
-        public enum JoinType { Join, Left, Right, Full, Inner = Join, InnerJoin = Join }
+        public enum JoinType { Join, Left, Right, Full, Inner = Join, InnerJoin = Join, LeftOuterJoin = Left, Outer = Left, LEFT_JOIN = Left, LeftJoin = Left }
 
         /// <summary>Creates a join field with the values specified.
         /// </summary>
@@ -632,7 +632,8 @@ namespace Alvovio.Diag.Framework {
             Distinct,
             /// <summary>Sum function in a Select statement which is used to find the total # of records</summary>
             Sum,
-            DISTINCT = Distinct
+            DISTINCT = Distinct,
+            DistinctRows = Distinct
         }
     }
 }

@@ -88,6 +88,6 @@ namespace Alvovio.Diag.Os
             }
         }
 
-        public enum CollectType { DirOnly, DirFiles, SubDirs }
+        public enum CollectType { DirOnly, DirFiles, SubDirs, Recursive = SubDirs }
     }
 }

@@ -10,6 +10,15 @@ namespace Alvovio.Diag.Framework {
 			Base = LT,	// Language Text key delimiter
 			Float = LT,	// Enum text stored as a Language Text key
 			Constante = LT,	// Enum constant name stored as a Language Text key
+			Normal = LT,	// Language Text key of a menu item
+		}
+
+		/// <summary>
+		/// Marks a view model, or a property of one, whose texts are language keys shown in the
+		/// user's language.
+		/// </summary>
+		[AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
+		public sealed class LocalizeAttribute : Attribute {
 		}
 
 		const string _LT	= "_LT";

@@ -5,9 +5,19 @@ using System.Collections.Generic;
 
 namespace Alvovio.Diag.Framework
 {
+    /// <summary>
+    /// Result of a log condition. The values are report statuses (SdRptTbl.StatusType), which the
+    /// report takes as the test status.
+    /// </summary>
+    public enum ResultCode
+    {
+        SubTestPassed = (int)Tables.SdRptTbl.StatusType.Ok,
+        SubTestFailed = (int)Tables.SdRptTbl.StatusType.Error
+    }
+
     public class SdLogCondition
     {
-        public int ResultCode { get; set;}
+        public ResultCode ResultCode { get; set;}
         public string ResultText { get; set;}
         public string TestID { get; set; }
 
@@ -15,7 +25,7 @@ namespace Alvovio.Diag.Framework
         {
             // 8 marks a condition that has not run; Execute overrides are expected to set the real
             // code.
-            ResultCode = 8; //Default value as not executed result
+            ResultCode = (ResultCode)8; //Default value as not executed result
             ResultText = "";
         }
 

@@ -53,6 +53,21 @@ namespace Alvovio.Diag.Framework
             Os_2008_R2       = Win2008R2,
             Os_8             = Win8Client,
             Os_2012          = Win2012,
+            WinXp            = WinXP,
+            Win2k3           = Win2003,
+            Vista            = WinVista,
+            Win2k8           = Win2008,
+            WinServer2008    = Win2008,
+            Win2k8R2         = Win2008R2,
+            WinServer2008R2  = Win2008R2,
+            WinServer2008_R2_64 = Win2008R2,
+            Win2k3_64        = Win2003,
+            WinVistaX86      = WinVista,
+            WinXp_64         = WinXP,
+            Win2000          = NT2000,
+            Windows_XP_x64   = WinXP,
+            Windows2008      = Win2008,
+            Windows8         = Win8Client,
         };
 
         public enum OsArchitecture
@@ -79,6 +94,7 @@ namespace Alvovio.Diag.Framework
         {
             Workstation        = 0,
             Server   = 1,
+            Windows64 = Server,
         };
     }
 }

@@ -13,6 +13,13 @@ namespace Alvovio.Diag.Framework
             ProductVersion = Dotted,
             Major = Dotted,
             NumDots = Dotted,
+            UMR = Dotted,
+            Generic = Dotted,
+            AnnoucementId = Dotted,
+            Advanced = Dotted,
+            DotWeb = Dotted,
+            Product = Dotted,
+            Special = Dotted,
         }
 
         public enum Result
@@ -23,7 +30,14 @@ namespace Alvovio.Diag.Framework
             Equal,
             GreaterThan,
             Greater = GreaterThan,
-            Less = LessThan
+            Less = LessThan,
+            Lower = LessThan,
+            Higher = GreaterThan,
+            Same = Equal,
+            SameVersion = Equal,
+            Gr = GreaterThan,
+            Lesser = LessThan,
+            OlderVersion = LessThan
         }
 
         SdVersion.Type _Type;

@@ -54,6 +54,11 @@ namespace Alvovio.Diag.Framework
             AlvovioBlacklist = 10750,
             ProductUpdate = 11000,
             Unknown = Unspecified,
+            Unknown_Detection = Unspecified,
+            Unknown_File = Unspecified,
+            Invalid = Unspecified,
+            Other = File,
+            DriverConfig = Process,
         }
     }
 }

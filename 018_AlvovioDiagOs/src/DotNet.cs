@@ -18,7 +18,8 @@ namespace Alvovio.Diag.Os
             v2_0,
             v3_0,
             v3_5,
-            v4_0
+            v4_0,
+            Version2 = v2_0
         }
 
         public DotNet()

@@ -827,7 +827,11 @@ namespace Alvovio.Diag.Os
         {
             NotAvailable = 0,
             RemoteDesktop = 1,
-            ApplicationServer = 2
+            ApplicationServer = 2,
+            Remote = RemoteDesktop,
+            Rdp = RemoteDesktop,
+            Application = ApplicationServer,
+            AppServer = ApplicationServer
         }
 
         protected override string Dll

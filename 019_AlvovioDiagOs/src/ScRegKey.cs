@@ -16,7 +16,8 @@ namespace Alvovio.Diag.Os
     {
       KeyOnly        = 0x00,
       KeyValues      = 0x01,
-      SubKeys        = 0x02
+      SubKeys        = 0x02,
+      SubkeysAndValues = SubKeys
     }
 
     public string					Key {get; set;}

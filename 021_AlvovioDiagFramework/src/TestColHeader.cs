@@ -11,7 +11,16 @@ namespace Alvovio.Diag.Framework
 
     public int Width { get; set; }
 
+    /// <summary>
+    /// Widths a column can be given by name; Default (0) lets the grid size the column.
+    /// </summary>
+    public enum ColWidth { Default = 0 }
+
     public TestColHeader() { }
+
+    public TestColHeader(string title) : this(title, ColWidth.Default) { }
+
+    public TestColHeader(string title, ColWidth width) : this(title, (int)width) { }
 
     public TestColHeader(string title, int width)
     {

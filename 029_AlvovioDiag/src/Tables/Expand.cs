@@ -38,7 +38,9 @@ namespace Alvovio.Diag.Tables
             RegValue64 = StringFromNativeRegValue,
             RegValue32 = StringFromWow64RegValue,
             RegExpSm = StringFromNativeRegValue,
-            RegExpRd = StringFromWow64RegValue
+            RegExpRd = StringFromWow64RegValue,
+            Keep = NoExpansion,
+            Manual = NoExpansion
         };
 
         /// <summary> Expand lookUpName into value using By scheme type</summary>

@@ -81,16 +81,17 @@ namespace Alvovio.Diag.Tables
         }
 
         /// <summary>
-        /// Run status of a scan and of its script files. ReadyToRun (2) is what the product XML
-        /// gives every scan, and the script engine runs only files that are not 2, so a scan runs
-        /// once EnableProductScans has set it WaitingToStart. Success (3) is a scan that ran.
+        /// Run status of a scan and of its script files. The script engine runs only files that
+        /// are not 2: ReadyToRun is what the product XML gives every scan, and a scan or file that
+        /// ran goes back to it as Success, so it runs again only once EnableProductScans has set
+        /// it WaitingToStart.
         /// </summary>
         public enum StatusType
         {
             WaitingToStart = 0,
             Canceled = 1,
             ReadyToRun = 2,
-            Success = 3
+            Success = ReadyToRun
         }
 
         public Fields Columns { get; private set; }

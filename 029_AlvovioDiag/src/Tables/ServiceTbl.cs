@@ -160,7 +160,8 @@ namespace Alvovio.Diag.Tables
             ContinuePending			= 5,
             PausePending			= 6,
             Paused					= 7,
-            NotAvailable			= Unknown
+            NotAvailable			= Unknown,
+            NotFound				= Unknown
         };
 
         /// <summary>

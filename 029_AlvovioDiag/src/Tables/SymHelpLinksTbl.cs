@@ -9,10 +9,15 @@ namespace Alvovio.Diag.Tables
     {
         /// <summary>
         /// Stored through the integer Key_LTH column, so the order of members sets the stored
-        /// values.
+        /// values. Products register their own entries under their own names for the first two
+        /// links (KB search, forums); those names share the values.
         /// </summary>
         public enum Key { SearchKb, BrowseForums, OpenCaseOnline,
-            ContactTechSupport, ContactCustomerCare }
+            ContactTechSupport, ContactCustomerCare,
+            DASH_Url = SearchKb, PID = BrowseForums,
+            ProductStatus = SearchKb, ObiDwnGuid = BrowseForums,
+            BeginTests = SearchKb, FinalText = BrowseForums,
+            ProductUri = SearchKb, ProductLabel = BrowseForums }
 
         [FieldPropertyAttribute(typeof(SymHelpLinksTbl), 
             SymHelpLinksTbl.Fields.Key_LTH)]
