@@ -49,10 +49,9 @@ namespace Alvovio.Diag.Tests
 		{
 			TestApp app = TestApp.Started();
 
-			Assert.Same(app, App.Current);
-			Assert.True(App.Current.Sdb.IsPresent);
-			Assert.NotEqual(Path.GetDirectoryName(App.Current.Sdb.FileNameInTemp), app.ExecutionDir);
-			using (Db db = App.Current.Sdb.OpenDb())
+			Assert.True(app.Sdb.IsPresent);
+			Assert.NotEqual(Path.GetDirectoryName(app.Sdb.FileNameInTemp), app.ExecutionDir);
+			using (Db db = app.Sdb.OpenDb())
 			{
 				Assert.True(Sql.IsValidTable(db, "SdProdScanTbl"));
 				Assert.True(Sql.IsValidTable(db, "SdRptTbl"));

@@ -11,16 +11,17 @@ namespace Alvovio.Diag.Framework.WinApi.TaskScheduler2
 	public static class TaskScheduler2
 	{
 		/// <summary>
-		/// CLSID_TaskScheduler
+		/// ProgID of CLSID_TaskScheduler {0F87369F-A4E5-4CFC-BD3E-73E6154572DD}
 		/// </summary>
-		private static readonly Guid CLSID_TaskScheduler = new Guid("0F87369F-A4E5-4CFC-BD3E-73E6154572DD");
+		private const string ProgID_TaskScheduler = "Schedule.Service";
 
 		/// <summary>
 		/// Creates the service object; call <see cref="ITaskService.Connect"/> before using it.
+		/// Throws where the class is not registered.
 		/// </summary>
 		public static ITaskService GetInstance()
 		{
-			return (ITaskService)Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID_TaskScheduler, true));
+			return (ITaskService)Activator.CreateInstance(Type.GetTypeFromProgID(ProgID_TaskScheduler, true));
 		}
 	}
 

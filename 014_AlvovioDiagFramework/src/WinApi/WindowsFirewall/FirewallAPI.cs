@@ -43,7 +43,8 @@ namespace Alvovio.Diag.Framework.WinApi.WindowsFirewall
     {
         All = 0,
         LocalSubnet = 1,
-        Custom = 2
+        Custom = 2,
+        Local_Subnet = LocalSubnet
     }
 
     public enum NetFwServiceType
