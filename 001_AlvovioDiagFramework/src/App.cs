@@ -57,7 +57,8 @@ namespace Alvovio.Diag.Framework
             /// <summary>
             /// A runtime shipped with the tool
             /// </summary>
-            Pfx
+            Pfx,
+            Clr = Microsoft
         }
 
         /// <summary>

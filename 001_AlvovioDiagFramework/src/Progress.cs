@@ -50,6 +50,7 @@ namespace Alvovio.Diag.Framework
             Continuous = Determinate,
             Task = Determinate,
             Visible = Determinate,
+            Update = Determinate,
             percentage = Percent,
             Circular = Indeterminate,
             NonDeterminate = Indeterminate,

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Reflection;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.ComputerKnowledge;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
@@ -98,7 +96,7 @@ namespace Alvovio.Diag.Products
             // The driver-setting check runs only when the product is installed at version 13.0 or
             // later and the registry collection did not return Error. The && chain short-circuits,
             // so the registry collection runs only after the first two tests pass.
-            if(this.Status==SdProdTbl.ProductStatus.Installed && this.Version.CompareTo("13.0")>=0 && this.GetBEKeys()!=SdCmdTbl.Status.Error)
+            if(this.Status==SdProdTbl.ProductStatus.Installed && SdVersion.IsResultGreaterThanOrEqual(new SdVersion(SdVersion.Type.Dotted, this.Version).CompareTo("13.0")) && this.GetBEKeys()!=SdCmdTbl.Status.Error)
             {
                     SendDIO_CEDPing();            
             }

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Reflection;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.ComputerKnowledge;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

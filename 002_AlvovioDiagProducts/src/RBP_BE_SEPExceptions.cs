@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using Alvovio.Diag.ComputerKnowledge;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products
@@ -175,10 +173,10 @@ namespace Alvovio.Diag.Products
                 bool PDDEFeatureInstalled = rhc.PDDEFeatureInstalled();
                 if (PDDEFeatureInstalled == false)
                 {                  
-                        dirToCheck.ExpandByType = Expand.By.Manual;
-                        // Value is the variable name BE.Folder.PDDE, which the product classes map
-                        // to the PureDisk EtcPath folder, rather than a literal path.
-                        dirToCheck.Value = "BE.Folder.PDDE";
+                        dirToCheck.ExpandByType = Expand.By.FsRegMap;
+                        // Value is the variable BE.Folder.PDDE, which the product classes map
+                        // (MapDir) to the PureDisk EtcPath folder, rather than a literal path.
+                        dirToCheck.Value = "%BE.Folder.PDDE%";
                         dirToCheck.ExcType = ExceptionType.Directory;
                         dirToCheck.IncludeSubDirs = true;  
                                  

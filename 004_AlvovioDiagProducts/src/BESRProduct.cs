@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
 
-using LT = Alvovio.Diag.Locale.Json<Alvovio.Diag.Products.LtBESR>;
 
 namespace Alvovio.Diag.Products {
    /// <summary>

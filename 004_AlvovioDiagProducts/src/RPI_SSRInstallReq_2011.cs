@@ -3,7 +3,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 
-using LT = Alvovio.Diag.Locale.Json<Alvovio.Diag.Products.LtBESR_SSR.SSRClient_SysReq>;
 
 namespace Alvovio.Diag.Products {
     public class RPI_SSRInstallReq_2011 : RptSystemRequirements {

@@ -8,7 +8,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
 
-using LT = Alvovio.Diag.Locale.Json<Alvovio.Diag.Products.LtBESR_SSR>;
 
 namespace Alvovio.Diag.Products {
    /// <summary>

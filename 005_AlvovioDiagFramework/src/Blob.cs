@@ -7,7 +7,9 @@ namespace Alvovio.Diag.Framework
     public class Blob
     {
         public enum EncodingType
-        { Binary = 0, ASCII, ANSI, UTF8, Unicode, Utf8 = UTF8 }
+        { Binary = 0, ASCII, ANSI, UTF8, Unicode, Utf8 = UTF8,
+          None = Binary,
+          Ansi = ANSI }
         static string tableName = "Blobs";
         static string size_field = "Size_LTH";
         static string encoding_field = "Encoding_LTH";

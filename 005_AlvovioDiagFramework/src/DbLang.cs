@@ -103,7 +103,8 @@ namespace Alvovio.Diag.Framework
         public enum TableIsoType
         {
             IsoIsColumnName,
-            IsoIsCaption
+            IsoIsCaption,
+            Joint = IsoIsColumnName
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Framework
 		private StringBuilder _Clause = new StringBuilder();
 		public SqlWhere() { }
 		public SqlWhere(string clauseString) { Clause = clauseString; }
-		public enum Operator { Equal, NotEqual, GreaterThan, GreaterThanEqual, In, NotIn, Like, LessThan, LessThanEqual, IsNull, IsNotNull, EQ = Equal, Equals = Equal, IsEqual = Equal, NotEquals = NotEqual, NotEqualTo = NotEqual, IsEqualNoCase = Like, IsNot = NotEqual, InList = In, EqualTo = Equal, Unequal = NotEqual, NEQ = NotEqual, Eq = Equal, EqualT = Equal, NotEqualT = NotEqual}
+		public enum Operator { Equal, NotEqual, GreaterThan, GreaterThanEqual, In, NotIn, Like, LessThan, LessThanEqual, IsNull, IsNotNull, IsNullOrEmpty, EQ = Equal, Equals = Equal, IsEqual = Equal, NotEquals = NotEqual, NotEqualTo = NotEqual, IsEqualNoCase = Like, IsNot = NotEqual, InList = In, EqualTo = Equal, Unequal = NotEqual, NEQ = NotEqual, Eq = Equal, EqualT = Equal, NotEqualT = NotEqual, Gt = GreaterThan}
 		public string ClauseWithWhere {
 			get {
 				if (_Clause.Length == 0) return string.Empty;
@@ -148,6 +148,13 @@ namespace Alvovio.Diag.Framework
 			// bare and later ones are joined with a spaced AND, OR, AND NOT or OR NOT.
 			if (Clause.Length > 0)
 				Clause = " " + ConditionToString(andOr) + " ";
+			// Null or empty text: COALESCE turns NULL into '' so one test covers both; the value
+			// is not used.
+			if (equality == Operator.IsNullOrEmpty)
+			{
+				Clause = "COALESCE(" + fieldName + ", '') = ''";
+				return this;
+			}
 			Clause = fieldName + " ";
 			if (equality == Operator.In || equality == Operator.NotIn)
 			{

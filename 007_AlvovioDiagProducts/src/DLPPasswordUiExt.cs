@@ -1,4 +1,5 @@
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.SharedUi;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Configure.Ui;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.SharedUi;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 
@@ -78,7 +77,7 @@ namespace Alvovio.Diag.Products
                 {
                     case AppUi.DotNet.Dot_NET_1:
                         {
-                            ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLPPasswordUi3Ext", this, uiProductScan);                            
+                            ScanUiExt.Load(Assembly.Location, typeof(DLPPasswordUiExt).FullName, this, uiProductScan);                            
                         }
                         break;
                     default:
@@ -88,10 +87,14 @@ namespace Alvovio.Diag.Products
             }       
             bPasswordUIAdded = true;
         }
+        /// <summary>
+        /// Enforce database password given in the password extension. It is kept in the
+        /// application variable list, where Utils.GetOraDb reads it.
+        /// </summary>
         public String Password
         {
-            get;
-            set;
+            get { return App.Current.VarList.Get<String>("Enforce.Password", null); }
+            set { App.Current.VarList.Add("Enforce.Password", value); }
         }
 
         public override void FindProduct() 

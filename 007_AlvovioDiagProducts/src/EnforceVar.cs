@@ -2,7 +2,6 @@ using System.Data.Common;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Configure.Ui;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -4,11 +4,9 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.SharedUi;
 using Alvovio.Diag.Os;
 using System.Data;
 
-using LocProperties = Alvovio.Diag.Framework.LocResource;
 
 namespace Alvovio.Diag.Products      
     {
@@ -96,7 +94,7 @@ namespace Alvovio.Diag.Products
 
             private void ChkDriverStatus()
             {
-                RptTestMultipleCol DriverTest = new RptTestMultipleCol("EDPA Driver Status", "EDPA Driver Status", new List<TestColHeader>(new TestColHeader[] { new TestColHeader("Driver Name", Justification.Left), new TestColHeader("State", Justification.Left) }));
+                RptTestMultipleCol DriverTest = new RptTestMultipleCol("EDPA Driver Status", "EDPA Driver Status", new List<TestColHeader>(new TestColHeader[] { new TestColHeader("Driver Name"), new TestColHeader("State") }));
                 DriverTest.Status = SdRptTbl.StatusType.Diag;
                 DriverTest.Title = "Some of the drivers are not installed or not running";
                 AddDriverStatus(DriverTest, "vfsmfd");
@@ -186,7 +184,7 @@ namespace Alvovio.Diag.Products
                     if (network != null && network.Rows.Count > 0)
                     {
                         RptTestMultipleCol table = new RptTestMultipleCol("Network connection", "Network connection status", new List<TestColHeader>(
-                            new TestColHeader[] { new TestColHeader("Protocol", Justification.Left), new TestColHeader("State", Justification.Left), new TestColHeader("Local Address : Port", Justification.Left), new TestColHeader("Remote Address : Port", Justification.Left) }));
+                            new TestColHeader[] { new TestColHeader("Protocol"), new TestColHeader("State"), new TestColHeader("Local Address : Port"), new TestColHeader("Remote Address : Port") }));
                         table.Status = SdRptTbl.StatusType.Diag;
                         table.Title = "Endpoint Agent connected to Endpoint Server";
                         foreach (DataRow r in network.Rows)

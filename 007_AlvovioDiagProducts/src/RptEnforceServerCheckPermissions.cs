@@ -63,10 +63,10 @@ namespace Alvovio.Diag.Products
             CheckDirPermissions(InstallDir);
             string DriveLetter = Path.GetPathRoot(InstallDir);
             // temp dir path
-            OsVarTbl.Get<string>(Db, OsVarTbl.VarType.EnvVar, "System", 0);
+            OsVarTbl.Get<string>(Db, OsVarTbl.VarType.EnvVar, "System", OsVarTbl.MatchType.Exact);
             // Only a non-null value is checked; a lookup that finds nothing skips the temp
             // directory.
-            string tempdir = OsVarTbl.Get<string>(Db, OsVarTbl.VarType.EnvVar, "System", 0);
+            string tempdir = OsVarTbl.Get<string>(Db, OsVarTbl.VarType.EnvVar, "System", OsVarTbl.MatchType.Exact);
             if (tempdir != null)
             {
                 CheckDirPermissions(tempdir);

@@ -207,7 +207,7 @@ namespace Alvovio.Diag.Products
                 try
                 {
                     new GetCommCommunicationStatus().DirectCmd(new ObjectName(), null);
-                    return DbVar.Get<String>(_Db, "EPClient.Comm.CommunicationStatus");
+                    return DbVar.Get<String>(_Db, "EPClient.Comm.ConnectionStatus");
                 }
                 catch (Exception) { return string.Empty; }
             }

@@ -242,7 +242,7 @@ namespace Alvovio.Diag.Products
                      {
                         // The 64-bit registry view is read, so a 32-bit process still sees the
                         // native key.
-                        using ( var key = RegKey.Open( "HKEY_LOCAL_MACHINE\\SOFTWARE\\Alvovio\\Alvovio Endpoint Protection\\CurrentVersion\\Common Client\\PathExpansionMap", Framework.SystemView.Registry64 ) )
+                        using ( var key = Framework.Win.RegKey.Open( "HKEY_LOCAL_MACHINE\\SOFTWARE\\Alvovio\\Alvovio Endpoint Protection\\CurrentVersion\\Common Client\\PathExpansionMap", Framework.SystemView.Registry64 ) )
                         {
                            srcsrvice = key.GetStringValue( "CCSETSERVICENAME", "" );
                         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.SimpleDebug;
+using static Alvovio.Diag.Ui.SimpleDebug;
 
 namespace Alvovio.Diag.Products
 {

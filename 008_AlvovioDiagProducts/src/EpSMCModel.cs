@@ -4,7 +4,6 @@ namespace Alvovio.Diag.Products
     using System.Collections.Generic;
     using Alvovio.Diag.Ui;
     using Alvovio.Diag.Framework.Win;
-    using Alvovio.Diag.Framework.Xml;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag;
 

@@ -1,6 +1,5 @@
 using System;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Services;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag;
 

@@ -1,9 +1,8 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Script;
+using static Alvovio.Diag.Framework.Script;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.WppOverride;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.SimpleDebug;
+using static Alvovio.Diag.Ui.SimpleDebug;
 
 namespace Alvovio.Diag.Products
 {

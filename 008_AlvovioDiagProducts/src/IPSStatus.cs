@@ -1,14 +1,14 @@
 using System;
 using System.Data.SqlTypes;
 using System.Xml.XPath;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Diag = Alvovio.Diag;
 using Alvovio.Diag.Products;
-using Alvovio.Diag.Tables.SdCmdTbl;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Tables.FsFiles;
+using static Alvovio.Diag.Tables.FsFiles;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Tables.SdProdSettingTbl;
+using static Alvovio.Diag.Tables.SdProdSettingTbl;
 using Alvovio.Diag.Tables;
 using System.Security.AccessControl;
 using Alvovio.Diag;

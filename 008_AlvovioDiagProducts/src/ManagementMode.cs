@@ -4,12 +4,12 @@ using System.Xml.XPath;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Tables.SdProdSettingTbl;
+using static Alvovio.Diag.Tables.SdProdSettingTbl;
 using Alvovio.Diag.Tables;
 using System.Security.AccessControl;
 using Alvovio.Diag;
-using Alvovio.Diag.Framework.SdOs;
-using Alvovio.Diag.Tables.FsFiles;
+using static Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Tables.FsFiles;
 
 namespace Alvovio.Diag.Products
 {

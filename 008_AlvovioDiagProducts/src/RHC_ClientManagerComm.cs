@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

@@ -4,6 +4,7 @@ using Alvovio.Diag.Framework;
 using System.Collections.Generic;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework.WinApi;
+using WindowsFirewall = Alvovio.Diag.Framework.WinApi.WindowsFirewall;
 
 /*
  * This code collects information from Windows Firewall on the current end point to

@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Products
             // parsing
             EPClientDataFormatter _formatter = new EPClientDataFormatter(Db, this.ScriptItemList);
             
-            DataTable _exceptions = _formatter.Exceptions;
+            System.Collections.Generic.ICollection<EPClientException> _exceptions = _formatter.Exceptions;
 
             return SdCmdTbl.Status.Success;
         }

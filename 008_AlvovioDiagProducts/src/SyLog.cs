@@ -483,7 +483,7 @@ namespace Alvovio.Diag.Products
                     {
                         var hexsequence = str.Substring(zan + 2, hexdigits);
                         int x = 0;
-                        int questchars = SdConvert.TryHexToInt(hexsequence, ref x);
+                        int questchars = SdConvert.TryHexToInt(hexsequence, out x);
                         if (questchars > 0)
                         {
                             if (zan != pos)

@@ -1,11 +1,11 @@
 namespace Alvovio.Diag.Products
 {
-    public static class Var
+    public static partial class Var
     {
         /// <summary>
         /// Names of folder variables used to collect logs; the strings are lookup names, not paths.
         /// </summary>
-        public static class Folder
+        public static partial class Folder
         {
             public const string ConfigDir           = "EPClient.Folder.ConfigDir";
 

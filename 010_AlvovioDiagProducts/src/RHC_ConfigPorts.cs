@@ -461,7 +461,7 @@ namespace Alvovio.Diag.Products
 
             try
             {
-                IISDir IisDir = IISDir.LookupByRowId(Db, dirRowId);
+                Tables.IISDir IisDir = Tables.IISDir.LookupByRowId(Db, dirRowId);
 
                 // get bindings
                 IISProperty serverBinding = IisDir.LookupProperty(Db,
@@ -522,12 +522,12 @@ namespace Alvovio.Diag.Products
         /// <returns></returns>
         private bool DoesIISDoSSL(int port, int dirRowId)
         {
-            IISDir IisDir = null;
+            Tables.IISDir IisDir = null;
 
             bool IisDoSSlp = false;
             try
             {
-                IisDir = IISDir.LookupByRowId(Db, dirRowId);
+                IisDir = Tables.IISDir.LookupByRowId(Db, dirRowId);
 
                 // get bindings
                 IISProperty serverBinding = IisDir.LookupProperty(Db,

@@ -202,7 +202,7 @@ namespace Alvovio.Diag.Products
 
             foreach (Int64 rowId in SEPMSites)
             {
-                IISDir IISDir = IISDir.LookupByRowId(Db, rowId);
+                Tables.IISDir IISDir = Tables.IISDir.LookupByRowId(Db, rowId);
                 string inClause = BuildInClause(IISDir.Path);
                 Sql sql = new Sql(Db, "IISPropertyTbl");
 
@@ -271,11 +271,11 @@ namespace Alvovio.Diag.Products
             Sql sql = new Sql(Db, IISDirTbl.ToString());
             sql.Where.Clause = strWhereClause;
 
-            ICollection<IISDir> list = TableRow<IISDir, IISDirTbl>.LookupList(sql);
+            ICollection<Tables.IISDir> list = TableRow<Tables.IISDir, IISDirTbl>.LookupList(sql);
             StringBuilder sb = new StringBuilder();
 
             bool bFirst = true;
-            foreach (IISDir dir in list)
+            foreach (Tables.IISDir dir in list)
             {
                 if (bFirst)
                 {
@@ -306,9 +306,9 @@ namespace Alvovio.Diag.Products
             sql.Where.Clause = string.Format("RowId in ({0})",
                                              inClause);
             
-            ICollection<IISDir> IISDirs
-               = TableRow<IISDir, IISDirTbl>.LookupList(sql);
-            foreach (IISDir dir in IISDirs)
+            ICollection<Tables.IISDir> IISDirs
+               = TableRow<Tables.IISDir, IISDirTbl>.LookupList(sql);
+            foreach (Tables.IISDir dir in IISDirs)
             {
                 lstLoc.Add(dir.Path);
             }
@@ -342,7 +342,7 @@ namespace Alvovio.Diag.Products
             try
             {
                 SqlWhere sql = new SqlWhere("Name='DefaultAppPool'");
-                IISDir IISDir = TableRow<IISDir, IISDirTbl>.Lookup(Db, sql);
+                Tables.IISDir IISDir = TableRow<Tables.IISDir, IISDirTbl>.Lookup(Db, sql);
                 IISProperty IISProp = IISDir.LookupProperty(Db, "AppPoolIdentityType", false);
                 // Any exception is swallowed and no identity test is added, for example when there
                 // is no DefaultAppPool row or no AppPoolIdentityType property. An integer outside
@@ -387,7 +387,7 @@ namespace Alvovio.Diag.Products
 
             foreach (Int64 rowId in SEPMSites)
             {
-                IISDir IISDir = IISDir.LookupByRowId(Db, rowId);
+                Tables.IISDir IISDir = Tables.IISDir.LookupByRowId(Db, rowId);
                 RptTestMultipleCol newTest = new RptTestMultipleCol("ChkPermissions",
                                                               "EPConsole_RHC_IISStatus_VDirPermsTest1_LT",
                                                               new List<TestColHeader> {
@@ -409,7 +409,7 @@ namespace Alvovio.Diag.Products
                             strPath = string.Format("{0}/ROOT/{1}", IISDir.Path, VDir.Name);
                         }
 
-                        IISDir IISVDir = IISDir.LookupByPath(Db, strPath);
+                        Tables.IISDir IISVDir = Tables.IISDir.LookupByPath(Db, strPath);
 
                         if (IISVDir == null)
                         {
@@ -566,7 +566,7 @@ namespace Alvovio.Diag.Products
                         
             foreach (Int64 rowId in SEPMSites)
             {
-                IISDir IISDir = IISDir.LookupByRowId(Db, rowId);
+                Tables.IISDir IISDir = Tables.IISDir.LookupByRowId(Db, rowId);
                 RptTestMultipleCol newTest = new RptTestMultipleCol("ChkAnnonAccess",
                                                                "",
                                                                new List<TestColHeader> {
@@ -586,7 +586,7 @@ namespace Alvovio.Diag.Products
                         strPath = string.Format("{0}/ROOT/{1}", IISDir.Path, VDir.Name);
                     }
 
-                    IISDir IISVDir = IISDir.LookupByPath(Db, strPath);
+                    Tables.IISDir IISVDir = Tables.IISDir.LookupByPath(Db, strPath);
                     if (IISVDir == null)
                     {
                         newTest.AddTestRow(new TestRow(SdRptTbl.StatusType.Error, strPath, "Not found", ""));
@@ -629,7 +629,7 @@ namespace Alvovio.Diag.Products
 
             foreach (Int64 rowId in SEPMSites)
             {
-                IISDir IISDir = IISDir.LookupByRowId(Db, rowId);
+                Tables.IISDir IISDir = Tables.IISDir.LookupByRowId(Db, rowId);
                 RptTestMultipleCol newTest = new RptTestMultipleCol("ChkVDirPaths",
                                                                "",
                                                                new List<TestColHeader> {
@@ -655,7 +655,7 @@ namespace Alvovio.Diag.Products
                         strPath = string.Format("{0}/ROOT/{1}", IISDir.Path, VDir.Name);
                     }
 
-                    IISDir IISVDir = IISDir.LookupByPath(Db, strPath);
+                    Tables.IISDir IISVDir = Tables.IISDir.LookupByPath(Db, strPath);
 
                     if (IISVDir == null)
                     {
@@ -721,7 +721,7 @@ namespace Alvovio.Diag.Products
 
             foreach (Int64 rowId in SEPMSites)
             {
-                IISDir IISDir = IISDir.LookupByRowId(Db, rowId);
+                Tables.IISDir IISDir = Tables.IISDir.LookupByRowId(Db, rowId);
                 RptTestMultipleCol newTest = new RptTestMultipleCol("ChkScriptMap",
                                                               "",
                                                               new List<TestColHeader> {
@@ -756,7 +756,7 @@ namespace Alvovio.Diag.Products
                        expMap = expMap.Replace("\",", ",");
                     }       
                     
-                    IISDir IISVDir = IISDir.LookupByPath(Db, strPath);
+                    Tables.IISDir IISVDir = Tables.IISDir.LookupByPath(Db, strPath);
                     IISProperty IISProp = IISVDir.LookupProperty(Db, "ScriptMaps", false);
 
                     string[] scripts = IISProp.GetValues();

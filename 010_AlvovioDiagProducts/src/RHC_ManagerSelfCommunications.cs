@@ -137,9 +137,9 @@ namespace Alvovio.Diag.Products
                 string resultTitle = "Manager Self Communications";
                 RptTestMultipleCol SecarsTestInfo = new RptTestMultipleCol(resultName, resultTitle,
                                                                     new List<TestColHeader>() {
-						                                                    new TestColHeader("Address", TestColHeader.StyleType.None), 
-						                                                    new TestColHeader("Port", TestColHeader.StyleType.None),
-                                                                            new TestColHeader("Response", TestColHeader.StyleType.None),});
+						                                                    new TestColHeader("Address"), 
+						                                                    new TestColHeader("Port"),
+                                                                            new TestColHeader("Response"),});
                 foreach (EPClientSecarsTest itrow in Derivation.Tests)
                 {
                     SdRptTbl.StatusType row_status;

@@ -159,7 +159,7 @@ namespace Alvovio.Diag.Products
                 try
                 {
                     //  Get the parent virtual directory name, so we can detect conflicts
-                    IISDir dir = IISDir.LookupByRowId(Db, prop.ParentId);
+                    Tables.IISDir dir = Tables.IISDir.LookupByRowId(Db, prop.ParentId);
                     parentName = dir.Name;
                     parentPath = dir.Path;
 

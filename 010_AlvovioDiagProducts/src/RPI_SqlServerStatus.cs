@@ -140,9 +140,8 @@ namespace Alvovio.Diag.Products
                     foreach (SdProd currProd in systemClientList)
                     {
                         string clientVersionString = string.Empty;
-                        // GetClientVersion fills the version text through a ref parameter that
-                        // starts out empty.
-                        MsftSQL.Versions convertedVersion = MsftSQL.GetClientVersion(currProd.Version, ref clientVersionString);
+                        // GetClientVersion fills the version text through an out parameter.
+                        MsftSQL.Versions convertedVersion = MsftSQL.GetClientVersion(currProd.Version, out clientVersionString);
                         bool foundSupportedSqlServer = false;
 
                         if (convertedVersion >= MsftSQL.Versions.SqlServer_2000)
@@ -177,7 +176,7 @@ namespace Alvovio.Diag.Products
                     foreach (SdProd currProd in systemClientList)
                     {
                         string clientVersionString = string.Empty;
-                        MsftSQL.Versions convertedVersion = MsftSQL.GetClientVersion(currProd.Version, ref clientVersionString);
+                        MsftSQL.Versions convertedVersion = MsftSQL.GetClientVersion(currProd.Version, out clientVersionString);
                         bool foundSupportedSqlServer = false;
 
                         if (convertedVersion >= MsftSQL.Versions.SqlServer_2000)

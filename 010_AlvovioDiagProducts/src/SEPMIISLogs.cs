@@ -23,7 +23,7 @@ namespace Alvovio.Diag.Products
                 {
                     // Column 1 holds ParentIdFk, the row id of the web site that owns the folder.
                     int parentId = int.Parse(dt.Rows[0][1].ToString());
-                    IISDir website = IISDir.LookupByRowId(Db, parentId);
+                    Tables.IISDir website = Tables.IISDir.LookupByRowId(Db, parentId);
                     IISProperty iisLogDir = website.LookupProperty(Db, @"LogFileDirectory", true);
                     string[] websitePathParts = website.Path.Split('/');
 

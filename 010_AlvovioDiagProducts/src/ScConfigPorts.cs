@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

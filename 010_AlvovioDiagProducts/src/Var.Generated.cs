@@ -37,9 +37,9 @@ namespace Alvovio.Diag.Products
     /// <summary>
     /// Variable Static Method and Variable mappings
     /// </summary>
-    public static class Var
+    public static partial class Var
     {
-        public static class Folder
+        public static partial class Folder
         {
             /// <summary>
             /// Holds a variable name, not a path; the folder value is resolved under this key.

@@ -106,8 +106,10 @@ namespace Alvovio.Diag.Framework
         {
             SqlWhere where = new SqlWhere();
             where.And(Tables.SdFlowDocTbl.FlowDoc, SqlWhere.Operator.IsNullOrEmpty, string.Empty );
+            where.AndNot(Tables.SdFlowDocTbl.CreateClass, SqlWhere.Operator.IsNullOrEmpty, string.Empty);
             // Only rows whose saved document is null or empty are built, so running this twice
-            // does not rebuild a finished report.
+            // does not rebuild a finished report. A row that names no class is not built: it is
+            // shown from its template (FlowDoc.Doc).
             var flowDocs = Tables.FlowDoc.LookupList(db, where) as List<Tables.FlowDoc>; 
 
             foreach(Tables.FlowDoc flowDoc in flowDocs )

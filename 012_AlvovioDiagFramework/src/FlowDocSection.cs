@@ -43,14 +43,14 @@ namespace Alvovio.Diag.Framework
         /// <param name="tableRowGroupCollection"></param>
         public void AddHeader(TableRowGroupCollection tableRowGroupCollection)
         {
-            var row = new TableRow();
+            var row = new System.Windows.Documents.TableRow();
             row.FontWeight = FontWeights.Bold;
             foreach (var header in Headers)
             {
                 row.Cells.Add(
                     new TableCell(
                         new System.Windows.Documents.Paragraph(
-                            new Run(header))));
+                            new System.Windows.Documents.Run(header))));
             }
             // Adds the header row to the first row group, which must exist already or indexing
             // throws.
@@ -132,7 +132,7 @@ namespace Alvovio.Diag.Framework
         /// string at the begiming of the text.  Ex. [Ok]
         /// </summary>
         /// <param name="run">Run</param>
-        internal void SetColor( Run run )
+        internal void SetColor( System.Windows.Documents.Run run )
         {
             // Colours the run first, then adds the prefix, e.g. "Service" with Warning becomes
             // "[Warning]  Service".
@@ -168,7 +168,7 @@ namespace Alvovio.Diag.Framework
         /// <summary>
         /// Rows only get the colour; no prefix is added to rows.
         /// </summary>
-        internal void SetColor( TableRow row )
+        internal void SetColor( System.Windows.Documents.TableRow row )
         {
             Brush brush = ColorBrush();
             if( TextColor == ColorType.Background )

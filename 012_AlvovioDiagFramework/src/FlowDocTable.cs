@@ -60,7 +60,7 @@ namespace Alvovio.Diag.Framework
                     AddHeaders();
                     foreach (System.Data.DataRow dataRow in DataTable.Rows)
                     {
-                        var tableRow = new TableRow();
+                        var tableRow = new System.Windows.Documents.TableRow();
                         foreach (object obj in dataRow.ItemArray)
                         {
                             // A DBNull cell becomes an empty string, but a null reference in
@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Framework
                             tableRow.Cells.Add(
                                 new TableCell(
                                     new System.Windows.Documents.Paragraph(
-                                        new Run(obj.ToString()))));
+                                        new System.Windows.Documents.Run(obj.ToString()))));
                         }
                         RowGroups[0].Rows.Add(tableRow);
                     }
@@ -85,14 +85,14 @@ namespace Alvovio.Diag.Framework
             // Column names are used as headers as they are, after SetLangText has run.
             if (DisplayHeaders)
             {
-                var row = new TableRow();
+                var row = new System.Windows.Documents.TableRow();
                 row.FontWeight = FontWeights.Bold;
                 foreach (System.Data.DataColumn dataCol in DataTable.Columns)
                 {
                     row.Cells.Add(
                         new TableCell(
                             new System.Windows.Documents.Paragraph(
-                                new Run(dataCol.ColumnName))));
+                                new System.Windows.Documents.Run(dataCol.ColumnName))));
                 }
                 RowGroups[0].Rows.Add(row);
             }

@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Framework
         void WriteGlobal()
         {
             var para = NicHeader();
-            para.Inlines.Add(new Run("IP Configuration"));
+            para.Inlines.Add(new System.Windows.Documents.Run("IP Configuration"));
             FlowDocument.Blocks.Add(para);  // Add Network Configuration section.
 
             // Create Nic data.
@@ -39,9 +39,9 @@ namespace Alvovio.Diag.Framework
             FlowDocument.Blocks.Add(table); // Add to the doc
         }
 
-        Table SetupNicDataTable()
+        System.Windows.Documents.Table SetupNicDataTable()
         {
-            var table = new Table();
+            var table = new System.Windows.Documents.Table();
 
             // Every table has two columns, a label and a value, and one row group; later code adds
             // rows to RowGroups[0].
@@ -52,7 +52,7 @@ namespace Alvovio.Diag.Framework
             return table;
         }
 
-        void AddNicDataRows(Table table)
+        void AddNicDataRows(System.Windows.Documents.Table table)
         {
             Os.NicGlobal NicInstance = Os.NicGlobal.Lookup(Db);
             // If no global network record exists, the table is added with no rows.
@@ -66,9 +66,9 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        TableRow NicDataRow(string col1, string col2)
+        System.Windows.Documents.TableRow NicDataRow(string col1, string col2)
         {
-            return new TableRow
+            return new System.Windows.Documents.TableRow
             {
                 Cells =
                 {
@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Framework
         void NicName(Tables.Nic nic)
         {
             var para = NicHeader();
-            para.Inlines.Add(new Run(nic.TypeOfNic + " " + nic.Name + ":"));
+            para.Inlines.Add(new System.Windows.Documents.Run(nic.TypeOfNic + " " + nic.Name + ":"));
             FlowDocument.Blocks.Add(para);
         }
 
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Framework
             FlowDocument.Blocks.Add(table);
         }
 
-        void AddIP4(Table table, Tables.Nic nic)
+        void AddIP4(System.Windows.Documents.Table table, Tables.Nic nic)
         {
             var sql = new Sql<Tables.NicIpTbl>(Db);
             sql.AddFields(Tables.NicIpTbl.Address_LTH, Tables.NicIpAddressTbl.IPv4Mask_LTH);
@@ -145,7 +145,7 @@ namespace Alvovio.Diag.Framework
             {}
         }
 
-        void AddNicServer(Table table, string nicId, string parameter, Tables.NicIpTbl.Type serverType)
+        void AddNicServer(System.Windows.Documents.Table table, string nicId, string parameter, Tables.NicIpTbl.Type serverType)
         {
             var where = new SqlWhere();
             where.And(Tables.NicIpTbl.TypeI, SqlWhere.Operator.Eq, (int)serverType);
@@ -163,11 +163,13 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        void AddLease(Table table, string nicId)
+        void AddLease(System.Windows.Documents.Table table, string nicId)
         {
             var where = new SqlWhere();
             where.And(Tables.NicIpAddressTbl.PrefixOriginI, SqlWhere.Operator.Eq, 3);
-            where.And(Tables.NicIpAddressTbl.NicIpIdFK_LTH, SqlWhere.Operator.Eq, nicId);
+            // Address rows carry the id of their address, which is the adapter id, a dot and a
+            // number.
+            where.And(Tables.NicIpAddressTbl.NicIpIdFK_LTH, SqlWhere.Operator.Like, nicId + ".%");
 
             var nicAddrList = Tables.NicIpAddress.LookupList(Db, where);
             foreach(Tables.NicIpAddress nicAddr in nicAddrList)
@@ -185,7 +187,7 @@ namespace Alvovio.Diag.Framework
 
         System.Windows.Documents.Paragraph NicText(string text)
         {
-            var para = new System.Windows.Documents.Paragraph { FontSize = 11, Inlines = { new Run(text) } };
+            var para = new System.Windows.Documents.Paragraph { FontSize = 11, Inlines = { new System.Windows.Documents.Run(text) } };
             return para;
         }
     }

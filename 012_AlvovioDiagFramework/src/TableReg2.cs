@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Framework
     /// Flow-document table of registry values, with one row per value and the columns Name, Type
     /// and Data. Subclasses can add columns before or after these through the virtual hooks.
     /// </summary>
-    public class TableRegValues : Table
+    public class TableRegValues : System.Windows.Documents.Table
     {
         private StRegKey _RegKey;
 
@@ -63,7 +63,7 @@ namespace Alvovio.Diag.Framework
         }
         void AddHeaders()
         {
-            var row = new TableRow();
+            var row = new System.Windows.Documents.TableRow();
             row.FontWeight = FontWeights.Bold;
 
             // The hooks add their column and header cell together, so that columns and cells stay
@@ -72,21 +72,21 @@ namespace Alvovio.Diag.Framework
             AddBeforeHeaders(row);
 
             Columns.Add(CreateColumn(new GridLength(100.0, GridUnitType.Pixel)));
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Name"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Name"))));
             Columns.Add(CreateColumn(new GridLength(60.0, GridUnitType.Pixel)));
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Type"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Type"))));
             // With Auto, the 100 is ignored and the Data column sizes to its content.
             Columns.Add(CreateColumn(new GridLength(100.0, GridUnitType.Auto)));
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Data"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Data"))));
 
             AddAfterHeaders(row);
 
             RowGroups[0].Rows.Add(row);
         }
-        protected virtual void AddBeforeHeaders(TableRow row)
+        protected virtual void AddBeforeHeaders(System.Windows.Documents.TableRow row)
         {
         }
-        protected virtual void AddAfterHeaders(TableRow row)
+        protected virtual void AddAfterHeaders(System.Windows.Documents.TableRow row)
         {
         }
         protected TableColumn CreateColumn(GridLength gridLength)
@@ -101,15 +101,15 @@ namespace Alvovio.Diag.Framework
             {
                 foreach (var regValue in _RegKey.GetValues())
                 {
-                    var row = new TableRow();
+                    var row = new System.Windows.Documents.TableRow();
 
                     // The value hooks must add as many cells as the header hooks, or the data will
                     // not line up under its headers.
                     AddBeforeValue(row, regValue);
 
-                    row.Cells.Add(new TableCell(new Paragraph(new Run(regValue.Name))));
-                    row.Cells.Add(new TableCell(new Paragraph(new Run(regValue.TypeName))));
-                    row.Cells.Add(new TableCell(new Paragraph(new Run(regValue.Value))));
+                    row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(regValue.Name))));
+                    row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(regValue.TypeName))));
+                    row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(regValue.Value))));
 
                     AddAfterValue(row, regValue);
 
@@ -117,10 +117,10 @@ namespace Alvovio.Diag.Framework
                 }
             }
         }
-        protected virtual void AddBeforeValue(TableRow row, StRegValue value)
+        protected virtual void AddBeforeValue(System.Windows.Documents.TableRow row, StRegValue value)
         {
         }
-        protected virtual void AddAfterValue(TableRow row, StRegValue value)
+        protected virtual void AddAfterValue(System.Windows.Documents.TableRow row, StRegValue value)
         {
         }
         #endregion
@@ -172,16 +172,16 @@ namespace Alvovio.Diag.Framework
         }
         #endregion
         #region Table Overrides
-        protected override void AddBeforeHeaders(TableRow row)
+        protected override void AddBeforeHeaders(System.Windows.Documents.TableRow row)
         {
             // Adds the Status (50 px) and Message (200 px) columns. AddBeforeValue must always add
             // exactly two cells to match them.
             Columns.Add(CreateColumn(new GridLength(50.0, GridUnitType.Pixel)));
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Status"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Status"))));
             Columns.Add(CreateColumn(new GridLength(200.0, GridUnitType.Pixel)));
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Message"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Message"))));
         }
-        protected override void AddBeforeValue(TableRow row, StRegValue value)
+        protected override void AddBeforeValue(System.Windows.Documents.TableRow row, StRegValue value)
         {
             // Without a script the status cells stay empty
             if (Script == null)
@@ -198,9 +198,9 @@ namespace Alvovio.Diag.Framework
                 // takes its colour from the latest result.
                 ElementStatus.Status = Script.Run(value, out message);
                 ElementStatus.SetColor(row);
-                row.Cells.Add(new TableCell(new Paragraph(new Run(ElementStatus.Status.ToString()))));
+                row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(ElementStatus.Status.ToString()))));
 
-                var paragraph = new Paragraph(new Run(message));
+                var paragraph = new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(message));
                 paragraph.TextAlignment = TextAlignment.Left;
                 row.Cells.Add(new TableCell(paragraph));
             }
@@ -210,10 +210,10 @@ namespace Alvovio.Diag.Framework
                 AddEmpty(row);
             }
         }
-        private void AddEmpty(TableRow row)
+        private void AddEmpty(System.Windows.Documents.TableRow row)
         {
-            row.Cells.Add(new TableCell(new Paragraph(new Run(string.Empty))));
-            row.Cells.Add(new TableCell(new Paragraph(new Run(string.Empty))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(string.Empty))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(string.Empty))));
         }
         #endregion
     }

@@ -5,7 +5,7 @@ using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework
 {
-    public class TableSql : Table
+    public class TableSql : System.Windows.Documents.Table
     {
         #region Properties
         public string SqlStr { get; set; }
@@ -44,14 +44,14 @@ namespace Alvovio.Diag.Framework
                     foreach (DataRow dRow in dTable.Rows)
                     {
                         // Create a TableRow for collection
-                        var tableRow = new TableRow();
+                        var tableRow = new System.Windows.Documents.TableRow();
 
                         // Iterate through the columns and add to the TableRow
                         foreach (var o in dRow.ItemArray)
                         {
                             // Database nulls arrive as DBNull, whose ToString is empty, so these
                             // cells show blank.
-                            tableRow.Cells.Add(new TableCell(new Paragraph(new Run(o.ToString()))));
+                            tableRow.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(o.ToString()))));
                         }
 
                         // Add the single-line row
@@ -68,12 +68,12 @@ namespace Alvovio.Diag.Framework
             // When headers are shown, they take the first row, which is RowGroups[0].Rows[0].
             if (DisplayHeaders)
             {
-                var tableRow = new TableRow();
+                var tableRow = new System.Windows.Documents.TableRow();
                 tableRow.FontWeight = FontWeights.Bold;
 
                 foreach (DataColumn col in dt.Columns)
                 {
-                    tableRow.Cells.Add(new TableCell(new Paragraph(new Run(col.ColumnName))));
+                    tableRow.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(col.ColumnName))));
                 }
                 RowGroups[0].Rows.Add(tableRow);
             }

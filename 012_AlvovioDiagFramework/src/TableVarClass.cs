@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Markup.Primitives;
-using Alvovio.Diag.Compute;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 
@@ -53,13 +52,13 @@ namespace Alvovio.Diag.Framework
                         var type = result.GetType();
                         foreach (var prop in type.GetProperties())
                         {
-                            var tableRow = new TableRow();
+                            var tableRow = new System.Windows.Documents.TableRow();
 
-                            tableRow.Cells.Add(new TableCell(new Paragraph(new Run(prop.Name))));
+                            tableRow.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(prop.Name))));
                             // A property holding null throws here. The NullReferenceException
                             // handler then ends the table silently, with the rows added so far
                             // kept.
-                            tableRow.Cells.Add(new TableCell(new Paragraph(new Run(prop.GetValue(result, null).ToString()))));
+                            tableRow.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(prop.GetValue(result, null).ToString()))));
 
                             RowGroups[0].Rows.Add(tableRow);
                         }
@@ -94,7 +93,7 @@ namespace Alvovio.Diag.Framework
                 }
                 foreach (var entry in collection)
                 {
-                    var tableRow = new TableRow();
+                    var tableRow = new System.Windows.Documents.TableRow();
                     int colNo = 0;
                     foreach (var propName in PropertyColumnOrder)
                     {
@@ -102,7 +101,7 @@ namespace Alvovio.Diag.Framework
                         {
                             var prop1 = entry.GetType().GetProperty(propName);
                             var val = prop1.GetValue(entry, null);
-                            Run run = null;
+                            System.Windows.Documents.Run run = null;
                             if (val != null)
                             {
                                 // A column of type StatusType sets the status that colours this
@@ -112,13 +111,13 @@ namespace Alvovio.Diag.Framework
                                 {
                                     ElementStatus.Status = (SdRptTbl.StatusType)val;
                                 }
-                                run = new Run(val.ToString());
+                                run = new System.Windows.Documents.Run(val.ToString());
                             }
                             else
                             {
-                                run = new Run(string.Empty);
+                                run = new System.Windows.Documents.Run(string.Empty);
                             }
-                            var paragraph = new Paragraph(run);
+                            var paragraph = new System.Windows.Documents.Paragraph(run);
                             // Check if TextAlignment set for column then set on paragraph.
                             if (colNo < Columns.Count)
                             {

@@ -245,9 +245,9 @@ namespace Alvovio.Diag.Products
 
         #endregion
     }
-    public static class Var
+    public static partial class Var
     {
-        public static class Folder
+        public static partial class Folder
         {
             /// <summary>
             /// These keys name the folders that FindProduct and AfterFindProduct map through

@@ -32,6 +32,7 @@ namespace Alvovio.Diag.Products
             SQL_2008_R2_SP1,
             SQL_2008_R2_SP2,
             SQL_2012,
+            SqlServer_2000 = SQL_2000,
         };
 
         /// <summary>
@@ -42,12 +43,11 @@ namespace Alvovio.Diag.Products
         {
             Db db = App.Current.Sdb.OpenDb(new ObjectName(this));
             RegistryCollector collector = new RegistryCollector(db);
-            // The same list is reused for the WOW pass. Values collected from the native key are
-            // still in it, so those entries are read again with isWowNode set to true.
+            // Each pass fills the list anew with the value ids of its key.
             List<long> data = new List<long>();
 
             // Open the top key
-            collector.CollectKeyValues(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Microsoft SQL server" + @"\Instance Names\SQL", SystemView.Source, ref data);
+            collector.CollectKeyValues(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Microsoft SQL server" + @"\Instance Names\SQL", SystemView.Source, out data);
             foreach (long regId in data)
             {
                 StRegValue regValue = StRegValue.Lookup(db, regId);
@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Products
             // The 32-bit registry view only exists on a 64-bit OS, so it is scanned only there.
             if (system.Architecture == Alvovio.Diag.Framework.SdOs.OsArchitecture.Bit64)
             {
-                collector.CollectKeyValues(MsftSQLVar.Key.BaseWow + @"\Instance Names\SQL", SystemView.Source, ref data);
+                collector.CollectKeyValues(MsftSQLVar.Key.BaseWow + @"\Instance Names\SQL", SystemView.Source, out data);
                 foreach (long regId in data)
                 {
                     StRegValue regValue = StRegValue.Lookup(db, regId);

@@ -16,6 +16,7 @@ namespace Alvovio.Diag.Os
 		public override SdCmdTbl.Status Run()
 		{
 			Sql.TransactionBegin(Db);
+			WriteGlobal();
 			foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
 			{
 				// One adapter that cannot be read does not stop the others.
@@ -28,6 +29,27 @@ namespace Alvovio.Diag.Os
 			WriteView();
 			Sql.TransactionEnd(Db);
 			return SdCmdTbl.Status.Succeeded;
+		}
+
+		/// <summary>
+		/// The computer's global IP settings, one row for NicDoc. A setting this system cannot give
+		/// is left empty.
+		/// </summary>
+		private void WriteGlobal()
+		{
+			NicGlobal global = new NicGlobal();
+			global.HostName = global.DomainName = global.DhcpScopeName = global.NodeType = string.Empty;
+			try
+			{
+				IPGlobalProperties properties = IPGlobalProperties.GetIPGlobalProperties();
+				try { global.HostName = properties.HostName; } catch (Exception) { }
+				try { global.DomainName = properties.DomainName; } catch (Exception) { }
+				try { global.DhcpScopeName = properties.DhcpScopeName; } catch (Exception) { }
+				try { global.NodeType = properties.NodeType.ToString(); } catch (Exception) { }
+				try { global.IsWinsProxyEnabled = properties.IsWinsProxy; } catch (Exception) { }
+			}
+			catch (Exception) { }
+			global.Write(Db);
 		}
 
 		private void WriteNic(NetworkInterface adapter)

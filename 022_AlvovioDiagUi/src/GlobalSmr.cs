@@ -25,6 +25,8 @@ namespace Alvovio.Diag.Ui
         {
             Spe,
             Lpa,
+            local_full = Spe,
+            LoadPoint = Lpa,
         }
         public enum FinalResultType
         {
@@ -35,6 +37,20 @@ namespace Alvovio.Diag.Ui
             RebootRootKit,
             RebootRemove,
             Canceled,
+            ComputerCleanBeforeScan,
+            None = NoReport,
+            Completed = ReportLp,
+            ScanComplete = ReportLp,
+            DetectionsFoundAfterScan = ReportSpe,
+            Applied = ReportSpe,
+            RestartAndScanRequired = RebootRootKit,
+            RebootAlvovio = RebootRootKit,
+            RestartRequired = RebootRemove,
+            RebootWindows = RebootRemove,
+            Rebooting = RebootRemove,
+            AbortedByUser = Canceled,
+            Abort = Canceled,
+            ScanCanceled = Canceled,
         }
         private SmrConfiguration _SmrConfiguration;
         private SmrProgramList _SmrProgramList;

@@ -15,6 +15,8 @@ namespace Alvovio.Diag.Ui
         {
             InstalledProduct,
             SelectProduct,
+            Alvovio,
+            NonAlvovio,
         }
 
         private bool _IsChecked;

@@ -81,8 +81,8 @@ namespace Alvovio.Diag.Ui
         [TESTED]
         public void Read()
         {
-            RegValue regValue;
-            if (RegKey.TryGetValue(KeyName, ConvertValueName(ValueName), SystemView, out regValue)) {
+            Framework.Win.RegValue regValue;
+            if (Framework.Win.RegKey.TryGetValue(KeyName, ConvertValueName(ValueName), SystemView, out regValue)) {
                 // Sets the field directly so that reading does not mark the value as modified.
                 _Display = regValue.ToString();
                 PreviousData = regValue.GetValue();

@@ -26,7 +26,7 @@ namespace Alvovio.Diag.Ui
     public GlobalSmr GlobalSmr { get; private set; }
     #endregion
 
-    public enum Page { Home = 0, ScanForRisk = 1, History = 2, Settings = 3 }    
+    public enum Page { Home = 0, ScanForRisk = 1, History = 2, Settings = 3, Undefined = Home }    
 
     #region constructors
     public SMRHomePageButton(ViewModel viewModel)

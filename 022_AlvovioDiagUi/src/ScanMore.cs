@@ -12,6 +12,7 @@ namespace Alvovio.Diag.Ui
             File,
             Directory,
             DirWithSubs,
+            Dir = Directory,
         }
         public ScanMoreType Type { get; set; }
         public string TypeStr 

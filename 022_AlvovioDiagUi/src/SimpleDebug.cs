@@ -9,7 +9,15 @@ namespace Alvovio.Diag.Ui
     {
         public const string DisabledToolTip = "All debugging is turned off.";
         
-        public enum StateType { Disabled, Enabled, Advanced }
+        public enum StateType { Disabled, Enabled, Advanced, Disable = Disabled,
+            None = Disabled,
+            Off = Disabled,
+            On = Enabled,
+            Default = Enabled,
+            MenuDebugEnabled = Enabled,
+            Flash32 = Enabled,
+            Flash64 = Advanced,
+            PastOn = Advanced }
 
         public StateType State { get; set; }
         public string Name { get { return State.ToString(); } }

@@ -162,13 +162,13 @@ namespace Alvovio.Diag.Ui
                 {
                     using (DbLang dbLang = App.Current.Sdb.OpenDbLang(new ObjectName()))
                     {
-                        AddToFileInfoList(new SmrItemInfo("Reputation", dbLang.Text(SmrLpTest.ConvertRepType(SmrRep.Rep), App.Current.Iso)));
+                        AddToFileInfoList(new SmrItemInfo("Reputation", dbLang.Text(Os.SmrLpTest.ConvertRepType(SmrRep.Rep), App.Current.Iso)));
 
                         // Prevalence and first-seen date are shown only when the reputation is not
                         // Good.
                         if (SmrRep.Rep != SmrRepTbl.RepType.Good)
                         {
-                            AddToFileInfoList(new SmrItemInfo("Prevalence", dbLang.Text(SmrLpTest.ConvertPrevalenceType(SmrRep.Prevalence), App.Current.Iso), true));
+                            AddToFileInfoList(new SmrItemInfo("Prevalence", dbLang.Text(Os.SmrLpTest.ConvertPrevalenceType(SmrRep.Prevalence), App.Current.Iso), true));
                         }
                     }
                     if (SmrRep.Rep != SmrRepTbl.RepType.Good)

@@ -4,7 +4,7 @@ namespace Alvovio.Diag.Ui
 {
   public class SmrSetting
   {
-    public enum AutoConfigType { IE, WebProxy, ProxyServer }
+    public enum AutoConfigType { IE, WebProxy, ProxyServer, DirectConnection, SystemProxy = IE, Manual = ProxyServer }
 
     #region properties
     public AutoConfigType AutoConfig { get; set; }

@@ -8,6 +8,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using ProgramType = Alvovio.Diag.Framework.Smr.ProgramType;
 
 namespace Alvovio.Diag.Ui
 {
@@ -383,7 +384,7 @@ namespace Alvovio.Diag.Ui
         {
             str.AppendLine("Side Effects:" + Environment.NewLine);
             var side = SmrProgram.GetSideEffects();
-            foreach (SmrSideEffect smrSideEffect in side) {
+            foreach (Framework.Win.SMR.SmrSideEffect smrSideEffect in side) {
                 DisplaySideEffect(str, smrSideEffect);
             }
         }
@@ -392,7 +393,7 @@ namespace Alvovio.Diag.Ui
         /// Uses a 17-wide label column, wider than Col0Size, so labels like "Registry Value" line
         /// up.
         /// </summary>
-        private void DisplaySideEffect(StringBuilder str, SmrSideEffect smrSideEffect)
+        private void DisplaySideEffect(StringBuilder str, Framework.Win.SMR.SmrSideEffect smrSideEffect)
         {
             const int c0Size = 17;
             string type;

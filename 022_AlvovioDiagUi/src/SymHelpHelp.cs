@@ -26,7 +26,7 @@ namespace Alvovio.Diag.Ui
             {
                 // Passes a relative file name with no parent control, so the help system resolves
                 // the path itself.
-                Help.ShowHelp(null, "SymHelp.chm", HelpNavigator.TableOfContents);
+                System.Windows.Forms.Help.ShowHelp(null, "SymHelp.chm", HelpNavigator.TableOfContents);
             }
         }
 

@@ -66,7 +66,7 @@ namespace Alvovio.Diag.Os
         /// <param name="list"></param>
         private void ParseList(List<SmrMessage> list)
             {
-            // fileName is passed by ref to BisectAtLast, which fills it with the text after the
+            // fileName is passed out to BisectAtLast, which fills it with the text after the
             // last backslash.
             string    fullPath, fileName = null;
 
@@ -84,7 +84,7 @@ namespace Alvovio.Diag.Os
                             // it goes on the value list; otherwise the whole key is collected.
                             if( message.Param.Contains( @"""" ) )
                                 {
-                                fullPath  = SdString.BisectAtLast( message.Param, '\\', ref fileName );
+                                fullPath  = SdString.BisectAtLast( message.Param, '\\', out fileName );
                                 fileName  = fileName.Replace( @"""", "" );
                                 // This appears to end in a value instead of a directory.
                                 _CollectValues.Add( fullPath + @"\" + fileName );
@@ -125,7 +125,7 @@ namespace Alvovio.Diag.Os
                     }
                 catch( ArgumentException )
                     {
-                    path     = SdString.BisectAtLast( s, '\\', ref name );
+                    path     = SdString.BisectAtLast( s, '\\', out name );
                     try
                         {
                         uid  = reg.CollectValue( path, name, view );

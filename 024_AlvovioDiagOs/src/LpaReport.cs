@@ -84,7 +84,7 @@ namespace Alvovio.Diag.Os
             sql.Join( Sql.JoinType.LeftOuterJoin, FsFiles        .UID,   SmrLpFileTbl .FileIdFK          );
             sql.Join( Sql.JoinType.LeftOuterJoin, FsDirectories  .UID,   FsFiles   .ParentDirectory_LTH );
             sql.AddOrderBy( SmrLpFileTbl.Score_LTH, Sql.OrderBy.Ascending );
-            sql.Where.And( SmrLpFileTbl.StatusI, SqlWhere.Operator.Equal, (int) SmrLpFile.StatusType.NeedRep );
+            sql.Where.And( SmrLpFileTbl.StatusI, SqlWhere.Operator.Equal, (int) SmrLpFileTbl.StatusType.NeedRep );
 
             DataTable table = sql.ExecuteRows();
 

@@ -20,6 +20,11 @@ namespace Alvovio.Diag.Os
             NotRun,
             NeedReputation,
             Completed,
+            STATUS_NONE     = NotRun,
+            Missing         = NotRun,
+            SummaryReady    = NeedReputation,
+            DetectionsSent  = Completed,
+            Complete        = Completed,
             }
 
         /// <summary>

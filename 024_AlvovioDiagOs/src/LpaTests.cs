@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Os
         //
 
         [TESTED]
-        public SmrLpTest IsFileDoubleExt( FileInfo file )
+        public Tables.SmrLpTest IsFileDoubleExt( FileInfo file )
             {
             Int32      delta        = 0;
             string     str          = LpTestNo;
@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Os
                 str          = LpTestYes;
                 }
 
-            return new SmrLpTest( file.UID, delta, @"Does the file have multiple extensions?", comment, str );
+            return new Tables.SmrLpTest( file.UID, delta, @"Does the file have multiple extensions?", comment, str );
             }
         }
     }

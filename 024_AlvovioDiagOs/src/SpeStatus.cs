@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Os
             {
                 // Counts as saved whenever the stored status differs from the default, not only
                 // when it is true.
-                if (LpaStatus.ReportStatus(SpeReport) != default(LpaStatus.ReportStatusDef))
+                if (LpaStatus.ReportStatus(SpeReport) != default(LpaStatus.StatusType))
                 {
                     return true;
                 }

@@ -162,7 +162,7 @@ namespace Alvovio.Diag.Products {
       try {
 
         string path = FsRegMap.GetPath(Db,"SMSMSE.Folder.Cmaf");
-        DirectoryInfo cmafFolder = DirectoryInfo.LookupByPath(Db,path,SystemView.Offline);
+        Os.DirectoryInfo cmafFolder = Os.DirectoryInfo.LookupByPath(Db,path,SystemView.Offline);
 
 
         if (cmafFolder != null && cmafFolder.HasPermissions) {

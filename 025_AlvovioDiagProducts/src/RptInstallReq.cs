@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Registry = Alvovio.Diag.Os.Registry;
 
 
 namespace Alvovio.Diag.Products
@@ -77,7 +76,7 @@ namespace Alvovio.Diag.Products
         {
             SdRptTbl.StatusType status = SdRptTbl.StatusType.OK;
             SdSystem sys = DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir);
-            if (sys.PlatformType == SdOs.OsPlatformType.Unsupported)
+            if (sys.OsType == SdOs.OsType.Unknown)
                 status = SdRptTbl.StatusType.Fail;
             AddTest(new RptTestSingleCol("IsOsSupported", status, sys.Name));
             if (status == SdRptTbl.StatusType.Fail)
@@ -272,7 +271,7 @@ namespace Alvovio.Diag.Products
             // Server 2008 and 2008 R2 get the per-component IIS 7 check. Every other Windows
             // version only gets the W3SVC service check. Non-Windows platforms get no component
             // test.
-            if (os.PlatformType == SdOs.OsPlatformType.Windows)
+            if (os.OsType != SdOs.OsType.OsX)
             {
                 if (os.OsType == SdOs.OsType.WinServer2008 || os.OsType == SdOs.OsType.WinServer2008R2)
                 {

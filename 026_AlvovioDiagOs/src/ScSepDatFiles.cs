@@ -26,7 +26,8 @@ namespace Alvovio.Diag.Os
             Protection,
             Sdi,
             SerDef,
-            SerState
+            SerState,
+            SerdefPassthrough = None
         }
 
         /// <summary>

@@ -380,7 +380,7 @@ namespace Alvovio.Diag.Os {
                 if(StRegKey.IsPresent(regKey)) {
                     long dirUid;
                     foreach(StRegValue regValue in regKey.GetValues()) {
-                        dirUid = _Dir.CollectDirectoryInfo(WinApi.Path.UnquoteSpaces(regValue.Value), SystemView.Bit64);
+                        dirUid = _Dir.CollectDirectoryInfo(Framework.WinApi.Path.UnquoteSpaces(regValue.Value), SystemView.Bit64);
                         DirectoryInfo dirInfo = DirectoryInfo.Lookup(_HawkingDef.Db, dirUid, null);
                         Write(regValue, dirInfo);
                     }

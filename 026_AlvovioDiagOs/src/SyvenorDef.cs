@@ -38,14 +38,14 @@ namespace Alvovio.Diag.Os
         /// Fixed catalogs map straight to an architecture; PerOs uses the collected system's
         /// architecture and falls back to this process's architecture if that lookup fails.
         /// </summary>
-        public static SdOs.OsArchitecture GetOsArchitecture(Db db, SyvenorDef.CatalogType osType)
+        public static Framework.SdOs.OsArchitecture GetOsArchitecture(Db db, SyvenorDef.CatalogType osType)
         {
             switch (osType)
             {
                 case CatalogType.Win32:
-                    return SdOs.OsArchitecture.x86;
+                    return Framework.SdOs.OsArchitecture.x86;
                 case CatalogType.Win64:
-                    return SdOs.OsArchitecture.amd64;
+                    return Framework.SdOs.OsArchitecture.amd64;
                 default:
                     try
                     {

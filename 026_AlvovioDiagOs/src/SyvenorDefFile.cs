@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Utility;
 
 namespace Alvovio.Diag.Os {
     public class SyvenorDefFile {
@@ -65,11 +64,9 @@ namespace Alvovio.Diag.Os {
             if (FsObject.IsPresent(File)) {
                 sql.AddField(SyvenorDefFileTbl.InDir, true);
 
-                // The status compares the stored SHA1 with the hash already on File, not with the
-                // expected Sha1.
+                // The status compares the file's collected SHA1 with the expected Sha1.
                 if (!string.IsNullOrEmpty(File.SHA1)) {
-                    FileInfo fileInfo = FileInfo.Lookup(db, File.UID);
-                    WriteShaStatus(sql, fileInfo.SHA1.CompareTo(File.SHA1) == 0 ? SyvenorDefFileTbl.Sha1Status.OK : SyvenorDefFileTbl.Sha1Status.CHANGED);
+                    WriteShaStatus(sql, File.SHA1.CompareTo(Sha1) == 0 ? SyvenorDefFileTbl.Sha1Status.OK : SyvenorDefFileTbl.Sha1Status.CHANGED);
                 }
             } else {
                 sql.AddField(SyvenorDefFileTbl.InDir, false);

@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Products
             NotCorrupt
         }
 
-        SyvenorDef _Def;
+        Os.SyvenorDef _Def;
         DefinitionStatus _def_status;
 
         public SyvenorDefTbl.Type DefType { get; set; }
@@ -63,7 +63,7 @@ namespace Alvovio.Diag.Products
                 }
             }
 
-            _Def = new SyvenorDef();
+            _Def = new Os.SyvenorDef();
             _Def.Read(Db, DefType);
 
             ChkUsingLatestDefs();
@@ -217,7 +217,7 @@ namespace Alvovio.Diag.Products
                 // O'Rev becomes 'O''Rev'. An empty DefProductList gives "in ()", which the catch
                 // below swallows, so no test is added.
                 var results = Sql.ExecuteRows(Db, string.Format("select count(*), product_lth " +
-                                                            "from symcdefusage where product_lth " +
+                                                            "from " + SyvenorDefUsageTbl.ToString() + " where product_lth " +
                                                             "in ({0}) group by product_lth having count(*) > 1", GetProdInStr()), DbException.Throw.Exception);
                 if (results.Rows.Count == 0)
                 {
@@ -380,7 +380,7 @@ namespace Alvovio.Diag.Products
                 // Corrupt and missing file status is looked up for the catalog OS architecture.
                 // When no status exists for that architecture, no test is added at all.
                 SyvenorDefDirStatus curr_status = curr.FindDefStatus(
-                    SyvenorDef.GetOsArchitecture(Db, _Def.CatalogOs));
+                    Os.SyvenorDef.GetOsArchitecture(Db, _Def.CatalogOs));
 
                 if (curr_status != null)
                 {
@@ -413,7 +413,7 @@ namespace Alvovio.Diag.Products
             else
             {
                 SyvenorDefDirStatus curr_status = curr.FindDefStatus(
-                    SyvenorDef.GetOsArchitecture(Db, _Def.CatalogOs));
+                    Os.SyvenorDef.GetOsArchitecture(Db, _Def.CatalogOs));
 
                 if (curr_status != null)
                 {

@@ -1,10 +1,8 @@
 using System;
 using System.Data;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Target;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.DefInfo;
 
 
 namespace Alvovio.Diag.Products

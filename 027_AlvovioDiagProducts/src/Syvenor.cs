@@ -5,10 +5,7 @@ using System.IO;
 using System.Xml.XPath;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Target;
-using Alvovio.Diag.Tables.DefInfo;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.DefUtilities;
 
 
 namespace Alvovio.Diag.Products

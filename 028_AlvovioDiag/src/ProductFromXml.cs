@@ -14,7 +14,7 @@ namespace Alvovio.Diag
         private ProductWrite _Product;
 
         //---------------------------------------------------------
-        // Parse - called by the script engine
+        // Parse - called by ProductWrite.InitProduct
         //---------------------------------------------------------
         public static void Parse(ProductWrite product)
         {
@@ -77,8 +77,10 @@ namespace Alvovio.Diag
                 xmlNodeStatus.Equals("*", StringComparison.OrdinalIgnoreCase))
                 return (true);
 
-            // Other values must equal the status enum's name exactly, case included.
-            return ((_Product.Status).ToString().Equals(xmlNodeStatus));
+            // Other values must be a name of the product's status, case included; the status
+            // names that share a value (Installed, Present, Found, ...) all match it.
+            SdProdTbl.ProductStatus nodeStatus;
+            return Enum.TryParse(xmlNodeStatus, out nodeStatus) && nodeStatus == _Product.Status;
         }
 
         //---------------------------------------------------------

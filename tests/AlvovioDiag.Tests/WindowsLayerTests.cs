@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Xunit;
+using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 
 namespace Alvovio.Diag.Tests

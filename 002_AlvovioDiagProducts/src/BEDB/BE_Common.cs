@@ -41,6 +41,17 @@ namespace Alvovio.Diag.Products.BEDB
         public const int DEVICE_TYPE_DEVICE_POOL_TAPE_CARTRIDGE = 8;
 
         /// <summary>
+        /// Device types the queries select by: the machine (controller) that owns the devices, a
+        /// tape drive (sequential storage device) and a changer.
+        /// </summary>
+        public enum Device_Type
+        {
+            Controller = DEVICE_TYPE_MACHINE,
+            SSD = DEVICE_TYPE_DRIVE,
+            Changer = DEVICE_TYPE_CHANGER
+        }
+
+        /// <summary>
         /// DeviceState is a bit set; a value of 0x5, for example, means enabled and paused but
         /// offline.
         /// </summary>
@@ -127,14 +138,14 @@ namespace Alvovio.Diag.Products.BEDB
             string dbInstance = "";
             string sqlServerInstance = "";
 
-            RegKey localMachineKey = null;
+            Framework.Win.RegKey localMachineKey = null;
             // If HKLM cannot be opened, an empty string is returned and the constructor skips
             // opening the database.
-            if (!RegKey.TryOpen(RegHive.LocalMachine, SystemView.Default, out localMachineKey))
+            if (!Framework.Win.RegKey.TryOpen(RegHive.LocalMachine, SystemView.Default, out localMachineKey))
             {
                 return connectString;
             }
-            RegKey bePortsRegKey = localMachineKey.OpenSubkey(REG_BEDB_KEY);
+            Framework.Win.RegKey bePortsRegKey = localMachineKey.OpenSubkey(REG_BEDB_KEY);
 
             // An empty or absent instance value falls back to BKUPEXEC, and an empty server value
             // falls back to the local machine name.

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using Alvovio.Diag.Expr.Fun;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Registry;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.File;
-using Alvovio.Diag.SymError;
 
 namespace Alvovio.Diag.Products.BEDB
 {
@@ -72,7 +68,7 @@ namespace Alvovio.Diag.Products.BEDB
 			{
 				// On failure an empty or partial list is returned, so EnumB2DPaths simply collects
 				// fewer folders.
-				Log(new CmdLogEntry(new ObjectName(), CmdLogEntry.EntryType.Error,
+				Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.Error,
 						"Exception Caught in GetB2DFolders(): " + Ex.ToString() + Environment.NewLine + Ex.StackTrace));
 			}
 
@@ -107,7 +103,7 @@ namespace Alvovio.Diag.Products.BEDB
 			}
 			catch( Exception Ex )
 			{
-				Log(new CmdLogEntry(new ObjectName(), CmdLogEntry.EntryType.Error,
+				Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.Error,
 						"Exception Caught in EnumB2DPaths(): " + Ex.ToString() + Environment.NewLine + Ex.StackTrace));
 			}
 		}

@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Products.BEDB
 			}
 			catch (Exception Ex)
 			{
-				Log(new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error,
+				Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error,
 					"Exception Caught: " + Ex.ToString() + 
 					'\n' + Ex.StackTrace) );
 			}
@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Products.BEDB
 			}
 			catch (Exception Ex)
 			{
-				Log(new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error,
+				Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error,
 					"Exception Caught: " + Ex.ToString() + 
 					'\n' + Ex.StackTrace) );
 			}
@@ -100,7 +100,7 @@ namespace Alvovio.Diag.Products.BEDB
 			}
 			catch (Exception Ex)
 			{
-				Log(new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error,
+				Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error,
 					"Exception Caught: " + Ex.ToString() + 
 					'\n' + Ex.StackTrace) );
 			}

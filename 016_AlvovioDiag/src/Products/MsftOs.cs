@@ -117,8 +117,9 @@ namespace Alvovio.Diag.Products
             // produce flow doc
             SetStatus();            
             // SetStatus runs before the flow document is written, so the document is written after
-            // Status and Version are set.
-            new FlowDoc("OsSummary", SdResource.GetString(Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.INFO_MsftOS.xaml"), new ObjectName(), "Os").Write(Db);
+            // Status and Version are set. NicDoc adds the IP configuration to the summary when
+            // FlowDoc3.UpdateEmptyDocs builds it.
+            new FlowDoc("OsSummary", SdResource.GetString(Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.INFO_MsftOS.xaml"), new ObjectName(), MsftOs.ProductShortName) { CreateClass = "NicDoc" }.Write(Db);
         }
         #endregion
 

@@ -40,7 +40,11 @@ namespace Alvovio.Diag.Tables
             RegExpSm = StringFromNativeRegValue,
             RegExpRd = StringFromWow64RegValue,
             Keep = NoExpansion,
-            Manual = NoExpansion
+            Manual = NoExpansion,
+            Nothing = NoExpansion,
+            Normal = FsRegMap,
+            Data = FsRegMap,
+            PathWithArch = WindowsFolderVar
         };
 
         /// <summary> Expand lookUpName into value using By scheme type</summary>

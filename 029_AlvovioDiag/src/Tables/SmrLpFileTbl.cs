@@ -34,7 +34,8 @@ namespace Alvovio.Diag.Tables
             Flagged = Bad,
             HighRiskUnknown = Submit,
             Submitted = Submit,
-            ModifiedCopy = Submit
+            ModifiedCopy = Submit,
+            Attention = Submit
         }
 
         /// <summary>

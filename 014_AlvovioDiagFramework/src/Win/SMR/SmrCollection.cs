@@ -85,6 +85,34 @@ namespace Alvovio.Diag.Framework.Win.SMR
 	/// </summary>
 	public class SmrFileTarget : SymBase
 	{
-		internal SmrFileTarget(IntPtr inst) : base(new CSymBase(inst)) { }
+		private CSymBase<VFileTarget> _obj;
+
+		internal SmrFileTarget(IntPtr inst) : this(new CSymBase<VFileTarget>(inst)) { }
+		internal SmrFileTarget(CSymBase<VFileTarget> obj) : base(obj) { _obj = obj; }
+
+		/// <summary>
+		/// The path of the file as the file system names it.
+		/// </summary>
+		public string FileSystemPath
+		{
+			get
+			{
+				using (SmrString path = new SmrString(_obj._vtbl.GetFileSystemPath(Instance)))
+					return (string)path;
+			}
+		}
+
+		public byte[] GetFileHash(HashAlgorithm alg)
+		{ return _obj._vtbl.GetFileHash(Instance, alg); }
+
+		/// <summary>
+		/// The reputation the engine has for the file. A file without one gives zero values, so
+		/// FirstSeen is 1601-01-01.
+		/// </summary>
+		public SmrReputation GetReputationInformation()
+		{
+			using (SmrCollection collection = new SmrCollection(_obj._vtbl.GetReputationInformation(Instance)))
+				return new SmrReputation(collection);
+		}
 	}
 }

@@ -440,4 +440,46 @@ namespace Alvovio.Diag.Framework.Win.SMR
 			return buffer;
 		}
 	}
+
+	/// <summary>
+	/// The interface of a file a scan found (SmrProgram.AsFileTarget).
+	/// </summary>
+	public class VFileTarget : VTable
+	{
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		private delegate SmrReturnCode GetObjectFn(IntPtr inst, out IntPtr obj);
+		/// <summary>
+		/// With a null hash buffer, only the size of the hash is returned.
+		/// </summary>
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		private delegate SmrReturnCode GetFileHashFn(IntPtr inst, HashAlgorithm alg, [Out] Byte[] hash, ref Int32 hash_size);
+
+		internal override Int32 SlotCount { get { return 3; } }
+
+		/// <returns>An engine string.</returns>
+		public IntPtr GetFileSystemPath(IntPtr inst)
+		{
+			IntPtr path;
+			Check(Slot<GetObjectFn>(0)(inst, out path));
+			return path;
+		}
+
+		public Byte[] GetFileHash(IntPtr inst, HashAlgorithm alg)
+		{
+			GetFileHashFn get_hash = Slot<GetFileHashFn>(1);
+			Int32 hash_size = 0;
+			Check(get_hash(inst, alg, null, ref hash_size));
+			Byte[] hash = new Byte[hash_size];
+			Check(get_hash(inst, alg, hash, ref hash_size));
+			return hash;
+		}
+
+		/// <returns>An engine collection (SmrCollection) with the reputation of the file.</returns>
+		public IntPtr GetReputationInformation(IntPtr inst)
+		{
+			IntPtr result;
+			Check(Slot<GetObjectFn>(2)(inst, out result));
+			return result;
+		}
+	}
 }
