@@ -1,11 +1,11 @@
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Ui;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
-using LibShared.Net35;
 using Alvovio.Diag.Tables;
 using System.Windows.Markup;
 using Alvovio.Diag.Ui.Net3;

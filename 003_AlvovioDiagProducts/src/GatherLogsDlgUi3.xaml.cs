@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework;
-using LibShared.Net35;
 using Alvovio.Diag.Tables;
 using System.Windows.Markup;
 

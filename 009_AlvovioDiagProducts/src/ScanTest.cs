@@ -1,5 +1,6 @@
 using System;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Ui;
 
 namespace Alvovio.Diag.Products

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Win32;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -2,7 +2,6 @@ namespace Alvovio.Diag.Ui.Net3 {
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using System.Workflow.Runtime;
 
     public partial class Information : UserControl {
         public Information() {

@@ -5,7 +5,6 @@ namespace Alvovio.Diag.Ui.Net3 {
     using System.Linq;
     using System.Windows;
     using System.Windows.Documents;
-    using System.Workflow.Runtime;
 
     using Framework;
     using Tables;

@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Ui.Net3
             Info = new FlowDocument();
             foreach (SmrFileRepEx file in _List)
             {
-                Table table = CreateTable();
+                System.Windows.Documents.Table table = CreateTable();
                 Info.Blocks.Add(table);
 
                 AddFileInfo(table, file);
@@ -97,9 +97,9 @@ namespace Alvovio.Diag.Ui.Net3
             _List = SmrFileRepEx.Resubmit(repFileList);
         }
 
-        Table CreateTable()
+        System.Windows.Documents.Table CreateTable()
         {
-            Table retVal = new Table()
+            System.Windows.Documents.Table retVal = new System.Windows.Documents.Table()
             {
                 FontFamily = new System.Windows.Media.FontFamily("Verdana"),
                 FontSize = 10,
@@ -111,20 +111,20 @@ namespace Alvovio.Diag.Ui.Net3
         /// Adds the two columns and the single row group that AddInfo and AddRepInfo append to, so
         /// it must run first for each table.
         /// </summary>
-        void AddFileInfo(Table table, SmrFileRepEx smrFileRepEx)
+        void AddFileInfo(System.Windows.Documents.Table table, SmrFileRepEx smrFileRepEx)
         {
             table.Columns.Add(new TableColumn() { Width = new GridLength(90) });
             table.Columns.Add(new TableColumn() { Width = new GridLength(600) });
             table.RowGroups.Add(new TableRowGroup());
 
-            TableCell cell1 = new TableCell(new Paragraph(new Run(smrFileRepEx.FullPath) { TextDecorations = System.Windows.TextDecorations.Underline }));
+            TableCell cell1 = new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(smrFileRepEx.FullPath) { TextDecorations = System.Windows.TextDecorations.Underline }));
             cell1.FontWeight = FontWeights.Bold;
             cell1.ColumnSpan = 2;
-            TableCell cell2 = new TableCell(new Paragraph(new Run() { }));
+            TableCell cell2 = new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run() { }));
             cell1.FontWeight = FontWeights.Bold;
             cell1.ColumnSpan = 2;
 
-            TableRow row1 = new TableRow();
+            System.Windows.Documents.TableRow row1 = new System.Windows.Documents.TableRow();
             row1.Cells.Add(cell1);
             row1.Cells.Add(cell2);
             table.RowGroups[0].Rows.Add(row1);
@@ -133,16 +133,16 @@ namespace Alvovio.Diag.Ui.Net3
             AddInfo(table, "SHA256", smrFileRepEx.SHA256Hash);     
         }
 
-        void AddRepInfo(Table table, SmrFileRepEx smrFileRepEx)
+        void AddRepInfo(System.Windows.Documents.Table table, SmrFileRepEx smrFileRepEx)
         {
             using (DbLang lang = App.Current.Sdb.OpenDbLang())
             {
-                AddInfo(table, "Reputation", lang.Text(SmrLpTest.ConvertRepType(smrFileRepEx.SmrRep.Rep), App.Current.Iso));
+                AddInfo(table, "Reputation", lang.Text(Os.SmrLpTest.ConvertRepType(smrFileRepEx.SmrRep.Rep), App.Current.Iso));
                 // Whitelisted files only show their reputation; prevalence and first-seen rows are
                 // added for all other reputations.
                 if (smrFileRepEx.SmrRep.Rep != SmrRepTbl.RepType.WhiteListFile)
                 {
-                    AddInfo(table, "Prevalence", lang.Text(SmrLpTest.ConvertPrevalenceType(smrFileRepEx.SmrRep.Prevalence), App.Current.Iso));
+                    AddInfo(table, "Prevalence", lang.Text(Os.SmrLpTest.ConvertPrevalenceType(smrFileRepEx.SmrRep.Prevalence), App.Current.Iso));
                     AddInfo(table, "First seen", smrFileRepEx.SmrRep.FirstSeen.ToShortDateString());
                 }
             }
@@ -151,12 +151,12 @@ namespace Alvovio.Diag.Ui.Net3
         /// <summary>
         /// Appends a bold label cell and a value cell to the table's first row group.
         /// </summary>
-        void AddInfo(Table table, string field, string value)
+        void AddInfo(System.Windows.Documents.Table table, string field, string value)
         {
-            TableCell cell1 = new TableCell(new Paragraph(new Run(field)));
+            TableCell cell1 = new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(field)));
             cell1.FontWeight = FontWeights.Bold;
-            TableCell cell2 = new TableCell(new Paragraph(new Run(value)));
-            TableRow row = new TableRow();
+            TableCell cell2 = new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(value)));
+            System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
             row.Cells.Add(cell1);
             row.Cells.Add(cell2);
             table.RowGroups[0].Rows.Add(row);

@@ -1,5 +1,4 @@
 namespace Alvovio.Diag.Ui.Net3 {
-    using System.Workflow.Runtime;
     using System.Windows;
     using System.Windows.Controls;
 

@@ -1,7 +1,6 @@
 namespace Alvovio.Diag.Ui.Net3 {
     using System.Windows;
     using System.Windows.Controls;
-    using System.Workflow.Runtime;
 
     using Framework;
     using Os;

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Ui.Net3 {
         /// View must already be a LoadPointEx here, or setting Visibility throws.
         /// </summary>
         private void Init() {
-            IsLpaComplete = (new Os.LpaStatus().Status == LpaStatus.StatusType.Complete ? true : false);
+            IsLpaComplete = (new Os.LpaStatus().Status == Os.LpaStatus.StatusType.Complete ? true : false);
             OnPropertyChanged("IsLpaComplete");
             // Exactly one of the results tabs and the no-results notice is shown, chosen by the
             // analysis status.

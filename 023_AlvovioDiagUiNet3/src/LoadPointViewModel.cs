@@ -1,6 +1,5 @@
 namespace Alvovio.Diag.Ui.Net3 {
     using System;
-    using System.Workflow.Runtime;
     using System.Windows;
     using Framework;
     using Os;
@@ -15,7 +14,7 @@ namespace Alvovio.Diag.Ui.Net3 {
             MenuButton menuButton = new MenuButton(this, MenuButton.Type.MenuButton_SubMenu, AppUi.Button.Run, "LPA", "/SharedUi3;component/Images/Reports_reflective_24.png", "/SharedUi3;component/Images/Reports_reflective_24_gray.png");
             menuButton.SubCommand += new EventHandler<MenuButtonArgs>(SubCommand);
             // Visibility is set in the constructor, so Control must already be a LoadPoint here.
-            IsLpaComplete = (new Os.LpaStatus().Status == LpaStatus.StatusType.Complete ? true : false);
+            IsLpaComplete = (new Os.LpaStatus().Status == Os.LpaStatus.StatusType.Complete ? true : false);
             OnPropertyChanged("IsLpaComplete");
             (Control as LoadPoint).SMRUiScan.Visibility = (IsLpaComplete == false ? Visibility.Hidden : Visibility.Visible);
             (Control as LoadPoint).LpaNoRepDb.Visibility = (IsLpaComplete == true ? Visibility.Hidden : Visibility.Visible);

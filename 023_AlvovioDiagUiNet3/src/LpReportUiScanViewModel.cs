@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Alvovio.Diag.Ui.Framework.Windows;
 using Alvovio.Diag.Framework.Win;
 using System.Windows;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net3

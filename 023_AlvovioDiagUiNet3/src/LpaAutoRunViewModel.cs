@@ -10,9 +10,9 @@ namespace Alvovio.Diag.Ui.Net3 {
 
     internal class LpaAutoRunViewModel : UserControlViewModel<LpaAutoRun> {
         private Db _Db;
-        private ShGrid _Grid = new ShGrid();
+        private Framework.Grid.ShGrid _Grid = new Framework.Grid.ShGrid();
         private Visibility _TabVisibility = Visibility.Collapsed;
-        public ShGrid DisplayGrid { get; set; }
+        public Framework.Grid.ShGrid DisplayGrid { get; set; }
 
         /// <summary>
         /// Without a running App (for example in a designer) nothing is loaded and the tab keeps
@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Ui.Net3 {
             }
             _Db = null;
         }
-        private ShGrid CreateGrid() {
+        private Framework.Grid.ShGrid CreateGrid() {
             CreateHeader();
             AddAutoRuns();
             return _Grid;

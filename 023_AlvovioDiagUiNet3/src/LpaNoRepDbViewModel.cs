@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Ui.Net3
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 _LpaCnt = GetLpaFileCount(db);
-                _LpaUnSignedFileCnt = new SmrLpRep().GetUnSignedFileCount(db);
+                _LpaUnSignedFileCnt = new Os.SmrLpRep().GetUnSignedFileCount(db);
             }
         }
 
@@ -134,11 +134,11 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         private void LpaUpdate(object sender, DoWorkEventArgs e)
         {
-            new SmrLpRep().Collect();
+            new Os.SmrLpRep().Collect();
 
             _Bw.ReportProgress(0, null);
 
-            new SmrLpTest().Test();
+            new Os.SmrLpTest().Test();
         }
 
         void LpaUpdateProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -160,8 +160,8 @@ namespace Alvovio.Diag.Ui.Net3
             // update tab
             try
             {
-                (AppUi.Current as AppUi3).MenuButtons.OnButtonClick(AppUi.Button.Smr1OfflineTab.ToString());
-                (AppUi.Current as AppUi3).MenuButtons.OnButtonClick(AppUi.Button.Smr1OfflineTab.ToString()).OnSubCommand(
+                (AppUi.Current as AppUi3).MenuButtons.OnButtonClick(AppUi.Button.LoadPoint.ToString());
+                (AppUi.Current as AppUi3).MenuButtons.OnButtonClick(AppUi.Button.LoadPoint.ToString()).OnSubCommand(
                     this, new MenuButtonArgs(string.Empty));
             }
             catch (Exception)

@@ -2,10 +2,11 @@ namespace Alvovio.Diag.Ui.Net3 {
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
-    using System.Workflow.Runtime;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Documents;
+
+    using Framework;
 
     /// <summary>
     /// Interaction logic for LpaProcess.xaml

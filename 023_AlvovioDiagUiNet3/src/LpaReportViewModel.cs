@@ -71,7 +71,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
         }
         private int GetLpaFileCount(Db db){
-            Sql<SmrLpFileTbl> sql = new Sql<SmrLpFileTbl>(db);
+            Sql<Tables.SmrLpFileTbl> sql = new Sql<Tables.SmrLpFileTbl>(db);
             return sql.RowCount();
         }
 

@@ -4,8 +4,6 @@ using System.Windows;
 using Alvovio.Diag.Framework;
 using System.Windows.Controls;
 
-using Alvovio.Diag.Ui.SharedUi;
-using Alvovio.Diag.Ui.PresentationFramework;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -15,6 +13,16 @@ namespace Alvovio.Diag.Ui.Net3
     /// </summary>
     public class MenuButton : ViewModel
     {
+        /// <summary>
+        /// Kind of button: a plain page button, or one whose page takes sub-commands
+        /// (OnSubCommand).
+        /// </summary>
+        public enum Type
+        {
+            MenuButton,
+            MenuButton_SubMenu,
+        }
+
         /***********************************************************************
         * Constructors
         ***********************************************************************/
@@ -40,6 +48,14 @@ namespace Alvovio.Diag.Ui.Net3
             _IconUriSelected = iconUriSelected;
             _IconUriNotSelected = iconUriNotSelected;
             ((AppUi.Current as AppUi3).MenuButtons).Add(this);
+        }
+
+        /// <summary>
+        /// A button ordered by its button value, as the Save and SPE buttons are.
+        /// </summary>
+        public MenuButton(ViewModel viewModel, Type type, AppUi.Button button, string name, string iconUriSelected, string iconUriNotSelected)
+            : this(viewModel, (int)button, button, name, iconUriSelected, iconUriNotSelected)
+        {
         }
 
         /***********************************************************************

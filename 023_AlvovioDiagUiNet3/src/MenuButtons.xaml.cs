@@ -8,8 +8,6 @@ using System.Windows.Ink;
 
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.SharedUi;
-using Alvovio.Diag.Ui.PresentationFramework;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls.Ribbon;
 using System.Collections.ObjectModel;
 
-using Alvovio.Diag.Ui.PresentationFramework;
-using Alvovio.Diag.Ui.SharedUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {

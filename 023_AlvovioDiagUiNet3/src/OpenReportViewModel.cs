@@ -4,7 +4,7 @@ namespace Alvovio.Diag.Ui.Net3
     internal class OpenReportViewModel : UiPropertyChange
     {
         private Window _Opening;
-        internal string SourceFile { get; set; }
+        public string SourceFile { get; set; }
         internal string SDBFileName { get; private set; }
         internal string PathInArchive = string.Empty;
 

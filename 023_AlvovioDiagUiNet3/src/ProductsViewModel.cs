@@ -5,8 +5,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 
 
-using Alvovio.Diag.Ui.PresentationFramework;
-using Alvovio.Diag.Ui.SharedUi;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 namespace Alvovio.Diag.Ui.Net3
 {
     public class MapHeaderProperty

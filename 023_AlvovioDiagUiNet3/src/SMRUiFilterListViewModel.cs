@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

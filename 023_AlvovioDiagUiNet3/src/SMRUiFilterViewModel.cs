@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -54,7 +54,7 @@ namespace Alvovio.Diag.Ui.Net3
                 TypeList.Add(smrProgramTypeFilter);
             }
 
-            (Control.DisplayTypeList.DataContext as SMRUiFilterListViewModel).SetList(TypeList);
+            ((Control as SMRUiFilter).DisplayTypeList.DataContext as SMRUiFilterListViewModel).SetList(TypeList);
         }
 
         private void CreateResultsList(SmrItemFilters smrItemFilters)
@@ -66,7 +66,7 @@ namespace Alvovio.Diag.Ui.Net3
                 ResultsList.Add(smrResultFilter);
             }
 
-            (Control.StatusTypeList.DataContext as SMRUiFilterListViewModel).SetList(ResultsList);
+            ((Control as SMRUiFilter).StatusTypeList.DataContext as SMRUiFilterListViewModel).SetList(ResultsList);
         }
     }
 }

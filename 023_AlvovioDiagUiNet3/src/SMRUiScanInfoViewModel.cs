@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Ui.Net3
         private void CreateFlowDocument()
         {
             Info = new FlowDocument();
-            Table table = CreateTable();
+            System.Windows.Documents.Table table = CreateTable();
             Info.Blocks.Add(table);
             AddFileInfoTable(table);
             // The score table, header included, is only added when the item has at least one
@@ -71,29 +71,29 @@ namespace Alvovio.Diag.Ui.Net3
             }
         }
 
-        private Table CreateTable()
+        private System.Windows.Documents.Table CreateTable()
         {
-            return new Table() { FontFamily = new FontFamily("Verdana"), FontSize = 10 };
+            return new System.Windows.Documents.Table() { FontFamily = new FontFamily("Verdana"), FontSize = 10 };
         }
 
-        private void AddFileInfoTable(Table table)
+        private void AddFileInfoTable(System.Windows.Documents.Table table)
         {
             // A fixed 90-pixel label column, with the value column taking the remaining width.
             table.Columns.Add(new TableColumn() { Width = new System.Windows.GridLength(90) });
             table.Columns.Add(new TableColumn());
             table.RowGroups.Add(new TableRowGroup());
-            TableRow row;
+            System.Windows.Documents.TableRow row;
             foreach (SmrItemInfo item in _SmrItem.FileInfoList)
             {
-                row = new TableRow();
-                var cell = new TableCell(new Paragraph(new Run(item.Field))) { FontWeight = System.Windows.FontWeights.Bold };
+                row = new System.Windows.Documents.TableRow();
+                var cell = new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(item.Field))) { FontWeight = System.Windows.FontWeights.Bold };
                 row.Cells.Add(cell);
-                row.Cells.Add(new TableCell(new Paragraph(new Run(item.Value))));
+                row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(item.Value))));
                 table.RowGroups[0].Rows.Add(row);
             }
         }
 
-        private void AddRepInfoTable(Table table)
+        private void AddRepInfoTable(System.Windows.Documents.Table table)
         {
             table.Columns.Add(new TableColumn() { Width = new System.Windows.GridLength(50) });
             table.Columns.Add(new TableColumn() { Width = new System.Windows.GridLength(250) });
@@ -110,35 +110,35 @@ namespace Alvovio.Diag.Ui.Net3
                     table.RowGroups[0].Rows.Add(RepTest(dbLang, smrItemFileScore));
         }
 
-        private TableRow RepTitle()
+        private System.Windows.Documents.TableRow RepTitle()
         {
-            TableRow row = new TableRow();
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Tests"))));
+            System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Tests"))));
             row.Cells[0].ColumnSpan = 4;
             return row;
         }
 
-        private TableRow RepHeader()
+        private System.Windows.Documents.TableRow RepHeader()
         {
-            return new TableRow()
+            return new System.Windows.Documents.TableRow()
             {
                 FontWeight = System.Windows.FontWeights.Bold,
-                Cells = { new TableCell(new Paragraph(new Run("Score")))
-                        , new TableCell(new Paragraph(new Run("Test")))
-                        , new TableCell(new Paragraph(new Run("Result")))
-                        , new TableCell(new Paragraph(new Run("Information"))) }
+                Cells = { new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Score")))
+                        , new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Test")))
+                        , new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Result")))
+                        , new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run("Information"))) }
             };
         }
 
-        private TableRow RepTest(DbLang dbLang, SmrItemScoreInfo smrItemFileScore)
+        private System.Windows.Documents.TableRow RepTest(DbLang dbLang, SmrItemScoreInfo smrItemFileScore)
         {
-            return new TableRow()
+            return new System.Windows.Documents.TableRow()
             {
                 // Cells Widths are somehow fixed on the first row: the header is added in the first row group.
                 Cells = { new TableCell(GetScore(smrItemFileScore.Score))
-                        , new TableCell(new Paragraph(new Run(smrItemFileScore.Test)))
-                        , new TableCell(new Paragraph(new Run(smrItemFileScore.Result)))
-                        , new TableCell(new Paragraph(new Run(dbLang.Text(smrItemFileScore.Info)))) }
+                        , new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(smrItemFileScore.Test)))
+                        , new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(smrItemFileScore.Result)))
+                        , new TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(dbLang.Text(smrItemFileScore.Info)))) }
             };
         }
 
@@ -146,9 +146,9 @@ namespace Alvovio.Diag.Ui.Net3
         /// Score colour bands: below -100 red, -100 to -1 goldenrod, 0 to 99 black, 100 and up
         /// green. For example, -100 is goldenrod and 100 is green.
         /// </summary>
-        private Paragraph GetScore(int score)
+        private System.Windows.Documents.Paragraph GetScore(int score)
         {
-            Paragraph paragraph = new Paragraph(new Run(score.ToString()));
+            System.Windows.Documents.Paragraph paragraph = new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(score.ToString()));
             if (score < -100)
                 paragraph.Foreground = Brushes.Red;
             else if (score < 0)

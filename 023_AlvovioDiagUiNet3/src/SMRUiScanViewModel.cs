@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using Alvovio.Diag.Ui.Framework.Windows;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.Win.SMR;
 using System;
 using System.Text;
 using System.Windows;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework;
 using System.Windows.Controls;
 
@@ -258,14 +257,14 @@ namespace Alvovio.Diag.Ui.Net3
             }
         }
 
-        private bool CanCopy(ProgramType programType)
+        private bool CanCopy(Framework.Smr.ProgramType programType)
         {
-            switch (programType)
+            // The unknown types share one value, so they are tested together.
+            if (programType == Framework.Smr.ProgramType.Unknown_Detection
+                || programType == Framework.Smr.ProgramType.Unknown_File
+                || programType == Framework.Smr.ProgramType.Unknown)
             {
-                case ProgramType.Unknown_Detection:
-                case ProgramType.Unknown_File:
-                case ProgramType.Unknown:
-                    return false;
+                return false;
             }
 
             return true;

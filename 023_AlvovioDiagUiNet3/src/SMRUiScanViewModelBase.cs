@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using Alvovio.Diag.Ui.Framework.Windows;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Ui.Net3
@@ -64,7 +63,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         private void SMRUiScanViewModelBase_Loaded(object sender, object eventArgs)
         {
-            if (Control.Visibility == System.Windows.Visibility.Visible)
+            if ((Control as SMRUiScan).Visibility == System.Windows.Visibility.Visible)
             {
                 Display();
             }

@@ -1,6 +1,7 @@
 using Alvovio.Diag.Ui;
 using System.Collections.ObjectModel;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Ui.Net3;
 using System.Windows;

@@ -2,6 +2,7 @@ using System.Windows.Media;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -25,9 +26,10 @@ namespace Alvovio.Diag.Ui.Net3
             _StatusType = statusType;
         }
         /// <summary>
-        /// Opens the menu button named after the tab type and passes the status type as the
+        /// Opens the menu button of the tab type's report page (Button7 for best practice, Button9
+        /// for reports, as TabReportViewModel registers them) and passes the status type as the
         /// subcommand.
         /// </summary>
-        public void DisplayScanReport() { (AppUi.Current as AppUi3).MenuButtons.OnButtonClick(_TabType.ToString()).OnSubCommand(this, new MenuButtonArgs(_StatusType.ToString())); }
+        public void DisplayScanReport() { (AppUi.Current as AppUi3).MenuButtons.OnButtonClick(((_TabType == TabReportViewModel.TabType.BestPractice) ? AppUi.Button.Button7 : AppUi.Button.Button9).ToString()).OnSubCommand(this, new MenuButtonArgs(_StatusType.ToString())); }
     }
 }

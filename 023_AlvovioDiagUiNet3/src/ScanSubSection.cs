@@ -1,6 +1,7 @@
 using System.Windows.Media;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 
 namespace Alvovio.Diag.Ui.Net3
 {

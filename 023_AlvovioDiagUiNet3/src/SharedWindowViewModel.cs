@@ -1,7 +1,4 @@
 using System.Windows;
-using System.Windows.Controls.Ribbon;
-using Alvovio.Diag.Ui.PresentationFramework;
-using Alvovio.Diag.Ui.SharedUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {

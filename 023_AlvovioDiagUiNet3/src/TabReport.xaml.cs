@@ -1,10 +1,8 @@
 using System.Windows;
-using System.Windows.Controls.Ribbon;
 using System.Windows.Media;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.SharedUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -7,8 +7,6 @@ using System.Collections.ObjectModel;
 using System.Text;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.PresentationFramework;
-using Alvovio.Diag.Ui.SharedUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -213,7 +211,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             StringBuilder strBuilder = new StringBuilder();
 
-            ReportModelCollection repModelCol = reportModel.Parent;
+            ProductModel repModelCol = reportModel.Parent;
             foreach (ReportModel repModel in repModelCol.ReportList)
             {
                 repModel.CopyToClipboard(strBuilder);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Tables;
 using System.Collections.ObjectModel;

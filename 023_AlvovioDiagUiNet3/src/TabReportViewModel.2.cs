@@ -6,7 +6,7 @@ using System.Windows;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using System.Collections.ObjectModel;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

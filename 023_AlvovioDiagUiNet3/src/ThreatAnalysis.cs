@@ -16,16 +16,16 @@ namespace Alvovio.Diag.Ui.Net3
         private void AddLpa()
         {
             // The presence check prevents adding the same button twice.
-            if (IsScanSubSectionPresent(AppUi.Button.Smr1OfflineTab) == false && new LpaStatus().Status != LpaStatus.StatusType.Missing)
+            if (IsScanSubSectionPresent(AppUi.Button.LoadPoint) == false && new Os.LpaStatus().Status != Os.LpaStatus.StatusType.Missing)
             {
-                SubSection.Add(new ScanSubSection(AppUi.Button.Smr1OfflineTab, "", "Load Point Analysis", Brushes.Blue));
+                SubSection.Add(new ScanSubSection(AppUi.Button.LoadPoint, "", "Load Point Analysis", Brushes.Blue));
             }
         }
         private void AddSpe()
         {
-            if (IsScanSubSectionPresent(AppUi.Button.PowerEraserLandingPage) == false && new SpeStatus().IsReportSaved)
+            if (IsScanSubSectionPresent(AppUi.Button.SPE_RESULTS) == false && new SpeStatus().IsReportSaved)
             {
-                SubSection.Add(new ScanSubSection(AppUi.Button.PowerEraserLandingPage, "", "Alvovio Power Eraser", Brushes.Blue));
+                SubSection.Add(new ScanSubSection(AppUi.Button.SPE_RESULTS, "", "Alvovio Power Eraser", Brushes.Blue));
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -1,12 +1,7 @@
 namespace Alvovio.Diag.Ui.Net3 {
     using System;
-    using System.Workflow.Runtime;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Workflow.ComponentModel;
-    using System.Workflow.ComponentModel.Compiler;
-    using System.Workflow.ComponentModel.Serialization;
-    using System.Workflow.Runtime.Hosting;
 
     public partial class WidgetReportStatus : UserControl {
         /// <summary>

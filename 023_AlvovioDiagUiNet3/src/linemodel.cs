@@ -1,5 +1,6 @@
 using System.Text;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 
 namespace Alvovio.Diag.Ui.Net3
 {

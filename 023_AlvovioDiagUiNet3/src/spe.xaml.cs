@@ -1,18 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Alvovio.Diag.Ui.ViewModel;
-using AppUi;
+using static Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SocketConnection;
 using System.Windows.Controls.Primitives;
 using Alvovio.Diag.Tables;
-using Alvovio.Smr3.Iface;
-using Alvovio.Diag.LiveUpdate.Update;
-using Alvovio.Diag.LiveUpdate.Agent;
-using Alvovio.Diag.Framework.Utilities;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.TaskInfrastructure;
 
 namespace Alvovio.Diag.Ui.Net3
 {

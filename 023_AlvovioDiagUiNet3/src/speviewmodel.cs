@@ -1,13 +1,7 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SocketConnection;
-using Alvovio.Diag.Framework.Utilities;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.LiveUpdate.Agent;
-using Alvovio.Diag.LiveUpdate.Update;
-using Alvovio.Diag.TaskInfrastructure;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
-using Alvovio.Smr3.Iface;
+using static Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Documents;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Grid;
 using System.ComponentModel;
@@ -57,7 +58,7 @@ namespace Alvovio.Diag.Ui.Net3
                     Sql sql = new Sql(dblang, SdRptTbl.ToString());
                     sql.Where.And(SdRptTbl.ForProductFK, SqlWhere.Operator.EQ, ShortName);
                     SqlWhere.Operator op = reportType == TabReportViewModel.TabType.BestPractice ? SqlWhere.Operator.EQ : SqlWhere.Operator.NEQ;
-                    sql.Where.And(SdRptTbl.CategoryI, op, (int)Category.Tests);
+                    sql.Where.And(SdRptTbl.CategoryI, op, (int)SdProdScanTbl.CategoryType.PreProductBestPractice);
                     if (tabType != SdRptTbl.StatusType.NotSet)
                     {
                         sql.Where.And(SdRptTbl.StatusI, SqlWhere.Operator.EQ, (int)tabType);
@@ -139,7 +140,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
         }
 
-        public ShGrid DetailGrid { get; set; }
+        public Framework.Grid.ShGrid DetailGrid { get; set; }
         public ObservableCollection<LineModel> LineList { get; set; }
         public LtString Title { get; set; }
         internal ObjectName Source { get; set; }

@@ -19,12 +19,12 @@ namespace Alvovio.Diag.Ui.Net3
 
 	class AdvDebugViewModel : WindowViewModel<AdvDebug>
 	{
-		ViewModel _ViewModel;
+		Ui.ViewModel _ViewModel;
 
 		/// <summary>
 		/// Hosts another view model's control inside this dialog's panel.
 		/// </summary>
-		internal AdvDebugViewModel(ViewModel viewModel)
+		internal AdvDebugViewModel(Ui.ViewModel viewModel)
 		{
 			_ViewModel = viewModel;
 			Loaded += new ViewModelEventHandler(AdvDebugViewModel_Loaded);

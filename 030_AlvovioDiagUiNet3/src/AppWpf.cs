@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Ui.Net3
         void AppStartup(object sender, StartupEventArgs e)
         {
             // Create must run before InitApp.
-            BrileRoUi3.Current.Create();
+            SymHelpUi3.Current.Create();
             BrileRo.Current.InitApp(DisplayUiElement, InitMenu, e.Args);
 
             if (BrileRo.Current.IsUiDisplayed())
@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // Order matters: the main UI is built before the product list is configured.
             // Unsubscribing stops a second Closed from rebuilding it.
-            BrileRoUi3.Current.CreateMainUi();
+            SymHelpUi3.Current.CreateMainUi();
             ConfigureInitalProductList();
             _LoadPluginsViewModel.Closed -= loadPluginsViewModel_Closed;
 
@@ -122,7 +122,7 @@ namespace Alvovio.Diag.Ui.Net3
             bool isFirst = false;
 
             // Check and enable products that are installed
-            foreach (var product in BrileRoUi3.Current.ProductList)
+            foreach (var product in SymHelpUi3.Current.ProductList)
             {
                 if (product.Status == SdProdTbl.ProductStatus.Installed)
                 {
@@ -136,7 +136,7 @@ namespace Alvovio.Diag.Ui.Net3
             if (!isFirst)
             {
                 // Here products are enabled but left unchecked.
-                foreach (var product in BrileRoUi3.Current.ProductList)
+                foreach (var product in SymHelpUi3.Current.ProductList)
                 {
                     product.IsEnabled = true;
                 }
@@ -146,9 +146,9 @@ namespace Alvovio.Diag.Ui.Net3
 
         void InitMenu()
         {
-            BrileRoUi3.Current.MenuApp.AddMenu(new FileMenu());
-            BrileRoUi3.Current.MenuApp.AddMenu(new LangMenu());
-            BrileRoUi3.Current.MenuApp.AddMenu(new HelpMenu());
+            SymHelpUi3.Current.MenuApp.AddMenu(new FileMenu());
+            SymHelpUi3.Current.MenuApp.AddMenu(new LangMenu());
+            SymHelpUi3.Current.MenuApp.AddMenu(new HelpMenu());
         }
 
         protected override void OnExit(ExitEventArgs e)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Framework.Runtime.WinApi;
-using Alvovio.Diag.Framework.WinApi.FileSystem;
+using static Alvovio.Diag.Framework.WinApi.FileSystem;
 
 using File = System.IO.File;
 

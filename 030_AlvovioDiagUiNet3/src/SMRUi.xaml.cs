@@ -2,12 +2,8 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using Alvovio.Diag.Certs;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using AclChecker;
-using ServiceAclChecker;
-using Alvovio.Diag.Smr.Exception;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.ErrorHandling;
-using Alvovio.Diag.Framework.Smr;
+using ProgramType = Alvovio.Diag.Framework.Smr.ProgramType;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.GlobalSmr;
-using Alvovio.SymHelp.SmrRep;
+using static Alvovio.Diag.Ui.GlobalSmr;
 using System.Windows;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -114,20 +112,20 @@ namespace Alvovio.Diag.Ui.Net3
                 if (_SMRHomePageButton.GlobalSmr.IsRepDbAvailable)
                 {
                     if (!_Bw.CancellationPending) { new SmrLpRep().Collect(); }
-                    if (!_Bw.CancellationPending) { new SmrLpTest().Test(); }
+                    if (!_Bw.CancellationPending) { new Os.SmrLpTest().Test(); }
                 }
 
                 if (!_Bw.CancellationPending)
                 {
                     // DetectionsSent when reputation data was available, otherwise SummaryReady;
                     // only the first case applies the load point filters.
-                    LpaStatus.StatusType status = _SMRHomePageButton.GlobalSmr.IsRepDbAvailable ? LpaStatus.StatusType.DetectionsSent : LpaStatus.StatusType.SummaryReady;
-                    if (status == LpaStatus.StatusType.DetectionsSent)
+                    Os.LpaStatus.StatusType status = _SMRHomePageButton.GlobalSmr.IsRepDbAvailable ? Os.LpaStatus.StatusType.DetectionsSent : Os.LpaStatus.StatusType.SummaryReady;
+                    if (status == Os.LpaStatus.StatusType.DetectionsSent)
                     {
                         _SMRHomePageButton.GlobalSmr.SmrItemFilters.SetLpFilters();
                     }
 
-                    new LpaStatus().Save(status);
+                    new Os.LpaStatus().Save(status);
 
                     AddLpaViewerViews();
                     (_SMRHomePageButton.ViewModel as LPAMainViewModel).LPAUiViewModel.FinalResult = FinalResultType.ScanComplete;
@@ -288,7 +286,7 @@ namespace Alvovio.Diag.Ui.Net3
                                 if (fileId != 0)
                                 {
                                     string sha256 = SpeSmrItem.ConvertHash(HashAlgorithm.SHA256, file);
-                                    Framework.WinApi.VerifySig.SigStatusType sigStatus = Framework.WinApi.VerifySig.CheckFile(smrEntry.Target);
+                                    Framework.SigStatusType sigStatus = Framework.WinApi.VerifySig.CheckFile(smrEntry.Target);
                                     var smrLpFile = new SmrLpFile(fileId, fileName, smrEntry.Type);
                                     smrLpFile.Write(db);
                                     collector.UpdateCollectFile(fileId, md5String, sha256, sigStatus);

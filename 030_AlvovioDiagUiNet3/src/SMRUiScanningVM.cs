@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Ui;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -2,8 +2,7 @@ using System;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
-using Alvovio.Diag.Framework.Ui;
-using Alvovio.Diag.Ui.ViewModel;
+using static Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Ui;
 

@@ -2,24 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.FileSystem.Attrib;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.Gen;
-using Alvovio.Diag.OsCommand;
-using Alvovio.Diag.Sec;
-using Alvovio.Diag.Smr;
-using Alvovio.Diag.Smr.LiveUpdate.Sdds;
-using Alvovio.Diag.Smr.SBinMgr;
-using SharedUi3.Internal.IpmSource;
-using Alvovio.Diag.Plugins.Collectors.OsInfo;
-using Alvovio.Diag.Plugins.SpeButtons.SpeButton.GlobalSmr;
-using Alvovio.Diag.Plugins.Collectors.Smr.SmrInfo;
-using Alvovio.Diag.WinFile;
-using Alvovio.Diag.Services.Client;
-using Alvovio.Diag.Smr.Exception;
-using Alvovio.Diag.Certs;
-using Alvovio.Diag.Plugins.Collectors.OsInfo.ProductInfo;
 
 
 namespace Alvovio.Diag.Ui.Net3

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using Alvovio.Diag.Framework;
-using LibWin;
 
 namespace Alvovio.Diag.Ui.Net3
 {

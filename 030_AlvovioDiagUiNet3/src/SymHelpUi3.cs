@@ -38,6 +38,20 @@ namespace Alvovio.Diag.Ui.Net3
             SqlWhere sql = new SqlWhere();
         }
 
+        /// <summary>
+        /// Jumps to the page of a menu button; the sub-command goes to the button only when it was
+        /// found and the sub-command is not empty.
+        /// </summary>
+        public override void Navigate(string button_name, string subcommand = null)
+        {
+            MenuButton button = MenuButtons.OnButtonClick(button_name);
+
+            if (button != null && !string.IsNullOrEmpty(subcommand))
+            {
+                button.OnSubCommand(this, new MenuButtonArgs(subcommand));
+            }
+        }
+
         protected override void ShutdownApplication()
         {
             System.Windows.Application.Current.Shutdown();
@@ -75,11 +89,11 @@ namespace Alvovio.Diag.Ui.Net3
                         break;
 
                     case AppUi.Button.REPORT_RESULTS:
-                        new TabReportViewModel(TabReportViewModel.TabType.SCAN_DETECTION);
+                        new TabReportViewModel(TabReportViewModel.TabType.Report);
                         break;
 
                     case AppUi.Button.REPROT_ERRORS:
-                        new TabReportViewModel(TabReportViewModel.TabType.SCAN_QUALITY);
+                        new TabReportViewModel(TabReportViewModel.TabType.BestPractice);
                         break;
 
                     case AppUi.Button.SAVE:

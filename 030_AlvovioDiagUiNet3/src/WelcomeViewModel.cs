@@ -5,6 +5,7 @@ using System.IO;
 using Alvovio.Diag.Ui.Net3.Properties;
 using System.Windows;
 using Alvovio.Diag.Tables;
+using Process = System.Diagnostics.Process;
 using Alvovio.Diag.Ui;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // set a selection before this point; it sends at most one.
                 if (uiProdScan.IsSelected) 
                 {
-                    BrileRoUi3.Current.ProductsViewUi.SendUpdate();
+                    SymHelpUi3.Current.ProductsViewUi.SendUpdate();
                     break;
                 }
             }

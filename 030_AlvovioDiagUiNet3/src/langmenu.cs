@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 ClearLangChecks();
                 windowMenuItem2.IsChecked = true;
-                SymHelp.Current.Iso = windowMenuItem2.Name.ToLower();
+                BrileRo.Current.Iso = windowMenuItem2.Name.ToLower();
             }
         }
 
@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 string iso = Framework.Language.Strip((node as WindowMenuItem).Name, Framework.Language.Type.Normal);
 
-                if (iso.Equals(SymHelp.Current.Iso, StringComparison.OrdinalIgnoreCase) == true)
+                if (iso.Equals(BrileRo.Current.Iso, StringComparison.OrdinalIgnoreCase) == true)
                 {
                     (node as WindowMenuItem).IsChecked = true;
                     return;

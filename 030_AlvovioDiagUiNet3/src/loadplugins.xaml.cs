@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
-using SymHelpUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {

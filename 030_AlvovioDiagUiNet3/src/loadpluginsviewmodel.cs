@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Linq;
 using Alvovio.Diag.Framework;
-using SymHelpUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -126,10 +125,10 @@ namespace Alvovio.Diag.Ui.Net3
         private void bw_DoWork(object sender, DoWorkEventArgs e)
         {
             UpdateStatusStr("Creating database");
-            SymHelp.Current.InitAppInBackground();
+            BrileRo.Current.InitAppInBackground();
 
             UpdateStatusStr("Loading product plugins");
-            AppPlugins appPlugins = new AppPlugins(SymHelp.Current);
+            AppPlugins appPlugins = new AppPlugins(BrileRo.Current);
 
             appPlugins.NewMessage += new AppPlugins.MessageEventHandler(appPlugins_NewMessage);
             // The handler is removed after Load, so later plugin messages do not report to a
@@ -138,7 +137,7 @@ namespace Alvovio.Diag.Ui.Net3
             appPlugins.NewMessage -= new AppPlugins.MessageEventHandler(appPlugins_NewMessage);
 
             // Must wait for data patcher to complete in 15 seconds before scan
-            SymHelp.Current.WaitForDataPatcher(15000);
+            BrileRo.Current.WaitForDataPatcher(15000);
         }
 
         private void appPlugins_NewMessage(AppPlugins.MessageType type, int count)

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.File;
 using Alvovio.Diag.Framework.WinApi;
 
 

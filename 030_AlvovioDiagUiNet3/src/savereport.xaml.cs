@@ -4,8 +4,6 @@ using Alvovio.Diag.Framework.WinApi;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Framework.File;
-using SymTrace = Alvovio.Diag.Framework.SymTrace;
 
 
 namespace Alvovio.Diag.Ui.Net3

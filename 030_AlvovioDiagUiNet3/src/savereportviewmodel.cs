@@ -6,7 +6,6 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 
-using Alvovio.Diag.Framework.File;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -57,7 +56,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // The folder is read when the control loads, not when it is built, so a folder chosen
             // on an earlier save is picked up.
-            DestFolder = DefaultDestFolder = SymHelp.DefaultSaveFolder;
+            DestFolder = DefaultDestFolder = BrileRo.DefaultSaveFolder;
             // Uses the temp database's file name with the extension changed, for example
             // "report.tmp" becomes "report.sdbz".
             File = Path.GetFileNameWithoutExtension(App.Current.Sdb.FileNameInTemp) + ".sdbz" ;
@@ -72,7 +71,7 @@ namespace Alvovio.Diag.Ui.Net3
             // The folder is stored as the new default only when the user changed it.
             if (DestFolder != DefaultDestFolder)
             {
-                SymHelp.DefaultSaveFolder = DestFolder;
+                BrileRo.DefaultSaveFolder = DestFolder;
             }
             new SavingViewModel()
             {
@@ -91,7 +90,7 @@ namespace Alvovio.Diag.Ui.Net3
                 IsSaved = true;
                 if (DestFolder != DefaultDestFolder)
                 {
-                    SymHelp.DefaultSaveFolder = DestFolder;
+                    BrileRo.DefaultSaveFolder = DestFolder;
                 }
                 new SavingViewModel()
                 {

@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Ui.Net3
                 }
                 else
                 {
-                    (this.ViewModel as SPEMainViewModel).SPEUiViewModel.ExitHome(UiSmr.GlobalSmr.FinalResultType.Canceled);
+                    (this.ViewModel as SPEMainViewModel).SPEUiViewModel.ExitHome(Alvovio.Diag.Ui.GlobalSmr.FinalResultType.Canceled);
                 }
             }
             catch (System.Runtime.InteropServices.COMException ex)

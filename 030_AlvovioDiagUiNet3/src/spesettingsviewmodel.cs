@@ -37,7 +37,7 @@ namespace Alvovio.Diag.Ui.Net3
             _SPEButSetting.SPEButScan.GlobalSmr.IsScanRootKit = this.IsScanRootKit;
             _SPEButSetting.SPEButScan.OnCheckBoxUpdated();
 
-            (((this.Control as SPESettings).ProxyUi.DataContext as SMRUiProxyViewModel).OkButton(_SPEButSetting.GlobalSmr.SmrSetting));
+            ((this.Control as SPESettings).ProxyUi.DataContext as SMRUiProxyViewModel).OkButton(_SPEButSetting.GlobalSmr.SmrSetting);
             // The proxy settings are applied before the panel closes.
             _SPEButSetting.CloseButton();
         }

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
-using SymHelpUi;
 using Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Ui.Net3

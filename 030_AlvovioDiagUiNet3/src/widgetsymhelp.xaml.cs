@@ -87,14 +87,14 @@ namespace Alvovio.Diag.Ui.Net3
                         // The "all products" label is translated from the resource language
                         // database, while product names below use the database's own language
                         // table.
-                        all_products = LtString.Translate(all_products, dbLang);
+                        all_products = dbLang.Text(all_products, App.Current.Iso);
                     }
 
                     using (var dbLang = App.Current.Sdb.OpenDbLang(new ObjectName()))
                     {
                         foreach (var mi in links)
                         {
-                            mi.ForProduct = LtString.Translate(mi.ForProduct, dbLang);
+                            mi.ForProduct = dbLang.Text(mi.ForProduct, App.Current.Iso);
                         }
                     }
 

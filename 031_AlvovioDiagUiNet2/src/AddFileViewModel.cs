@@ -1,7 +1,6 @@
 using System.Windows.Forms;
-using LibWin;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Ui.Net2 {
   [Localize]

@@ -88,6 +88,11 @@ using Alvovio.Diag.Framework.Win;
                         }
                         break;
 
+                    case AppUi.Button.Reports:
+                    case AppUi.Button.ValidationReports:
+                        new TabReportViewModel(button);
+                        break;
+
                     case AppUi.Button.SaveApp:
                         new MainAppSaveViewModel();
                         break;

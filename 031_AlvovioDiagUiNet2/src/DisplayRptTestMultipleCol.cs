@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using System.Collections.Generic;
 
 namespace Alvovio.Diag.Ui.Net2

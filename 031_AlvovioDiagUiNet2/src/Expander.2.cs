@@ -19,6 +19,7 @@ namespace Alvovio.Diag.Ui.Net2
             // Parent resize is hooked here, not in the designer, because the parent is unknown
             // until the control is placed.
             this.ParentChanged += new EventHandler(Expander_ParentChanged);
+            this.DataContextChanged += new DataContextChangedEventHandler(Expander_DataContextChanged);
 
             // Starts collapsed, so the content panel must be hidden as well, to match Expanded.
             Content.Visible = false;
@@ -29,6 +30,20 @@ namespace Alvovio.Diag.Ui.Net2
             {
                 HeaderImage.Image =
                     image.GetThumbnailImage(16, 16, null, IntPtr.Zero);
+            }
+        }
+
+        /// <summary>
+        /// A view model gets the header, its image and the content panel to work with.
+        /// </summary>
+        private void Expander_DataContextChanged(object sender)
+        {
+            ExpanderViewModel expanderViewModel = DataContext as ExpanderViewModel;
+            if (expanderViewModel != null)
+            {
+                expanderViewModel.Header = Header;
+                expanderViewModel.HeaderImage = HeaderImage;
+                expanderViewModel.Content = Content;
             }
         }
 
@@ -145,8 +160,16 @@ namespace Alvovio.Diag.Ui.Net2
             this.Size = new Size(this.Width, Height);
         }
 
+        /// <summary>
+        /// A view model hears of the click first, so it can fill the content before it shows.
+        /// </summary>
         private void HeaderImage_Click(object sender, EventArgs e)
         {
+            ExpanderViewModel expanderViewModel = DataContext as ExpanderViewModel;
+            if (expanderViewModel != null)
+            {
+                expanderViewModel.HeaderClicked();
+            }
             Toggle();
         }
 

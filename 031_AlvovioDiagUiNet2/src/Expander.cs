@@ -4,7 +4,6 @@ using System;
 
 using System.Drawing;
 using System.Windows.Forms;
-using Alvovio.Diag.Analysis.Tables;
 using Alvovio.Diag.Tables;
 
 #endregion

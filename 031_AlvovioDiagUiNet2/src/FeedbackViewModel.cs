@@ -1,8 +1,6 @@
 namespace Alvovio.Diag.Ui.Net2 {
     #region "Using"
 
-    using Misc;
-    using SharedUi.Misc;
 
     #endregion "Using"
 

@@ -1,7 +1,6 @@
 namespace Alvovio.Diag.Ui.Net2 {
     #region "Using"
 
-    using SharedUi.Misc;
     using System;
     using System.Windows.Forms;
 

@@ -10,8 +10,9 @@ namespace Alvovio.Diag.Ui.Net2
         internal HomeReadOnlyViewModel()
         {
             // The button is only constructed; the instance is not kept, so anything it needs must
-            // happen through its constructor and this view model.
-            MenuButton button = new MenuButton(this, AppUi.Button.ProductScan.ToString(),
+            // happen through its constructor and this view model. It is the Home button, the key
+            // AddButton and CreateMenuButtons look for.
+            MenuButton button = new MenuButton(this, AppUi.Button.Home.ToString(),
                 "Alvovio.Diag.Ui.Net2.Images.Home_reflective_24.png",
                 "Alvovio.Diag.Ui.Net2.Images.Home_reflective_24_gray.png");
         }

@@ -1,6 +1,6 @@
 namespace Alvovio.Diag.Ui.Net2
 {
-    using Alvovio.Diag.Framework.Language;
+    using static Alvovio.Diag.Framework.Language;
     /// <summary>
     /// Plain settable flags and text for the feedback form; neither handler below changes them, so
     /// their values come only from outside this class.

@@ -5,7 +5,8 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Smr;
+using Alvovio.Diag.Framework.MovedToApp;
+using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -63,7 +64,7 @@ namespace Alvovio.Diag.Ui.Net2
             _Bw.RunWorkerCompleted -= RepSubmitDone;
             _Bw.DoWork -= RepSubmit;
 
-            TableLayoutPanel _TableLayout = Control.panel1;
+            TableLayoutPanel _TableLayout = (Control as InsightScan).panel1;
 
             _TableLayout.Margin = new Padding(50, 0, 50, 0);
             // Layout is suspended while all rows are added, then resumed once at the end.
@@ -161,13 +162,13 @@ namespace Alvovio.Diag.Ui.Net2
 
         private void AddRepInfo(TableLayoutPanel table, SmrFileRepEx smrFileRepEx, DbLang dbLang, string iso)
         {
-            LtString repType = new LtString(SmrLpTest.ConvertRepType(smrFileRepEx.SmrRep.Rep));
+            LtString repType = new LtString(Os.SmrLpTest.ConvertRepType(smrFileRepEx.SmrRep.Rep));
             AddInfo(table, "Reputation_LT", repType.SetTranslation(iso, dbLang), dbLang, iso);
 
             // Prevalence and first-seen date are shown only for a known reputation.
             if (smrFileRepEx.SmrRep.Rep != SmrRepTbl.RepType.Unknown)
             {
-                LtString prevalence = new LtString(SmrLpTest.ConvertPrevalenceType(smrFileRepEx.SmrRep.Prevalence));
+                LtString prevalence = new LtString(Os.SmrLpTest.ConvertPrevalenceType(smrFileRepEx.SmrRep.Prevalence));
                 AddInfo(table, "Prevalence_LT", prevalence.SetTranslation(iso, dbLang), dbLang, iso);
                 AddInfo(table, "FirstSeen_LT", smrFileRepEx.SmrRep.FirstSeen.ToShortDateString(), dbLang, iso);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Smr;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -112,7 +111,7 @@ namespace Alvovio.Diag.Ui.Net2
             {
                 var lpsVmodel = ((LPASettingsViewModel) DataContext);
 
-                smrSetting.SetSMRSettings(lpsVmodel.SmrScan.SmrSetting.Proxy);
+                smrSetting.SetSMRSettings(lpsVmodel.SmrScan.SmrSetting);
                 chkBoxCommonDir.Checked = lpsVmodel.LpSettings.ScanLP.IsSelected;
                 chkBoxProgDir.Checked = lpsVmodel.LpSettings.ScanProgramFiles.IsSelected;
                 // Setting this checkbox fires CheckedChanged, which may clear the list box.

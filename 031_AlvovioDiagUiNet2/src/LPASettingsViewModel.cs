@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Smr;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -129,7 +128,7 @@ namespace Alvovio.Diag.Ui.Net2
 
             // Proxy settings are written into the shared SmrSetting.Proxy only on OK; they are not
             // cloned like LpSettings.
-            Control.smrSetting.GetSMRSettings(_LPAButSetting.SmrScan.SmrSetting.Proxy);
+            Control.smrSetting.GetSMRSettings(_LPAButSetting.SmrScan.SmrSetting);
             _LPAButSetting.CloseButton();
         }
 

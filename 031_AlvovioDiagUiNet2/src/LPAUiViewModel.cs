@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Ui.Net2
         void LPAUiViewModel_Created(object sender, object eventArgs)
         {
             // Panel and UiMainViewModel must both be set before DisplayHome, which uses them.
-            Panel = Control.Panel;
+            Panel = (Control as SMRUi).Panel;
             UiMainViewModel = new LPAUiMainViewModel(this);
 
             DisplayHome();

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using LibWin;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Ui.Net2 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Database;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -35,9 +34,9 @@ namespace Alvovio.Diag.Ui.Net2
 		{
 			// The tool cannot run on a broken .NET install, so it warns and shuts down instead of
 			// building the main view.
-			if (Framework.App.Current.IsBrokenDotNet)
+			if (SymHelp.Current.IsBrokenDotNet)
 			{
-			string message = LtString.Format("BrokenDotNetCannotContinue_LT", new object[] { "Alvovio Diagnostic Tool" });
+			string message = LtStringEx.Format("BrokenDotNetCannotContinue_LT", new object[] { "Alvovio Diagnostic Tool" });
 			LtMessageBox.Show(message, Alvovio.Help.UiNames.ThisApp);
 			AppUi.Current.Shutdown();
 			return;
@@ -54,7 +53,7 @@ namespace Alvovio.Diag.Ui.Net2
 		}
 		private void MainAppWindow_Loaded(object sender, System.EventArgs e)
 		{
-			(AppUi.Current as AppUi1).Loaded -= new System.EventHandler(Plugins_Loaded);
+			(AppUi.Current as AppUi1).Loaded -= new System.EventHandler(MainAppWindow_Loaded);
 			(AppUi.Current as AppUi1).CreateMenuButtons();
 		}
 		#endregion

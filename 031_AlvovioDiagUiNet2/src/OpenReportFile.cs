@@ -5,6 +5,18 @@ namespace Alvovio.Diag.Ui.Net2
 
     public class OpenReportFile : Alvovio.Diag.Ui.OpenReportFile
     {
+        public OpenReportFile()
+        {
+        }
+
+        /// <summary>
+        /// The report to open; without it Open asks the user for one.
+        /// </summary>
+        public OpenReportFile(string file)
+            : base(file)
+        {
+        }
+
         protected override void ShowProgressDialog(
             string filename,
             System.Action<BackgroundWorker> workfn,

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-using Alvovio.Diag.Database.ProdScan;
+using CategoryType = Alvovio.Diag.Tables.SdProdScanTbl.CategoryType;
 
 namespace Alvovio.Diag.Ui.Net2
 {

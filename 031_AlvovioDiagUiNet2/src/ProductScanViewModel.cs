@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using Alvovio.Diag.Database.ProdScan;
+using CategoryType = Alvovio.Diag.Tables.SdProdScanTbl.CategoryType;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -292,12 +292,12 @@ namespace Alvovio.Diag.Ui.Net2
             {
                 case FinalResultType.Ready:
                 case FinalResultType.Exception:
-                    SymHelpUi2.Current.AddButton(AppUi.Button.Start);
-                    SymHelpUi2.Current.AddButton(AppUi.Button.Back);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.Start);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.Back);
                     break;
                 case FinalResultType.Running:
-                    SymHelpUi2.Current.AddButton(AppUi.Button.Result);
-                    SymHelpUi2.Current.AddButton(AppUi.Button.Back);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.Result);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.Back);
                     break;
                 case FinalResultType.Wait:
                     AppUi.Current.Shutdown();

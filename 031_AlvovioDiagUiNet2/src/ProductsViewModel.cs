@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Database;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -12,8 +11,8 @@ namespace Alvovio.Diag.Ui.Net2
 	{
 
 		#region Properties
-		internal BindingList<Alvovio.Diag.Product> SelectedProductList { get; set; }
-		internal BindingList<Alvovio.Diag.Product> InstalledProductList { get; set; }
+		internal BindingList<Alvovio.Diag.Ui.Product> SelectedProductList { get; set; }
+		internal BindingList<Alvovio.Diag.Ui.Product> InstalledProductList { get; set; }
 		public event EventHandler ProductSelectionChanged;
 		private List<ProductGroupBoxViewModel> PGBVMList;
 		public int ProductHight { get; set; }
@@ -34,12 +33,12 @@ namespace Alvovio.Diag.Ui.Net2
 			// group at index 1.
 			int height = (Control as Products).Height;
 			PGBVMList = new List<ProductGroupBoxViewModel>();
-			CreateGroupBox(Alvovio.Diag.Product.WhereType.Alvovio);
-			CreateGroupBox(Alvovio.Diag.Product.WhereType.NonAlvovio);
+			CreateGroupBox(Alvovio.Diag.Ui.Product.WhereType.Alvovio);
+			CreateGroupBox(Alvovio.Diag.Ui.Product.WhereType.NonAlvovio);
 			(Control as Products).Resize += new System.EventHandler(this.Products_Resize);
 			SelectInstalled();
 		}
-		private void CreateGroupBox(Alvovio.Diag.Product.WhereType productType)
+		private void CreateGroupBox(Alvovio.Diag.Ui.Product.WhereType productType)
 		{
 		ProductGroupBoxViewModel pvm = new ProductGroupBoxViewModel(this, productType);
 		PGBVMList.Add(pvm);
@@ -72,7 +71,7 @@ namespace Alvovio.Diag.Ui.Net2
 			// checked; others keep their current state.
 			foreach (Product product in this.SelectedProductList)
 			{
-				if (product.Status == ProductStatus.Installed)
+				if (product.Status == SdProdTbl.ProductStatus.Installed)
 				{
 					product.IsChecked = true;
 				}

@@ -7,13 +7,10 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
-using Alvovio.Diag.Reporting;
 using Alvovio.Help.Pings;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.UI;
-
-using DSymbols = Alvovio.Diag.Framework.DSymbols;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -47,7 +44,7 @@ namespace Alvovio.Diag.Ui.Net2
 	        Application.EnableVisualStyles();
 	        Application.SetCompatibleTextRenderingDefault(false);
 
-            SymHelpUi2.Current.CreateSingleton();
+            BrileRoUi2.Current.CreateSingleton();
             // The string is discarded; the call only forces SymHelp.Current to be created before
             // startup continues.
             String ignore = SymHelp.Current.ToString();
@@ -91,11 +88,11 @@ namespace Alvovio.Diag.Ui.Net2
 			        break;
 
 		        case RunMode.ExtractFiles:
-			        App.Current.ExtractFiles();
+			        SymHelp.Current.ExtractFiles();
 			        break;
 
 		        case RunMode.ExtractEvtLogs:
-			        App.Current.ExtractEvtLogs();
+			        SymHelp.Current.ExtractEvtLogs();
 			        break;
 
 		        case RunMode.DebugCommand:

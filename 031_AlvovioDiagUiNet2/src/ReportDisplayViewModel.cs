@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -225,7 +226,7 @@ namespace Alvovio.Diag.Ui.Net2
         {
             try
             {
-                WinApi.Process.LaunchFileOrURL(url, SystemView.Normal);
+                Framework.WinApi.Process.LaunchFileOrURL(url, SystemView.Normal);
             }
             catch { }
         }

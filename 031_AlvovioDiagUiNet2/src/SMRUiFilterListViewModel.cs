@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Ui.Net2 {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Ui.Net2 {
 	/// <summary>

@@ -1,7 +1,7 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
+using Alvovio.Diag.Framework.MovedToApp;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Smr;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,6 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
+using Alvovio.Diag.Framework.MovedToApp;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using System;
 using System.Collections.Generic;
@@ -158,7 +159,7 @@ namespace  Alvovio.Diag.Ui.Net2
             components = new Container();
         }
     }
-    public class PingCopy : Alvovio.Help.Ping
+    public class PingCopy : PingEx
     {
         public enum CopyType
         {
@@ -245,7 +246,7 @@ namespace  Alvovio.Diag.Ui.Net2
                 {
                     SmrItemFilters.AddFilterCounts(smrLpFile.FileType, smrLpFile.Status);
 
-                    if (SmrItemFilters.IsSmrProgramDisplayed(smrLpFile))
+                    if (SmrItemFilters.IsSmrProgramDisplayed(smrLpFile.FileType, smrLpFile.Status))
                     {
                         LpSmrItem smrItem = new LpSmrItem(smrLpFile);
                         _SmrItemList.Add(smrItem);
@@ -341,7 +342,7 @@ namespace  Alvovio.Diag.Ui.Net2
 
         public void FilterClicked(object sender, EventArgs e)
         {
-            if (new SMRUiFilterViewModel(SmrItemFilters, onlyScanFilters: true).ShowDialog() == DialogResult.OK)
+            if (new SMRUiFilterViewModel(SmrItemFilters, isScoreVisible: true).ShowDialog() == DialogResult.OK)
             {
                 // Passing false forces a rebuild from the database, so the previous selection is
                 // lost after filtering.
@@ -376,7 +377,7 @@ namespace  Alvovio.Diag.Ui.Net2
         public void DisplaySmrItemInfo(int index)
         {
             SmrItem item = SmrItemList[index];
-            new SMRUiScanInfoViewModel(item, disableDataCollector: false).ShowDialog();
+            new SMRUiScanInfoViewModel(item, isSPE: false).ShowDialog();
         }
 
         public void SortList(string Header)
@@ -394,7 +395,7 @@ namespace  Alvovio.Diag.Ui.Net2
             {
                 Sql sql = new Sql(db, SmrLpFileTbl.ToString());
                 sql.AddOrderBy(SmrLpFileTbl.Score_LTH, Sql.OrderBy.Descending);
-                sql.Where.And<int>(SmrLpFileTbl.StatusI, SqlWhere.Operator.Equal, (int)ScanStatus.Attention);
+                sql.Where.And<int>(SmrLpFileTbl.StatusI, SqlWhere.Operator.Equal, (int)SmrLpFileTbl.StatusType.Attention);
 
                 try
                 {
@@ -402,7 +403,7 @@ namespace  Alvovio.Diag.Ui.Net2
                     {
                         // These items are created for non-UI use, yet they still get the selection
                         // handler so the buttons track them.
-                        LpSmrItem smrItem = new LpSmrItem(smrLpFile, nonUiUse: true);
+                        LpSmrItem smrItem = new LpSmrItem(smrLpFile, isSelected: true);
                         smrItem.IsSelected = true;
                         _SmrItemList.Add(smrItem);
                         smrItem.PropertyChanged += item_PropertyChanged;

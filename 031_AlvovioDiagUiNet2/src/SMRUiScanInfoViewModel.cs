@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -43,7 +44,7 @@ namespace Alvovio.Diag.Ui.Net2
         {
             try
             {
-                WinApi.FileSystem.ShowInExplorer(_SmrItem.FilePath, SystemView.Native);
+                Framework.WinApi.FileSystem.ShowInExplorer(_SmrItem.FilePath, SystemView.Native);
             }
             catch (Exception)
             {

@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Smr;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 namespace Alvovio.Diag.Ui.Net2 {
 	/// <summary>
@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Ui.Net2 {
 		/// RunWorkerAsync on a busy worker, which throws.
 		/// </summary>
 		private void SMRUiScanning_Created( object sender, object eventArgs ) {
-			App.Current.ProgressSubItem.Reset( ProgressModeType.Update, ("Scanning Load Points"), 100, 1 );
+			App.Current.ProgressSubItem.Reset( Progress.ModeType.Update, ("Scanning Load Points"), 100 );
 			worker.DoWork += new DoWorkEventHandler( CheckRepDb );
 			worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler( DoScan );
 			worker.RunWorkerAsync();

@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Threading;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Smr;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 namespace Alvovio.Diag.Ui.Net2 {
 	/// <summary>
@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Ui.Net2 {
 		
 		}
 		private void SMRUiScanning_Created( object sender, object eventArgs ) {
-			App.Current.ProgressSubItem.Reset( ProgressModeType.Update, ( "Testing reputation database connectivity..." ), 100, 1 );
+			App.Current.ProgressSubItem.Reset( Progress.ModeType.Update, ( "Testing reputation database connectivity..." ), 100 );
 			worker.DoWork += new DoWorkEventHandler( CheckRepDb );
 			worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler( DoScan );
 			worker.RunWorkerAsync();
@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Ui.Net2 {
 				( this.Control as SdForm ).Close();
 				return;
 			}
-			App.Current.ProgressSubItem.Reset( ProgressModeType.Update, ("Checking for updated definitions"), 100, 1 );
+			App.Current.ProgressSubItem.Reset( Progress.ModeType.Update, ("Checking for updated definitions"), 100 );
 			_SMRHomePageButton.SmrScan.ScanComplete += new SmrScanBase.SmrScanCompleteHandler( ScanComplete );
 			_SMRHomePageButton.SmrScan.StartScan();
 		}

@@ -3,6 +3,7 @@ using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Tables;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Panel = System.Windows.Forms.Panel;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -42,7 +43,7 @@ namespace Alvovio.Diag.Ui.Net2
 
         public void Exit()
         {
-            Control.Close();
+            (Control as SMRUi).Close();
         }
 
         public void ExitHome(FinalResultType finalResult)
@@ -68,7 +69,7 @@ namespace Alvovio.Diag.Ui.Net2
 
         #endregion
 
-        protected override void RunningSilent(object sender, object eventArgs)
+        public override void RunningSilent(object sender, object eventArgs)
         {
             UiMainViewModel.Silent(sender, eventArgs);
             // A silent run hands off to the main view model and closes without showing any panel.
@@ -104,8 +105,8 @@ namespace Alvovio.Diag.Ui.Net2
         public void UpdateUiSize()
         {
             // Requires DisplayPanel to have run first, since _UserControl is unset until then.
-            Control.Height = _UserControl.PreferredSize.Height;
-            Control.Width = _UserControl.PreferredSize.Width;
+            (Control as SMRUi).Height = _UserControl.PreferredSize.Height;
+            (Control as SMRUi).Width = _UserControl.PreferredSize.Width;
         }
 
         public void DisplayHome()

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Collections.Generic;
-using Alvovio.Diag.Smr;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;

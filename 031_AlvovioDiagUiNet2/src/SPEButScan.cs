@@ -1,11 +1,11 @@
 using System;
 using System.Windows.Forms;
-using Alvovio.Diag.Smr;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win.SMR;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Ui.Net2
                         {
                             // With no repair database the user may open settings, for example to
                             // fix the proxy; declining exits the tool.
-                            string str = LtString.Format("SPERepDBNotAvailable_LT", "Alvovio Diagnostic Tool");
+                            string str = LtStringEx.Format("SPERepDBNotAvailable_LT", "Alvovio Diagnostic Tool");
                             if (LtMessageBox.Show(str, UiNames.ThisApp, MessageBoxButtons.YesNo) == DialogResult.Yes)
                             {
                                 ((SPEUiMainViewModel)this.ViewModel).DisplaySettings();
@@ -118,7 +118,7 @@ namespace Alvovio.Diag.Ui.Net2
                 // Reports the error and shows it; an open scanning window is then told the scan
                 // failed and closed.
                 e.ReportToAlvovio();
-                string msg = LtString.Format("SpeException_LT", Environment.NewLine + e.ToString());
+                string msg = LtStringEx.Format("SpeException_LT", Environment.NewLine + e.ToString());
                 LtMessageBox.Show(msg);
                 if (smrScanning != null)
                 {

@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Diag.Smr;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Ui.Net2

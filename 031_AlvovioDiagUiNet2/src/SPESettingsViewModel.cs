@@ -2,9 +2,7 @@ using System.Windows.Forms;
 
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.UI;
-using Alvovio.Diag.Smr;
+using static Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -14,7 +12,7 @@ namespace Alvovio.Diag.Ui.Net2
     [Localize]
     class SPESettingsViewModel : UserControlViewModel<SPESettings>
     {
-        public Alvovio.Diag.Smr.SmrScan SmrScan { get { return this._SPEButSetting.SPEButScan.SmrScan; } }
+        public SmrScan SmrScan { get { return this._SPEButSetting.SPEButScan.SmrScan; } }
         SPEButSetting _SPEButSetting;
 
         private bool _IsScanRootKit;
@@ -40,7 +38,7 @@ namespace Alvovio.Diag.Ui.Net2
             _SPEButSetting.SPEButScan.OnCheckBoxUpdated();
 
 
-            (Control as SPESettings).smrUiProxy1.GetSMRSettings(this._SPEButSetting.SmrScan.SmrSetting.Proxy);
+            (Control as SPESettings).smrUiProxy1.GetSMRSettings(this._SPEButSetting.SmrScan.SmrSetting);
             
             this._SPEButSetting.CloseButton();
         }

@@ -1,7 +1,6 @@
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Smr;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win.SMR;
 using System.Collections.Generic;
 
@@ -74,7 +73,7 @@ namespace Alvovio.Diag.Ui.Net2
 
 
 
-        protected override void RunningSilent(object sender, object eventArgs)
+        public override void RunningSilent(object sender, object eventArgs)
         {
             // Relies on the scan button being first in ButtonList.
             ButtonList[0].Clicked();

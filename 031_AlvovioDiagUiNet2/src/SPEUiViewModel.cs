@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Alvovio.Diag.Properties;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;

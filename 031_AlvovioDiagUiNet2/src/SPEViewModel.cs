@@ -5,13 +5,12 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag;
-using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Framework.Win.SMR;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 namespace Alvovio.Diag.Ui.Net2
 {

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Database.ProdScan;
+using CategoryType = Alvovio.Diag.Tables.SdProdScanTbl.CategoryType;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -66,7 +66,7 @@ namespace Alvovio.Diag.Ui.Net2
                     bool _Warn200MB = App.Current.VarList.Get<bool>("WarnAt200MB", false);
                     if (ds == DiskSpace.LessThan200 && !_Warn200MB)
                     {
-                        string x = LtString.Format("Warn200MB_LT",
+                        string x = LtStringEx.Format("Warn200MB_LT",
                             new Object[] { "Alvovio Diagnostic Tool" });
                         DialogResult mb = SdMessageBox.Show(x, LtStringEx.Translate("Warning_LT"),
                             MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Ui.Net2
                             ScriptEngine.Current.Cancel();
                             using (Db db = App.Current.Sdb.OpenDb())
                             {
-                                DbVar.Set<string>(db, "ScanCancelationReason", "Disk Space is less than 200 MB");
+                                DbVar.Set<string>(db, "ScanCancelationReason", "Disk Space is less than 200 MB", new ObjectName(this));
                             }
                         }
                         // Set whichever answer was given, so a later LessThan200 report does not
@@ -84,7 +84,7 @@ namespace Alvovio.Diag.Ui.Net2
                     }
                     else if (ds == DiskSpace.LessThan100)
                     {
-                        string x = LtString.Format("Error100MB_LT",
+                        string x = LtStringEx.Format("Error100MB_LT",
                             new Object[] { "Alvovio Diagnostic Tool" });
                         DialogResult mb = SdMessageBox.Show(x,
                             LtStringEx.Translate("RequiresAttention_LT"),
@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Ui.Net2
                         ScriptEngine.Current.Cancel();
                         using (Db db = App.Current.Sdb.OpenDb())
                         {
-                            DbVar.Set<string>(db, "ScanCancelationReason", "Disk Space is less than 100 MB");
+                            DbVar.Set<string>(db, "ScanCancelationReason", "Disk Space is less than 100 MB", new ObjectName(this));
                         }
                     }
                 }
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Ui.Net2
                 AddButton(db, CategoryType.Alert);
             }
 
-            SymHelpUi2.Current.AddButton(SymHelp.Button.Continue);
+            BrileRoUi2.Current.AddButton(AppUi.Button.Continue);
             lock (this)
             {
                 Canceled = true;
@@ -146,11 +146,11 @@ namespace Alvovio.Diag.Ui.Net2
             {
                 if (category == CategoryType.Alert)
                 {
-                    SymHelpUi2.Current.AddButton(SymHelp.Button.AlvovioTechnicalSupport);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.AlvovioTechnicalSupport);
                 }
                 else
                 {
-                    SymHelpUi2.Current.AddButton(SymHelp.Button.AwaitingAssistance);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.AwaitingAssistance);
                 }
             }
         }

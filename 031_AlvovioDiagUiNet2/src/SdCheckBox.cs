@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 
 namespace Alvovio.Diag.Ui.Net2
 {

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.MovedToApp;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net2
@@ -10,7 +11,7 @@ namespace Alvovio.Diag.Ui.Net2
     /// </summary>
     internal class SdLabel : System.Windows.Forms.Label
     {
-        internal Alvovio.Diag.Framework.LtString _LtString;
+        internal LtString _LtString;
         public Product Product { get; private set; }
 
         /// <summary>
@@ -20,13 +21,13 @@ namespace Alvovio.Diag.Ui.Net2
 
         internal SdLabel()
         {
-            _LtString = new Alvovio.Diag.Framework.LtString("SdLable");
+            _LtString = new LtString("SdLable");
             this.Margin = new Padding(0);
             Init();
         }
         internal SdLabel(string text)
         {
-            _LtString = new Alvovio.Diag.Framework.LtString(text);
+            _LtString = new LtString(text);
             this.Margin = new Padding(0);
             Init();
         }

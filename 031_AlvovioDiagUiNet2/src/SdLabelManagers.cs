@@ -3,8 +3,6 @@
 
 using Alvovio;
 using Alvovio.Diag;
-using Alvovio.Diag.Analysis;
-using Alvovio.Diag.Analysis.Tables;
 using Alvovio.Diag.Tables;
 using System.Windows.Forms;
 

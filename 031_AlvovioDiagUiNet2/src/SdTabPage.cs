@@ -2,7 +2,6 @@
 
 
 using System.Windows.Forms;
-using Alvovio.Diag.Analysis.Tables;
 using Alvovio.Diag.Tables;
 
 #endregion

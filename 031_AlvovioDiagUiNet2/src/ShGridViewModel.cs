@@ -1,5 +1,5 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Language;
+using static Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Grid;
 using System.Windows.Forms;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Database;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net2

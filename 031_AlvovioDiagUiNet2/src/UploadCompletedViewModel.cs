@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Alvovio.Diag.Drawing;
 using Alvovio.Diag.Ui.Net2.Dialog.UploadCompleted;
 
 namespace Alvovio.Diag.Ui.Net2

@@ -1,7 +1,6 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Tools;
-using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Util;
+using static Alvovio.Diag.Framework.Language;
+using FinalResultType = Alvovio.Diag.Ui.GlobalSmr.FinalResultType;
 
 #region HighlanderChange
 namespace Alvovio.Diag.Ui.Net2
@@ -57,16 +56,16 @@ namespace Alvovio.Diag.Ui.Net2
                 case FinalResultType.eManual:
                 case FinalResultType.eFailed:
 
-                    SymHelpUi2.Current.AddButton(AppUi.Button.eToolUi);
-                    SymHelpUi2.Current.AddButton(AppUi.Button.eMain);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.eToolUi);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.eMain);
                     // For eFailed the Main button is also clicked at once, so the user lands on
                     // the main menu; eManual leaves both buttons for the user to choose.
-                    if (ret1 == FinalResultType.eFailed) SymHelpUi2.Current.MenuButtons.OnButtonClick(AppUi.Button.eMain.ToString(), null);
+                    if (ret1 == FinalResultType.eFailed) BrileRoUi2.Current.MenuButtons.OnButtonClick(AppUi.Button.eMain.ToString(), null);
                     break;
                 case FinalResultType.eContinue:
 
-                    SymHelpUi2.Current.AddButton(AppUi.Button.eResultsUi);
-                    SymHelpUi2.Current.AddButton(AppUi.Button.eMain);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.eResultsUi);
+                    BrileRoUi2.Current.AddButton(AppUi.Button.eMain);
                     break;
                 case FinalResultType.eRestart:
                     AppUi.Current.Shutdown();

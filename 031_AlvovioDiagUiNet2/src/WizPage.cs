@@ -80,10 +80,10 @@ using System.ComponentModel;
             DataGridView.Columns.Add(ScanColumn);
 
             var DebugLevelColumn = new DataGridViewComboBoxColumn();
-            DebugLevelColumn.DataPropertyName = "DebugStr";
+            DebugLevelColumn.DataPropertyName = "Debug";
             DebugLevelColumn.HeaderText = "Debug";
-            // Values are matched by Name, so a bound DebugStr must equal one of those names.
-            DebugLevelColumn.DataSource = SimpleDebugStr.Create();
+            // Values are matched by Name, so a bound Debug must equal one of those names.
+            DebugLevelColumn.DataSource = SimpleDebug.Create();
             DebugLevelColumn.DisplayMember = "Name";
             DebugLevelColumn.ValueMember = "Name";
             DebugLevelColumn.SortMode = DataGridViewColumnSortMode.Automatic;
@@ -102,7 +102,7 @@ using System.ComponentModel;
             DataGridView.Columns.Add(SettingsLinkColumn);
 
             var NameColumn = new DataGridViewTextBoxColumn();
-            NameColumn.DataPropertyName = "DisplayName";
+            NameColumn.DataPropertyName = "ProductName";
             NameColumn.HeaderText = "Product";
             // Fill lets the product name take the width left by the other columns.
             NameColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
@@ -132,7 +132,7 @@ using System.ComponentModel;
         }
     }
 
-    public class SaveViewModel : WizPageViewModel<Save>
+    public class SaveViewModel : WizPageViewModel<Save>, ISaveViewModel
     {
         public override string DisplayName { get { return @"Save"; } }
         public override string Title { get { return @"Save the Report"; } }
@@ -143,8 +143,8 @@ using System.ComponentModel;
         public override bool IsBackEnabled { get { return false; } }
 
         // Control
-        internal Label SaveFileName { get; set; }
-        internal TextBox DestFolder { get; set; }
+        public Label SaveFileName { get; set; }
+        public TextBox DestFolder { get; set; }
 
         internal SaveViewModel()
         {
@@ -157,12 +157,12 @@ using System.ComponentModel;
             SaveFileName.Text = Alvovio.Diag.Framework.App.Current.GetSaveFilename();
         }
 
-        internal void Save()
+        public void Save()
         {
         }
 
 
-        internal void ButtonBrowseClicked()
+        public void ButtonBrowseClicked()
         {
             string folder = SdFolderBrowserDialog.ShowDialog();
             // A cancelled dialog returns null or empty, leaving the previous folder in place.

@@ -1,11 +1,6 @@
-using Alvovio.Diag.Framework.Controls;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Extensibility;
-using Alvovio.Diag.ScriptEngine;
-using Alvovio.Diag.ScriptEngine.Plugins;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Alvovio.Diag.Logging;
 
 namespace Alvovio.Diag.Ui.Net2
 {
@@ -77,7 +72,7 @@ namespace Alvovio.Diag.Ui.Net2
 
         void bw_DoWork(object sender, DoWorkEventArgs e)
         {
-            (PelvetroHelp.Current as App).InitAppInBackground();
+            (App.Current as App).InitAppInBackground();
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Alvovio.Diag.Framework.Controls;
 
 namespace Alvovio.Diag.Ui.Net2
 {

@@ -163,9 +163,10 @@ namespace Alvovio.Diag.Ui
 
         public void Add(MenuButton menuButton)
         {
-            // Throws if a button with the same key is already present, and nothing is added to the
-            // list.
-            _MenuButtonDictionary.Add(menuButton.Button.ToString(), menuButton);
+            // Keyed on Name, the key IsPresent and OnButtonClick look for: the enum text for a
+            // button made with its enum, the given name otherwise. Throws if a button with the
+            // same key is already present, and nothing is added to the list.
+            _MenuButtonDictionary.Add(menuButton.Name, menuButton);
 
             int position = 0;
             bool added = false;

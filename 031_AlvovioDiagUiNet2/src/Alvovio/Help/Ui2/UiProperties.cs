@@ -1,12 +1,5 @@
 using System.Windows.Forms;
 
-using Alvovio.Help.Ui;
-using Alvovio.Help.App;
-using Alvovio.Help.Db;
-using Alvovio.Help.Interfaces;
-using Alvovio.Help.Script;
-using Alvovio.Help.Smr.Ui;
-using Alvovio.Help.Tables;
 
 namespace Alvovio.Help.Ui2
 {
