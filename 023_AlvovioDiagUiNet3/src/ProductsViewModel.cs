@@ -127,9 +127,9 @@ namespace Alvovio.Diag.Ui.Net3
                 SetTranslation(dbLang, InstalledList);
                 SetTranslation(dbLang, DisplayedList);
             }
-            // Labels come from a separate label text context, opened after the product language
-            // handle is closed.
-            using (DbLang dbLang = App.Current.OpenDbLang(new ObjectName(), App.TranslationContext.LabelText))
+            // Labels are read in the app's current language (App.OpenDbLang), opened after the
+            // product language handle is closed.
+            using (DbLang dbLang = App.Current.OpenDbLang(new ObjectName()))
             {
                 SetTextForProperty(dbLang, "ProductsStr", "Products_LT");
                 SetTextForProperty(dbLang, "ProductCloseExpanderStr", "CloseProducts_LT");

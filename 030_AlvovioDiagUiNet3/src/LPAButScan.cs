@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         public override string ImageSource
         {
-            get { return @"/CalsaNo;component/Images/Scan.jpg"; }
+            get { return @"/AlvovioDiagUiNet3;component/Images/Scan.jpg"; }
         }
 
         public override string Info

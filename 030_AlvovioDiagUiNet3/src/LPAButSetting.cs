@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         public override string ImageSource
         {
-            get { return @"/CalsaNo;component/Images/Setting.jpg"; }
+            get { return @"/AlvovioDiagUiNet3;component/Images/Setting.jpg"; }
         }
 
         public override string Info

@@ -8,7 +8,7 @@ namespace Alvovio.Diag.Ui.Net3
     /// </summary>
     public class SymHelpUi3 : AppUi3
     {
-        public const string ImageFolder = @"/CalsaNo;component/Images/";
+        public const string ImageFolder = @"/AlvovioDiagUiNet3;component/Images/";
 
         /// <summary>
         /// Built in the static constructor so AppUi.Current is set as soon as any member of

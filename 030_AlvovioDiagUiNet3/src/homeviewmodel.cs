@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Ui.Net3
             this.Loaded += new ViewModelEventHandler(HomeViewModel_Loaded);
 
             // Menu button 0 in Home mode, with colour and gray icons.
-            _MenuButton = new MenuButton(this, 0, AppUi.Button.Home, AppUi.Button.Home.ToString(), "/CalsaNo;component/Images/Home_reflective_24.png", "/CalsaNo;component/Images/Home_reflective_24_gray.png");
+            _MenuButton = new MenuButton(this, 0, AppUi.Button.Home, AppUi.Button.Home.ToString(), "/AlvovioDiagUiNet3;component/Images/Home_reflective_24.png", "/AlvovioDiagUiNet3;component/Images/Home_reflective_24_gray.png");
             _MenuButton.Mode = FilterProductEventArgs.ModeType.Home;
         }
 

@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Ui.Net3
             Loaded += this.SaveViewModel_Loaded;
             Unloaded += this.SaveViewModel_Unloaded;
 
-            new MenuButton(this, (int)AppUi.Button.Save, AppUi.Button.Save, AppUi.Button.Save.ToString(), "/SymDiagUi3;component/Images/Home_reflective_24.png", "/SymDiagUi3;component/Images/Home_reflective_24_gray.png");
+            new MenuButton(this, (int)AppUi.Button.Save, AppUi.Button.Save, AppUi.Button.Save.ToString(), "/AlvovioDiagUiNet3;component/Images/Home_reflective_24.png", "/AlvovioDiagUiNet3;component/Images/Home_reflective_24_gray.png");
 
         }
 

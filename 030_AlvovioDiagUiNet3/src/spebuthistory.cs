@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             get
             {
-                return ("/CalsaNo;component/Images/History.jpg");
+                return ("/AlvovioDiagUiNet3;component/Images/History.jpg");
             }
         }
 

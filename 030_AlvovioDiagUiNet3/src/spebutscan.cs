@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             get
             {
-                return ("/CalsaNo;component/Images/Scan.jpg");
+                return ("/AlvovioDiagUiNet3;component/Images/Scan.jpg");
             }
         }
 

@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             get
             {
-                return ("/CalsaNo;component/Images/Setting.jpg");
+                return ("/AlvovioDiagUiNet3;component/Images/Setting.jpg");
             }
         }
 

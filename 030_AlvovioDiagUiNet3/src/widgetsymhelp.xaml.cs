@@ -82,11 +82,11 @@ namespace Alvovio.Diag.Ui.Net3
                     List<SymHelpLink> links = new List<SymHelpLink>(zul);
                     var all_products = "AllProducts_LT";
 
-                    using (var dbLang = App.Current.OpenDbLang(new ObjectName(), App.TranslationContext.Resource))
+                    using (var dbLang = App.Current.OpenDbLang(new ObjectName()))
                     {
-                        // The "all products" label is translated from the resource language
-                        // database, while product names below use the database's own language
-                        // table.
+                        // The "all products" label is read through the app's language handle
+                        // (App.OpenDbLang), while product names below use the database's own
+                        // handle.
                         all_products = dbLang.Text(all_products, App.Current.Iso);
                     }
 
