@@ -1,0 +1,23 @@
+#!/bin/sh
+# Builds the native stand-ins for the Windows DLLs that AlvovioDiag.dll calls (see the top of each
+# .c file for what it stands in for) into the folder given as $1 (default: bin/ beside this script).
+# Needs gcc and, for the ST_7z.dll stand-in, libarchive-dev (Debian: apt-get install gcc libarchive-dev).
+# The project's build runs this on non-Windows systems; AlvovioDiag.dll.config maps the DLL names
+# to these libraries.
+set -e
+here=$(cd "$(dirname "$0")" && pwd)
+out=${1:-$here/bin}
+mkdir -p "$out"
+cc=${CC:-gcc}
+cflags="-shared -fPIC -O2 -Wall"
+
+if ! echo '#include <archive.h>' | "$cc" -E -x c - >/dev/null 2>&1; then
+	echo "stubs/native/build.sh: error: archive.h not found; install libarchive-dev (apt-get install libarchive-dev)" >&2
+	exit 1
+fi
+
+$cc $cflags -o "$out/libstubkernel32.so" "$here/stubkernel32.c" -ldl -lpthread
+$cc $cflags -o "$out/libstubversion.so" "$here/stubversion.c"
+$cc $cflags -o "$out/libstubsfc.so" "$here/stubsfc.c" -lpthread
+$cc $cflags -o "$out/libstubshell32.so" "$here/stubshell32.c"
+$cc $cflags -o "$out/libstub7z.so" "$here/stub7z.c" -larchive -lpthread
