@@ -336,13 +336,14 @@ namespace Alvovio.Diag.Framework
 
         /// <summary>
         /// The KB id is ShortName plus the last dot-separated part of RptSource. For example
-        /// ShortName "Prod" and RptSource "a.b.Check" give "Prod.Check". Split always returns at
-        /// least one element, so the last index is valid.
+        /// ShortName "Prod" and RptSource "a.b.Check" give "Prod.Check". A reporter whose script
+        /// sets no RptSource uses its Source name. Split always returns at least one element, so
+        /// the last index is valid.
         /// </summary>
         private string CreateKbId()
         {
             string name = string.Empty;
-            string[] std = RptSource.Split('.');
+            string[] std = (RptSource ?? Source.Name).Split('.');
             name = std.Length != 0 ? std[std.Length - 1] : std[0];
             return ShortName + "." + name;
         }

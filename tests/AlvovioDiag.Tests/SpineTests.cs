@@ -16,12 +16,20 @@ namespace Alvovio.Diag.Tests
 			File.Copy(Path.Combine(binDir, "Sdb.SdDb"), Path.Combine(ExecutionDir, "Sdb.SdDb"));
 		}
 
-		static readonly Lazy<TestApp> _Started = new Lazy<TestApp>(() =>
+		static string _LastNew;
+
+		/// <summary>A started app of its own (it becomes App.Current), with a fresh session database.</summary>
+		public static TestApp New()
 		{
+			// The session database is named after the machine and the second it was made in.
+			while (DateTime.Now.ToString("yyyyMMddHHmmss") == _LastNew) System.Threading.Thread.Sleep(50);
+			_LastNew = DateTime.Now.ToString("yyyyMMddHHmmss");
 			TestApp app = new TestApp();
 			app.InitAppInBackground();
 			return app;
-		});
+		}
+
+		static readonly Lazy<TestApp> _Started = new Lazy<TestApp>(New);
 
 		/// <summary>The app the tests share, started once with its session database (one per second can be made).</summary>
 		public static TestApp Started()

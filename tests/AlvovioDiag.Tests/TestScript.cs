@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Xaml;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
+
+namespace Alvovio.Diag.Tests
+{
+	/// <summary>Runs script XAML the way ScriptFile runs an embedded script: collectors, then formatters, then reporters.</summary>
+	static class TestScript
+	{
+		const string Namespaces = "xmlns='clr-namespace:Alvovio.Diag.Framework;assembly=AlvovioDiag' " +
+			"xmlns:os='clr-namespace:Alvovio.Diag.Os;assembly=AlvovioDiag' xmlns:p='clr-namespace:Alvovio.Diag.Products;assembly=AlvovioDiag'";
+
+		public static Script Run(string body, string product = "MsftOs")
+		{
+			Script script = (Script)XamlServices.Parse("<Script " + Namespaces + ">" + body + "</Script>");
+			script.Run(null, "Tests.Scripts.Test.xaml", product, product, SdGuid.Guid());
+			return script;
+		}
+
+		/// <summary>Final status of the command whose source name starts with source.</summary>
+		public static SdCmdTbl.Status CmdStatus(Db db, string source)
+		{
+			Sql<SdCmdTbl> sql = new Sql<SdCmdTbl>(db);
+			sql.AddField(SdCmdTbl.RunStatusI);
+			sql.Where.And(SdCmdTbl.Source_LTH, SqlWhere.Operator.Like, source + "%");
+			return (SdCmdTbl.Status)sql.ExecuteScalar<int>();
+		}
+
+		/// <summary>Points the stand-in's drive C: at a fresh folder and writes the files (Windows paths) into it.</summary>
+		public static string DriveC(params string[] pathsAndContents)
+		{
+			string root = Path.Combine(Path.GetTempPath(), "alvdiag-c-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("STUBS_DRIVE_C", root);
+			for (int i = 0; i < pathsAndContents.Length; i += 2)
+			{
+				string file = Path.Combine(root, pathsAndContents[i].Substring(3).Replace('\\', '/'));
+				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				File.WriteAllText(file, pathsAndContents[i + 1]);
+			}
+			return root;
+		}
+	}
+}
