@@ -62,6 +62,20 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>
+        /// What translated texts are for: the window (Gui, LabelText), data the tool writes out
+        /// (DataOutput), texts of the resources (Resource). All read the one language table of the
+        /// session database, in the current language.
+        /// </summary>
+        public enum TranslationContext
+        {
+            Default,
+            Gui,
+            DataOutput,
+            LabelText,
+            Resource,
+        }
+
+        /// <summary>
         /// Template of the session database in ExecutionDir, made by CreateDb from the table classes
         /// </summary>
         const string SdbTemplate = "Sdb.SdDb";
@@ -246,6 +260,24 @@ namespace Alvovio.Diag.Framework
             DbLang dbLang = Sdb.OpenDbLang(source ?? new ObjectName());
             dbLang.IsoLang = Iso;
             return dbLang;
+        }
+
+        /// <summary>
+        /// Opens the session database for language lookups in the current language, for texts of
+        /// the given context
+        /// </summary>
+        public DbLang OpenDbLang(ObjectName source, TranslationContext context)
+        {
+            return OpenDbLang(source);
+        }
+
+        /// <summary>
+        /// Opens the session database for language lookups in the current language, for texts of
+        /// the given context
+        /// </summary>
+        public DbLang OpenDbLang(TranslationContext context)
+        {
+            return OpenDbLang(null, context);
         }
 
         /// <summary>

@@ -22,6 +22,16 @@ namespace Alvovio.Diag.Framework {
         public delegate void DoneEventHandler();
         public event DoneEventHandler Done;
 
+        /// <summary>
+        /// Free space on the drive the scan writes to (the private temp folder, which holds the
+        /// session database and the collected files) is low; raised on the scan's thread before a
+        /// script file runs. A handler may Cancel the scan.
+        /// </summary>
+        public delegate void DiskSpaceErrorHandler(DiskSpace diskSpace);
+        public event DiskSpaceErrorHandler DiskError;
+
+        private const long BytesPerMB = 1024 * 1024;
+
         private ScriptEngine() {
             // Without this flag CancelAsync throws InvalidOperationException, so Cancel depends on
             // it.
@@ -184,6 +194,7 @@ namespace Alvovio.Diag.Framework {
         void RunScriptFile(BackgroundWorker worker, Db db, SdProdScriptFile script_file) {
             script_file.ResourceFile = System.IO.Path.Combine(App.Current.ExecutionDir, script_file.ResourceFile);
             UpdateProgress(script_file.ResourceName);
+            CheckDiskSpace();
             // Checked before and after the script, so a cancel asked for during a long script
             // stops the loop at the next file.
             CheckForCancel();
@@ -191,6 +202,25 @@ namespace Alvovio.Diag.Framework {
             new ScriptFile(script_file, script_file.GetProductShortName(db)).Run(worker, this.ScanGuid);
 
             CheckForCancel();
+        }
+
+        /// <summary>
+        /// Below 100 MB free DiskError reports LessThan100, below 200 MB LessThan200. A drive whose
+        /// free space cannot be read is not reported.
+        /// </summary>
+        void CheckDiskSpace() {
+            if (DiskError == null)
+                return;
+            long freeMB;
+            try {
+                freeMB = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(App.Current.PrivateTempDir)).AvailableFreeSpace / BytesPerMB;
+            } catch (Exception) {
+                return;
+            }
+            if (freeMB < 100)
+                DiskError(DiskSpace.LessThan100);
+            else if (freeMB < 200)
+                DiskError(DiskSpace.LessThan200);
         }
 
         void UpdateProgress(string script_filename) {

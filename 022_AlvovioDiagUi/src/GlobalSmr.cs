@@ -51,6 +51,24 @@ namespace Alvovio.Diag.Ui
             AbortedByUser = Canceled,
             Abort = Canceled,
             ScanCanceled = Canceled,
+            RUN = NoReport,
+            Ready = NoReport,
+            eManual = NoReport,
+            UserCanceled = Canceled,
+            Abnormal = Canceled,
+            Exception = Canceled,
+            eFailed = Canceled,
+            Found = ReportLp,
+            NotFound = ReportLp,
+            Running = ReportLp,
+            eContinue = ReportLp,
+            RESTART = RebootRootKit,
+            PsdOnly = RebootRootKit,
+            Wait = RebootRootKit,
+            eManualRestart = RebootRootKit,
+            REBOOT = RebootRemove,
+            Reboot = RebootRemove,
+            eRestart = RebootRemove,
         }
         private SmrConfiguration _SmrConfiguration;
         private SmrProgramList _SmrProgramList;
@@ -132,11 +150,13 @@ namespace Alvovio.Diag.Ui
         {
             SmrConfiguration = new SmrConfiguration(machineId);
             SmrConfiguration.ExcludeClass3Signed = false;
-            if (SmrSetting.ScanRootKit)
+            if (SmrSetting.ScanRootKit || SmrSetting.UseRootKitResults)
             {
-                // Boot-time rootkit detection also turns on the reboot option in the UI.
+                // Boot-time rootkit detection also turns on the reboot option in the UI, unless
+                // this scan reads the results of the boot that already happened.
                 SmrConfiguration.RootkitDetectionMode = RootkitDetectionMode.Boot;
-                AppUi.Current.EnableReboot(AppUi.RebootType.SpeRootKit, true);
+                if (!SmrSetting.UseRootKitResults)
+                    AppUi.Current.EnableReboot(AppUi.RebootType.SpeRootKit, true);
             }
 
             if (SmrSetting.UseAuthentication)

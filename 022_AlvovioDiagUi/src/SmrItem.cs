@@ -62,6 +62,15 @@ namespace Alvovio.Diag.Ui
 
         public virtual RecommendType Recommend { get; set; }
 
+        /// <summary>
+        /// What the program changed besides its file (registry keys and values, boot records), as
+        /// the detail view lists them. Items whose scan keeps no side effects have none.
+        /// </summary>
+        public virtual IList<Tables.SmrSideEffect> SideEffects
+        {
+            get { return new List<Tables.SmrSideEffect>(); }
+        }
+
         protected void SetSmrRep(long fileId)
         {
             using (Db db = App.Current.Sdb.OpenDb(new ObjectName()))

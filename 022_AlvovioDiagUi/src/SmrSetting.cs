@@ -40,6 +40,11 @@ namespace Alvovio.Diag.Ui
     public string UserName { get; set; }
     public string Password { get; set; }
     public bool ScanRootKit { get; set; }
+    /// <summary>
+    /// Set for the scan that runs after the reboot of a rootkit scan: the engine reads the boot-time
+    /// rootkit results, and no further reboot is asked for.
+    /// </summary>
+    public bool UseRootKitResults { get; set; }
     #endregion
 
     #region constructors

@@ -32,6 +32,21 @@ namespace Alvovio.Diag.Ui
     public override SmrLpFileTbl.StatusType Status { get { return _SmrFile.Status; } }
     public override string Type { get { return _SmrFile.SmrType.ToString(); } }
     /// <summary>
+    /// The side effects SpeSave wrote for this program's row.
+    /// </summary>
+    public override System.Collections.Generic.IList<Tables.SmrSideEffect> SideEffects
+    {
+      get
+      {
+        using (Db db = App.Current.Sdb.OpenDb(new ObjectName()))
+        {
+          SqlWhere where = new SqlWhere();
+          where.And(SmrSideEffectTbl.SmrFileIdFK, SqlWhere.Operator.Equal, _SmrFile.RowId);
+          return new System.Collections.Generic.List<Tables.SmrSideEffect>(Tables.SmrSideEffect.LookupList(db, where));
+        }
+      }
+    }
+    /// <summary>
     /// Recommend is worked out from the status on every read; assignments are ignored.
     /// </summary>
     public override RecommendType Recommend

@@ -71,6 +71,27 @@ namespace Alvovio.Diag.Ui
         Sql.TransactionEnd(primaryDb);
       }
     }
+
+    /// <summary>
+    /// Saves the programs as above, and with them which definitions the scan used: their state
+    /// (default, current or not current), build date and sequence number. The definitions are
+    /// disposed.
+    /// </summary>
+    public void Save(SmrProgramList smrProgramList, Smr.DefStatusType defStatus, SmrDefinitions definitions)
+    {
+      Save(smrProgramList);
+      ObjectName objectName = new ObjectName();
+      using (definitions)
+      using (Db primaryDb = App.Current.Sdb.OpenDb(objectName))
+      {
+        DbVar.Set<string>(primaryDb, "SpeDefStatus", defStatus.ToString(), objectName);
+        if (definitions != null)
+        {
+          DbVar.Set<string>(primaryDb, "SpeDefBuildDate", definitions.BuildDate.ToShortDateString(), objectName);
+          DbVar.Set<int>(primaryDb, "SpeDefSequenceNumber", definitions.SequenceNumber, objectName);
+        }
+      }
+    }
     #endregion
 
     #region SetHashAndRep

@@ -67,6 +67,19 @@ namespace Alvovio.Diag.Ui
         }
 
         /// <summary>
+        /// Read from the engine, with the type named as SpeSave stores it; the rows are not saved.
+        /// </summary>
+        public override System.Collections.Generic.IList<Tables.SmrSideEffect> SideEffects {
+            get {
+                var sideEffects = new System.Collections.Generic.List<Tables.SmrSideEffect>();
+                foreach (Framework.Win.SMR.SmrSideEffect sideEffect in SmrProgram.GetSideEffects()) {
+                    sideEffects.Add(new Tables.SmrSideEffect(0, sideEffect.Target, sideEffect.Type.ToString()));
+                }
+                return sideEffects;
+            }
+        }
+
+        /// <summary>
         /// Status and location ability are fixed here, so SmrProgram must be non-null and already
         /// populated when the item is built.
         /// </summary>

@@ -94,4 +94,30 @@ namespace Alvovio.Diag.Ui.Net2
             }
         }
     }
+    /// <summary>
+    /// Translation of texts held as plain strings (language keys, or texts that are no key and
+    /// stay as they are), as LtString translates its Id.
+    /// </summary>
+    public static class LtStringExtensions
+    {
+        /// <summary>
+        /// The text in the language dbLang is open for.
+        /// </summary>
+        public static string Translate(this string text, DbLang dbLang)
+        {
+            return LtStringEx.Translate(text, dbLang.IsoLang, dbLang);
+        }
+
+        /// <summary>
+        /// The text in the language isoLang; with no language or no database the text as it is.
+        /// </summary>
+        public static string SetTranslation(this string text, string isoLang, DbLang dbLang)
+        {
+            if (isoLang == null || dbLang == null)
+            {
+                return text;
+            }
+            return LtStringEx.Translate(text, isoLang, dbLang);
+        }
+    }
 }

@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Ui.Net2
                     var system = SdSystem.Lookup(db, App.Current.ExecutionDir);
 
                     LtStringEx ltStringEx = new LtStringEx("SMRNotSupported_LT", system.Name);
-                    using (var dbLang = App.Current.OpenDbLang(TranslationContext.Gui))
+                    using (var dbLang = App.Current.OpenDbLang(App.TranslationContext.Gui))
                     {
                         ltStringEx.SetTranslation(App.Current.Iso, dbLang);
                         AddNotification(ltStringEx.Text, row++);

@@ -357,7 +357,7 @@ namespace  Alvovio.Diag.Ui.Net2
             // The prompt is resolved while the language database is open, because its Text is read
             // only after the using block has disposed it.
             LtString SelectFolderCopyToStr = null;
-            using (DbLang lang = App.Current.OpenDbLang(TranslationContext.DataOutput))
+            using (DbLang lang = App.Current.OpenDbLang(App.TranslationContext.DataOutput))
             {
                 SelectFolderCopyToStr = new LtString("SelectFolderCopiedTo_LT", App.Current.Iso, lang);
             }

@@ -64,7 +64,7 @@ namespace Alvovio.Diag.Ui.Net2
             string iso = App.Current.Iso;
             // All translation happens inside this block, so the helpers below must only run while
             // this DbLang is open.
-            using (DbLang dbLang = App.Current.OpenDbLang(TranslationContext.Default))
+            using (DbLang dbLang = App.Current.OpenDbLang(App.TranslationContext.Default))
             {
                 TableLayoutPanel infoTable = CreateInnerTable(2);
 				AddFileInfoTable(infoTable, dbLang, iso);
@@ -222,7 +222,7 @@ namespace Alvovio.Diag.Ui.Net2
         {
             var font = new System.Drawing.Font("Verdana", 8.0F);
             int col = 0;
-            table.Controls.Add(new Label() { Font = font, Dock = DockStyle.Fill, AutoSize = true, Text = effect.SideEffect}, col++, row);
+            table.Controls.Add(new Label() { Font = font, Dock = DockStyle.Fill, AutoSize = true, Text = effect.Type}, col++, row);
             table.Controls.Add(new Label() { Font = font, Dock = DockStyle.Fill, AutoSize = true, Text = effect.Target }, col++, row);
         }
     }

@@ -550,6 +550,18 @@ namespace Alvovio.Diag.Framework.WinApi {
         }
 
 
+        /// <summary>
+        /// Opens Explorer on the folder of the file, with the file selected, as the non-elevated
+        /// user. In the native view a 32-bit program on a 64-bit OS starts it without WOW64 file
+        /// system redirection.
+        /// </summary>
+        /// <returns>False if Explorer could not be started.</returns>
+        public static bool ShowInExplorer(string path, SystemView view) {
+            using (new DisableWow64(Win.StRegEnum.Is64Bit(view))) {
+                return Process.LaunchNonElevated("explorer.exe", "/select," + QuoteForCommandLine(path));
+            }
+        }
+
         public static string QuoteForCommandLine(string[] arguments) {
             // Null or empty input gives null rather than an empty string.
             if (arguments == null || arguments.Length == 0) {

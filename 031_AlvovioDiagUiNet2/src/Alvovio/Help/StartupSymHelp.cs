@@ -177,10 +177,33 @@ namespace Alvovio.Help
             {
                 using (Db db = SymHelp.Current.Sdb.OpenDb(new ObjectName(this)))
                 {
-                    FlowDoc3.UpdateEmptyDocs(db);
+                    // The documents are WPF flow documents: where WPF cannot be loaded (Mono has
+                    // none) they stay empty, the failure is logged and the start goes on.
+                    try
+                    {
+                        UpdateEmptyDocs(db);
+                    }
+                    catch (TypeLoadException ex)
+                    {
+                        DbLog.Entry(db, DbLog.EntryType.Exception, new ObjectName(this), "Report documents not filled: " + ex.Message);
+                    }
+                    catch (System.IO.FileNotFoundException ex)
+                    {
+                        DbLog.Entry(db, DbLog.EntryType.Exception, new ObjectName(this), "Report documents not filled: " + ex.Message);
+                    }
                 }
             }
             Report(worker, AppPlugins.MessageType.Loaded, 2);
+        }
+
+        /// <summary>
+        /// Fills the report documents the plugins left empty. Kept apart so that a WPF assembly
+        /// that cannot be loaded fails at this call, where DoInitialDataCollection catches it.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void UpdateEmptyDocs(Db db)
+        {
+            FlowDoc3.UpdateEmptyDocs(db);
         }
 
         /// <summary>
