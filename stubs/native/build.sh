@@ -16,8 +16,9 @@ if ! echo '#include <archive.h>' | "$cc" -E -x c - >/dev/null 2>&1; then
 	exit 1
 fi
 
-$cc $cflags -o "$out/libstubkernel32.so" "$here/stubkernel32.c" -ldl -lpthread
+$cc $cflags -o "$out/libstubkernel32.so" "$here/stubkernel32.c" "$here/kernel32ver.c" -ldl -lpthread
 $cc $cflags -o "$out/libstubversion.so" "$here/stubversion.c"
 $cc $cflags -o "$out/libstubsfc.so" "$here/stubsfc.c" -lpthread
 $cc $cflags -o "$out/libstubshell32.so" "$here/stubshell32.c"
 $cc $cflags -o "$out/libstub7z.so" "$here/stub7z.c" -larchive -lpthread
+$cc $cflags -o "$out/libstubole32.so" "$here/ole32.c"
