@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Framework
 
                         // Every concrete type assignable to T is instantiated, so one assembly can
                         // yield several plug-ins.
-                        if (typeof(T).IsAssignableFrom(type))
+                        if (typeof(T).IsAssignableFrom(type) && !type.IsAbstract)
                         {
 
                             try

@@ -17,6 +17,7 @@ namespace Alvovio.Diag.Tests
 		}
 
 		static string _LastNew;
+		static readonly System.Collections.Generic.List<TestApp> _All = new System.Collections.Generic.List<TestApp>();
 
 		/// <summary>A started app of its own (it becomes App.Current), with a fresh session database.</summary>
 		public static TestApp New()
@@ -26,6 +27,7 @@ namespace Alvovio.Diag.Tests
 			_LastNew = DateTime.Now.ToString("yyyyMMddHHmmss");
 			TestApp app = new TestApp();
 			app.InitAppInBackground();
+			_All.Add(app);
 			return app;
 		}
 

@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Tests
 		[Fact]
 		public void RebootSchedulesTheRelaunchThatTheSessionReopensFrom()
 		{
-			TestApp app = TestApp.Started();
+			TestApp app = TestApp.New();
 			string sdb = App.Current.Sdb.FileNameInTemp;
 
 			Assert.True(SdRebooter.DoReboot("/opt/alvovio/AlvovioDiagUiNet2.exe", sdb));
