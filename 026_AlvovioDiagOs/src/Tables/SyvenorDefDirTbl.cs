@@ -24,7 +24,8 @@ namespace Alvovio.Diag.Tables
         /// <summary>
         /// Where the directory was found: the current or the prior definitions of the product, a
         /// folder listed in usage.dat, an installer, a distribution folder, or one gathered for
-        /// support. Current and LastDefs are the names the readers use.
+        /// support. Current and LastDefs are the names the readers use; CurDefs and LastDefs are
+        /// the keys of definfo.dat, which HawkingDef parses by these names.
         /// </summary>
         public enum Type
         {
@@ -36,6 +37,7 @@ namespace Alvovio.Diag.Tables
             ForSupport,
             Current = CurrentDefs,
             LastDefs = PriorDefs,
+            CurDefs = CurrentDefs,
         }
 
         public enum Fields
