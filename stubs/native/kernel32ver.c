@@ -3,11 +3,10 @@
  * makes when BeforeProductPlugins collects the operating system at start: GetVersionEx and
  * GetProductInfo. Without them the collector fails, no SdSystem row is written, and the product
  * plugins that read it (SdSystem.GetView, e.g. Syvenor.FindProduct) fail, so no product is listed.
- * Mono maps only these two functions of [DllImport("kernel32.dll")] here, through dllentry lines in
- * AlvovioDiag.dll.config; the other kernel32 calls keep their own map.
+ * Built into the kernel32.dll stand-in (libstubkernel32.so) with stubkernel32.c; AlvovioDiag.dll.config
+ * maps [DllImport("kernel32.dll")] there.
  *
- * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstubkernel32ver.so kernel32ver.c
- *         (or run ole32.sh in this folder, which builds it too)
+ * Build:  build.sh in this folder (gcc ... -o bin/libstubkernel32.so stubkernel32.c kernel32ver.c)
  *
  * What it answers: the test machine that stubs/registry describes (HKLM\SOFTWARE\Microsoft\
  * Windows NT\CurrentVersion: Windows 10 Pro, build 19045), a 64-bit workstation with no service

@@ -5,7 +5,7 @@
  * Mono maps [DllImport("ole32.dll")] here through AlvovioDiag.dll.config.
  *
  * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstubole32.so ole32.c
- *         (or run ole32.sh in this folder)
+ *         (or run build.sh in this folder)
  *
  * How it works over Linux: CoInitializeSecurity sets, once per process, the security that COM
  * uses for the process's calls. There is no COM under Mono on Linux (creating a COM object from a
