@@ -629,11 +629,14 @@ namespace Alvovio.Diag.Framework
             {
                 // Any failure, such as a missing connection or a query the provider rejects, is
                 // reported as false.
-                DbDataReader result = ExecuteReader(m_factory.GetValidTableQuery(table));                             
-
-                if (result.HasRows)
+                // The reader is disposed so its statement does not keep the file locked for writers
+                // on other connections after this Db is closed.
+                using (DbDataReader result = ExecuteReader(m_factory.GetValidTableQuery(table)))
                 {
-                    return true;
+                    if (result.HasRows)
+                    {
+                        return true;
+                    }
                 }
             }
             catch (Exception)

@@ -125,6 +125,20 @@ namespace Alvovio.Diag.Tests
 		}
 
 		[Fact]
+		public void ATableCheckLeavesTheFileWritableForOtherConnections()
+		{
+			using (TempDb t = new TempDb())
+			{
+				Assert.True(Sql.IsValidTable(t.Db, "NoteTbl"));
+				using (Db other = new Db(t.File, new ObjectName(this)))
+				{
+					Sql.ExecuteNonScalar(other, "INSERT INTO NoteTbl (Name) VALUES ('written')");
+				}
+				Assert.Equal(1L, Sql.ExecuteScalar<long>(t.Db, "SELECT COUNT(*) FROM NoteTbl"));
+			}
+		}
+
+		[Fact]
 		public void DatabaseErrorsAreReportedAsDbException()
 		{
 			using (TempDb t = new TempDb())

@@ -16,19 +16,23 @@ namespace Alvovio.Diag.Tests
 			File.Copy(Path.Combine(binDir, "Sdb.SdDb"), Path.Combine(ExecutionDir, "Sdb.SdDb"));
 		}
 
-		static string _LastNew;
-		static readonly System.Collections.Generic.List<TestApp> _All = new System.Collections.Generic.List<TestApp>();
-
 		/// <summary>A started app of its own (it becomes App.Current), with a fresh session database.</summary>
 		public static TestApp New()
 		{
-			// The session database is named after the machine and the second it was made in.
-			while (DateTime.Now.ToString("yyyyMMddHHmmss") == _LastNew) System.Threading.Thread.Sleep(50);
-			_LastNew = DateTime.Now.ToString("yyyyMMddHHmmss");
-			TestApp app = new TestApp();
-			app.InitAppInBackground();
-			_All.Add(app);
-			return app;
+			for (int attempt = 1; ; attempt++)
+			{
+				TestApp app = new TestApp();
+				try
+				{
+					app.InitAppInBackground();
+					return app;
+				}
+				catch (IOException) when (attempt < 4)
+				{
+					// The session database is named after the machine and the second it was made in.
+					System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
+				}
+			}
 		}
 
 		static readonly Lazy<TestApp> _Started = new Lazy<TestApp>(New);

@@ -10,7 +10,8 @@ namespace Alvovio.Diag.Tests
 	static class TestScript
 	{
 		const string Namespaces = "xmlns='clr-namespace:Alvovio.Diag.Framework;assembly=AlvovioDiag' " +
-			"xmlns:os='clr-namespace:Alvovio.Diag.Os;assembly=AlvovioDiag' xmlns:p='clr-namespace:Alvovio.Diag.Products;assembly=AlvovioDiag'";
+			"xmlns:os='clr-namespace:Alvovio.Diag.Os;assembly=AlvovioDiag' xmlns:p='clr-namespace:Alvovio.Diag.Products;assembly=AlvovioDiag' " +
+			"xmlns:pp='clr-namespace:Alvovio.Diag.Products;assembly=AlvovioDiagProducts'";
 
 		public static Script Run(string body, string product = "MsftOs")
 		{
