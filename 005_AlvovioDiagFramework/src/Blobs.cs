@@ -3,8 +3,9 @@ using System;
 namespace Alvovio.Diag.Framework
 {
     /// <summary>
-    /// The table Blob stores its data in (a table is named after its class): one row a blob, found by its rowid (FsFiles and the
-    /// other tables keep that rowid). Encoding_LTH holds the EncodingType name.
+    /// The table Blob stores its data in (a table is named after its class): one row a blob,
+    /// found by its rowid, which FsFiles and the other tables keep. Encoding_LTH holds the
+    /// EncodingType name.
     /// </summary>
     public class Blobs : Table
     {
