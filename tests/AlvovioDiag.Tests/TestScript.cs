@@ -42,5 +42,22 @@ namespace Alvovio.Diag.Tests
 			}
 			return root;
 		}
+
+		/// <summary>Points the stand-in's drive C: at a fresh copy of the test machine's drive (stubs/drive-c), then writes the files as DriveC does.</summary>
+		public static string StandInDriveC(params string[] pathsAndContents)
+		{
+			string root = DriveC(pathsAndContents);
+			string seed = Path.Combine(Path.GetDirectoryName(typeof(TestScript).Assembly.Location), "drive-c");
+			foreach (string file in Directory.Exists(seed) ? Directory.GetFiles(seed, "*", SearchOption.AllDirectories) : new string[0])
+			{
+				string target = Path.Combine(root, file.Substring(seed.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				if (!File.Exists(target))
+				{
+					File.Copy(file, target);
+				}
+			}
+			return root;
+		}
 	}
 }
