@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         internal void Clicked()
         {
-
+            Model.Clicked();
         }
     }
 }

@@ -100,6 +100,13 @@ namespace Alvovio.Diag.Ui.Net3
                         new SaveViewModel();
                         break;
 
+                    // The File menu's Save Report and the end of a scan lead to the save page,
+                    // which registers itself as the Save button.
+                    case AppUi.Button.Export:
+                    case AppUi.Button.Feedback:
+                        AddButton(AppUi.Button.SAVE);
+                        break;
+
                     case AppUi.Button.INFORMATION:
                         new InformationViewModel();
                         break;

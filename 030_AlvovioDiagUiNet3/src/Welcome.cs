@@ -13,7 +13,8 @@ namespace Alvovio.Diag.Ui.Net3
     public partial class Welcome : UserControl
     {
         /// <summary>
-        /// The view is an empty grid; the page title comes from WelcomeViewModel.Title.
+        /// The view greets the user and shows the installed product count; the page title comes
+        /// from WelcomeViewModel.Title.
         /// </summary>
         public Welcome()
         {

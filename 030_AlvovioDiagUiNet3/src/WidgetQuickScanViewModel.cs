@@ -117,6 +117,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
 
             new ScanningViewModel().ShowDialog();
+            SetScanStatus();
         }
 
         private UiProductScans GetUiProductScan()
@@ -142,6 +143,11 @@ namespace Alvovio.Diag.Ui.Net3
         #region UpdateStatus
         private void SetScanStatus()
         {
+            using (Db db = App.Current.Sdb.OpenDb(new ObjectName()))
+            {
+                SetProductScansRun(db);
+                SetScanStatusList(db);
+            }
         }
 
         private void SetProductScansRun(Db db)
@@ -195,7 +201,7 @@ namespace Alvovio.Diag.Ui.Net3
                 SetScanStatusList(db, SdRptTbl.StatusType.OK);
             }
 
-            OnPropertyChanged("ScanList");
+            OnPropertyChanged("ScanStatusList");
         }
 
         private void SetScanStatusList(Db db, SdRptTbl.StatusType reportStatus)
@@ -240,15 +246,19 @@ namespace Alvovio.Diag.Ui.Net3
                     break;
 
                 case SdRptTbl.StatusType.OK:
+                    ss = "OK";
                     color = Brushes.Green;
                     break;
             }
 
-            // OK has no label text, so only the other labels get the plural "s".
+            // OK takes no plural, so only the other labels get the plural "s".
             if (reportStatus != SdRptTbl.StatusType.OK)
             {
                 ss = (count == 1) ? ss : ss + "s";
             }
+
+            // For example "2 errors"; clicking it opens the reports of that status.
+            ScanStatusList.Add(new ScanStatusError(string.Format("{0} {1}", count, ss), color, TabReportViewModel.TabType.Report, reportStatus));
         }
 
         public void DisplayScanReport(ScanStatusError scanStatusError)

@@ -39,10 +39,10 @@ namespace Alvovio.Diag.Ui.Net3
 
             if (windowMenuItem2.Name.Equals(m_names[1]) == true)
             {
-                // The export button is added before its click is fired, so the click always has a
-                // button to act on.
+                // The export button (the save page's Save button) is added before its click is
+                // fired, so the click always has a button to act on.
                 SymHelpUi3.Current.AddButton(AppUi.Button.Export);
-                SymHelpUi3.Current.MenuButtons.OnButtonClick(AppUi.Button.Export.ToString());
+                SymHelpUi3.Current.MenuButtons.OnButtonClick(AppUi.Button.Save.ToString());
             }
             else if (windowMenuItem2.Name.Equals(m_names[2]) == true)
             {

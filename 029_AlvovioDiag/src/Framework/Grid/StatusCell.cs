@@ -48,8 +48,14 @@ namespace Alvovio.Diag.Framework.Grid
 			get
 			{
 				// The icon name is the status name followed by the pixel size. For example, a
-				// status named Ok at size 16 gives "Ok16".
-				return Status.ToString() + ((int)Size).ToString();
+				// status named Ok at size 16 gives "Ok16". A status has several names (Ok, Pass,
+				// ...): its first declared one is taken, as ToString picks any of them.
+				string name = Status.ToString();
+				foreach (System.Reflection.FieldInfo statusField in typeof(SdRptTbl.StatusType).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+				{
+					if (Status.Equals(statusField.GetValue(null))) { name = statusField.Name; break; }
+				}
+				return name + ((int)Size).ToString();
 			}
 		}
 
