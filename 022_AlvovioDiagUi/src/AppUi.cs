@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Ui
             LoadPoint = LoadSavePoints,
             SMRControl = SpeButton,
             Continue = SaveApp,
-            AlvovioTechnicalSupport = Reports,
+            AlvovioTechnicalSupport = ValidationReports,
             AwaitingAssistance = Reports,
         }
 

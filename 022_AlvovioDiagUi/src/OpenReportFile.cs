@@ -162,7 +162,7 @@ namespace Alvovio.Diag.Ui
         /// <summary>
         /// Takes the database of the report into the temp directory and the archive of collected
         /// files into the private temp directory. Returns the database path, or null when the
-        /// file is not an archive (a plain database).
+        /// file is not an archive (a plain database); a file that is not there is an error.
         /// </summary>
         static string ExtractReport(string file)
         {
@@ -170,6 +170,10 @@ namespace Alvovio.Diag.Ui
             List<St7zFileInfo> entries;
             if (!report.ListPackedFiles(out entries))
             {
+                if (!System.IO.File.Exists(file))
+                {
+                    throw new FileNotFoundException("The file does not exist.", file);
+                }
                 return null;
             }
 

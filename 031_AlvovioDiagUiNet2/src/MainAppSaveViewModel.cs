@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Ui.Net2
 
         internal MainAppSaveViewModel()
         {
-            new MenuButton(this, AppUi.Button.SaveApp.ToString()
+            new MenuButton(this, 0, AppUi.Button.SaveApp, "Save"
                 , "Alvovio.Diag.Ui.Net2.Images.Save_reflective_24.png"
                 , "Alvovio.Diag.Ui.Net2.Images.Save_reflective_24_gray.png");
             Loaded += new ViewModelEventHandler(MainAppSaveViewModel_Loaded);

@@ -77,26 +77,33 @@ namespace Alvovio.Diag.Ui.Net2
         }
 
         /// <summary>
-        /// Each tracked text box is measured again at the new expander width, so that wrapped text
-        /// keeps the right height.
+        /// The table follows the expander width, and each tracked text box is measured again at
+        /// its new width, so that wrapped text keeps the right height.
         /// </summary>
         private void ReportDisplayViewModel_ClientSizeChanged(object sender, EventArgs e)
         {
-            _TableLayoutPanel.Width = (sender as Control).ClientSize.Width - (_ExpanderViewModel.Control as Control).Margin.Right;
+            SizeTable();
+        }
+
+        /// <summary>
+        /// The table takes the width of the expander's content; its text boxes fill the second
+        /// column and are as high as their text wrapped at that width.
+        /// </summary>
+        private void SizeTable()
+        {
+            _TableLayoutPanel.Width = (_ExpanderViewModel.Control as Control).ClientSize.Width
+                - _ExpanderViewModel.Content.Padding.Horizontal - _TableLayoutPanel.Margin.Horizontal;
+            _TableLayoutPanel.PerformLayout();
 
             foreach (TextBox textBox in _ResizeTextBox)
             {
                 using (Graphics g = textBox.CreateGraphics())
                 {
-                    SizeF sizeF = g.MeasureString(textBox.Text, textBox.Font,
-                        ((_ExpanderViewModel.Control as Control).Width - (_ExpanderViewModel.Control as Control).Margin.Right));
-
-                    textBox.Height = Convert.ToInt32(sizeF.Height);
-                    // The 50 is removed after measuring, so the box is narrower than the measured
-                    // text. For example, a measure of 400 gives a width of 350.
-                    textBox.Width = Convert.ToInt32(sizeF.Width) - 50;
+                    SizeF sizeF = g.MeasureString(textBox.Text, textBox.Font, textBox.Width);
+                    textBox.Height = Convert.ToInt32(Math.Ceiling(sizeF.Height));
                 }
             }
+            _TableLayoutPanel.Height = _TableLayoutPanel.PreferredSize.Height;
         }
 
         private void SetTableLayoutPanel(DbLang dbLang)
@@ -117,7 +124,7 @@ namespace Alvovio.Diag.Ui.Net2
             row = AddAdditional(dbLang, row, "Solution", _RptInfo.Solution);
             row = AddAdditional(dbLang, row, "Overview", _RptInfo.Overview);
 
-            _TableLayoutPanel.Height = _TableLayoutPanel.PreferredSize.Height;
+            SizeTable();
         }
 
         private void InitTableLayoutPanel()
@@ -125,10 +132,8 @@ namespace Alvovio.Diag.Ui.Net2
             _TableLayoutPanel = new TableLayoutPanel();
             _TableLayoutPanel.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             _TableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-            _TableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-            // This needs _ExpanderViewModel to be set already, which happens in the
-            // ContentDisplayed handler.
-            _TableLayoutPanel.Width = (_ExpanderViewModel.Control as UserControl).Width;
+            // The second column takes the rest of the width.
+            _TableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             _TableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
         }
 
@@ -154,18 +159,10 @@ namespace Alvovio.Diag.Ui.Net2
                 textBox.WordWrap = true;
                 textBox.Text = ltString.Text;
                 textBox.ScrollBars = ScrollBars.Both;
+                // The box fills its cell; SizeTable gives it the height of its text.
+                textBox.Anchor = AnchorStyles.Left | AnchorStyles.Right;
 
-                using (Graphics g = textBox.CreateGraphics())
-                {
-                    SizeF sizeF = g.MeasureString(textBox.Text, textBox.Font,
-                        ((_ExpanderViewModel.Control as Control).Width - (_ExpanderViewModel.Control as Control).Margin.Right));
-
-                    textBox.Height = Convert.ToInt32(sizeF.Height);
-                    textBox.Width = Convert.ToInt32(sizeF.Width) - 50;
-                }
-
-                // Tracked so that ReportDisplayViewModel_ClientSizeChanged can resize it again
-                // later.
+                // Tracked so that SizeTable can size it, now and when the expander is resized.
                 _ResizeTextBox.Add(textBox);  
 
                 _TableLayoutPanel.Controls.Add(textBox, 1, row++);

@@ -28,6 +28,9 @@ namespace Alvovio.Diag.Ui.Net2
             Control.StatusLabel.Text = (Control.LinkPanel.Controls.Count == 0)
                 ? "Check one or more products and scans options." + Environment.NewLine + "Then click the Start button."
                 : "Click a link to view the scan results.";
+            // A saved report (read-only) has no Start button: it is told that it holds no results.
+            if (Control.LinkPanel.Controls.Count == 0 && App.Current.Sdb.IsReadOnly)
+                Control.StatusLabel.Text = "This saved report holds no scan results.";
         }
 
         void AddScan(AppUi.Button button, bool isBestPractice)

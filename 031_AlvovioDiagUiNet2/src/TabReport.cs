@@ -21,6 +21,8 @@ namespace Alvovio.Diag.Ui.Net2
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
             Controls.Add(TabControl);
+            // The page fills the area of the main window that shows pages.
+            Dock = DockStyle.Fill;
             Name = "TabReport";
             Size = new Size(600, 400);
             ResumeLayout(false);

@@ -12,8 +12,9 @@ namespace Alvovio.Diag.Ui.Net2
 		internal TabReportViewModel(AppUi.Button button)
 		{
 			_Button = button;
-			// The menu key is the button enum name, so each report button gets its own tab set.
-			MenuButton menu = new MenuButton(this,  button.ToString()
+			// The menu key is the button enum name, so each report button gets its own tab set; the
+			// button shows the name of the page.
+			MenuButton menu = new MenuButton(this, 0, button, (button == AppUi.Button.ValidationReports) ? "Validations" : "Reports"
 				,"Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24.png"
 				,"Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24_gray.png");
 			menu.SubCommand += new EventHandler<MenuButtonArgs>(TabReportViewModel_SubCommand);

@@ -69,8 +69,11 @@ namespace Alvovio.Diag.Framework.Win
 			foreach (String s in pathParts) {
 				if (String.IsNullOrEmpty(fullParentPath)) {
 					// The first component, normally a drive like "C:", must already exist;
-					// relative paths whose first folder is missing fail.
-					if (Directory.Exists(s) == false) {
+					// relative paths whose first folder is missing fail. It is empty for a path
+					// rooted at the root folder ("/home"), which exists like a drive.
+					bool isRoot = s.Length == 0 && dirPath.Length > 0
+						&& System.IO.Path.GetPathRoot(dirPath) == System.IO.Path.DirectorySeparatorChar.ToString();
+					if (isRoot == false && Directory.Exists(s) == false) {
 						return false;
 					}
 					fullParentPath = s + System.IO.Path.DirectorySeparatorChar;

@@ -73,8 +73,8 @@ namespace Alvovio.Diag.Tables
             Connectivity = PreProductBestPractice,
             ProductPatching = PreProductBestPractice,
             AdvFeatures = PreProductBestPractice,
+            Alert = PreProductBestPractice,
 
-            Alert = 8,
             DefinitionsMalware = 9,
             ApplicationControl = 10,
             DeviceAndSafetyNet = 11
