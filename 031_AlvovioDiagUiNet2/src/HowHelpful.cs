@@ -30,16 +30,17 @@ namespace Alvovio.Diag.Ui.Net2
             QuestionLabel.Location = new Point(12, 12);
             QuestionLabel.Text = "Was the Alvovio Diagnostic Tool helpful?";
 
-            YesRadio.AutoSize = true;
+            // Sized here: Mono does not shrink an AutoSize radio button, and Yes would cover No.
             YesRadio.Location = new Point(24, 38);
+            YesRadio.Size = new Size(60, 20);
             YesRadio.Text = "Yes";
 
-            NoRadio.AutoSize = true;
             NoRadio.Location = new Point(90, 38);
+            NoRadio.Size = new Size(60, 20);
             NoRadio.Text = "No";
 
-            MoreLessLink.AutoSize = true;
             MoreLessLink.Location = new Point(12, 68);
+            MoreLessLink.Size = new Size(100, 18);
             MoreLessLink.LinkClicked += new LinkLabelLinkClickedEventHandler(MoreLessLink_LinkClicked);
 
             Comment.Location = new Point(12, 90);
@@ -97,6 +98,9 @@ namespace Alvovio.Diag.Ui.Net2
         void MoreLessLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             ViewModel.MoreLessClicked();
+            // Mono's bindings do not follow PropertyChanged: the link and the comment read again.
+            MoreLessLink.DataBindings["Text"].ReadValue();
+            Comment.DataBindings["Visible"].ReadValue();
         }
 
         void HowHelpful_FormClosed(object sender, FormClosedEventArgs e)

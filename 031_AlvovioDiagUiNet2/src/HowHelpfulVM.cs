@@ -2,20 +2,25 @@ namespace Alvovio.Diag.Ui.Net2
 {
     using static Alvovio.Diag.Framework.Language;
     /// <summary>
-    /// Plain settable flags and text for the feedback form; neither handler below changes them, so
-    /// their values come only from outside this class.
+    /// The answer of the exit survey, bound to its form: yes or no, and a comment that the
+    /// More/Less link shows and hides.
     /// </summary>
     [Localize]
     public class HowHelpfulVM : FormViewModel<HowHelpful>
     {
         public bool IsYesChecked { get; set; }
         public bool IsNoChecked { get; set; }
-        public string MoreLessStr { get; set; }
+        // Set before the base constructor binds the form to it.
+        public string MoreLessStr { get; set; } = "More";
         public bool IsMoreDisplayed { get; set; }
         public string Comment { get; set; }
 
         internal void MoreLessClicked()
         {
+            IsMoreDisplayed = !IsMoreDisplayed;
+            MoreLessStr = IsMoreDisplayed ? "Less" : "More";
+            OnPropertyChanged("IsMoreDisplayed");
+            OnPropertyChanged("MoreLessStr");
         }
         internal void Exit()
         {   

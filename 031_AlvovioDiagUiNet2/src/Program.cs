@@ -71,6 +71,11 @@ namespace Alvovio.Diag.Ui.Net2
 			        Application.Run(new MainWindowViewModel(startupSymHelp).Control as Form);
 			        break;
 
+		        // The product wizard takes the place of the main window, as in the WPF start.
+		        case RunMode.Wizard:
+			        Application.Run(WizProd.Create());
+			        break;
+
 		        case RunMode.Silent:
 			        // Silent mode collects and saves only when a user database exists; otherwise
 			        // the error is shown in a message box, even in silent mode.
@@ -87,12 +92,27 @@ namespace Alvovio.Diag.Ui.Net2
 			        }
 			        break;
 
+		        // A report that cannot be extracted from ends the run with the reason.
 		        case RunMode.ExtractFiles:
-			        SymHelp.Current.ExtractFiles();
+			        try
+			        {
+				        SymHelp.Current.ExtractFiles();
+			        }
+			        catch (System.IO.IOException ex)
+			        {
+				        SdMessageBox.Show(ex.Message, UiNames.ThisApp, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			        }
 			        break;
 
 		        case RunMode.ExtractEvtLogs:
-			        SymHelp.Current.ExtractEvtLogs();
+			        try
+			        {
+				        SymHelp.Current.ExtractEvtLogs();
+			        }
+			        catch (System.IO.IOException ex)
+			        {
+				        SdMessageBox.Show(ex.Message, UiNames.ThisApp, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			        }
 			        break;
 
 		        case RunMode.DebugCommand:

@@ -72,6 +72,17 @@ namespace Alvovio.Diag.Ui.Net2
             userControl.Dock = DockStyle.Fill;
 
             WizPanel.Controls.Add(userControl);
+            // The page counts as loaded when focus enters it (WizPageViewModel): it gets the focus.
+            userControl.Select();
+
+            // Mono's bindings do not follow PropertyChanged: the buttons read the page's state again.
+            foreach (Button button in new Button[] { ButtonCancel, ButtonNext, ButtonPrevious })
+            {
+                foreach (Binding binding in button.DataBindings)
+                {
+                    binding.ReadValue();
+                }
+            }
         }
 
         void WizUiViewModel_Loaded(object sender, object eventArgs)

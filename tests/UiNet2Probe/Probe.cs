@@ -58,8 +58,14 @@ namespace Alvovio.Diag.Tests
 						SymHelpProperties.Current.PrivateTempDir.Dispose();
 					return 0;
 
+				case "report":
+				case "-extractfiles":
+				case "-extractevtlogs":
+				case "-relaunch":
+					return ExtractRelaunchProbe.Run(args);
+
 				default:
-					Console.Error.WriteLine("usage: UiNet2Probe.exe verify|products");
+					Console.Error.WriteLine("usage: UiNet2Probe.exe verify|products|report|-extractfiles|-extractevtlogs|-relaunch");
 					return 2;
 			}
 		}

@@ -87,8 +87,8 @@ namespace Alvovio.Help
         /// <summary>
         /// -s is silent; -extractfiles and -extractevtlogs extract from a saved report;
         /// -disable or -enable switch the products' debug logging; -relaunch goes on with the
-        /// database of a run that rebooted and -open shows a saved report read-only. Else the
-        /// window starts on a new session.
+        /// database of a run that rebooted and -open shows a saved report read-only; -wizprod,
+        /// -wizqa and -wizno start the wizard. Else the window starts on a new session.
         /// </summary>
         RunMode GetRunMode()
         {
@@ -119,13 +119,17 @@ namespace Alvovio.Help
                 SdbFile = _CmdLine.GetCmdOption<string>(CmdLineOption.open);
                 return RunMode.ReopenSdbReadOnly;
             }
+            if (_CmdLine.IsWizMode())
+            {
+                return RunMode.Wizard;
+            }
             return RunMode.Default;
         }
 
         /// <summary>
-        /// Makes the session database from the template (unless the run goes on with one) and
-        /// loads the plugins of plugins.xml; each product plugin records in the database whether
-        /// its product is installed.
+        /// Makes the session database from the template and loads the plugins of plugins.xml; each
+        /// product plugin records in the database whether its product is installed. A relaunched
+        /// run goes on with its session as it is.
         /// </summary>
         public void DetectInstalledProducts()
         {
@@ -133,6 +137,13 @@ namespace Alvovio.Help
             using (Db db = SymHelp.Current.Sdb.OpenDb(new ObjectName(this)))
             {
                 SymHelp.Current.Sdb.Settings.WriteUiDotNet(db, (int)UiProperties.UiDotNet);
+            }
+
+            // A relaunched run goes on with the session it left before the reboot: the plugins
+            // recorded its products and their data there already, and are not loaded into it again.
+            if (RunMode == RunMode.ReopenSdb)
+            {
+                return;
             }
 
             AppPlugins appPlugins = new AppPlugins(SymHelp.Current);

@@ -143,9 +143,8 @@ namespace Alvovio.Help
         public void ExtractFiles()
         {
             string report = CmdLine.GetCmdOption<string>(CmdLineOption.extractfiles);
-            string dest = Destination(report);
-
             OpenReport(report);
+            string dest = Destination(report);
 
             St7z archive = new St7z(Path.Combine(((App)this).PrivateTempDir, FilesArchive));
             List<St7zFileInfo> entries;
@@ -178,9 +177,8 @@ namespace Alvovio.Help
         public void ExtractEvtLogs()
         {
             string report = CmdLine.GetCmdOption<string>(CmdLineOption.extractevtlogs);
-            string dest = Destination(report);
-
             OpenReport(report);
+            string dest = Destination(report);
 
             Dictionary<string, StreamWriter> writers = new Dictionary<string, StreamWriter>();
             try
@@ -232,6 +230,9 @@ namespace Alvovio.Help
             {
                 throw new FileNotFoundException("No saved report to extract from.", report);
             }
+            // The report takes the place of the session database this start made: the connections
+            // the product plugins keep on that one are closed now, not left to the finalizer.
+            Sdb.ForceClose(Sdb.FileNameInTemp, false);
             new Alvovio.Diag.Ui.Net2.OpenReportFile(report).Open(true);
         }
 

@@ -19,5 +19,7 @@ namespace Alvovio.Help.Globals
         ReopenSdb,
         /// <summary>-open report: the window shows a saved report, read-only.</summary>
         ReopenSdbReadOnly,
+        /// <summary>-wizprod, -wizqa or -wizno: the product wizard on a new session, instead of the window.</summary>
+        Wizard,
     }
 }
