@@ -231,8 +231,11 @@ namespace Alvovio.Help
                 throw new FileNotFoundException("No saved report to extract from.", report);
             }
             // The report takes the place of the session database this start made: the connections
-            // the product plugins keep on that one are closed now, not left to the finalizer.
-            Sdb.ForceClose(Sdb.FileNameInTemp, false);
+            // the product plugins keep on that one are closed now, not left to the finalizer, and
+            // the file goes.
+            string session = Sdb.FileNameInTemp;
+            Sdb.ForceClose(session, false);
+            File.Delete(session);
             new Alvovio.Diag.Ui.Net2.OpenReportFile(report).Open(true);
         }
 
