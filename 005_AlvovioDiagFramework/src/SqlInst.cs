@@ -495,10 +495,10 @@ namespace Alvovio.Diag.Framework {
             string onTable = onField.TableName;
             string onFieldName = onField.ToString();
             string typeOfJoin = "JOIN";
-            // Other join types are prefixed with the enum name as written, e.g. "Left JOIN".
-            // SQLite keywords are case-insensitive.
-            if (joinType != JoinType.Join) { typeOfJoin = joinType.ToString() + " " + typeOfJoin; }
-            // Example: Left with joinField T.A and onField U.B gives "Left JOIN T ON T.A = U.B".
+            // Other join types are prefixed with their keyword, e.g. "LEFT JOIN". Left has several
+            // names, so its ToString may give a synonym (LeftOuterJoin) that SQLite reads as an alias.
+            if (joinType != JoinType.Join) { typeOfJoin = (joinType == JoinType.Left ? "LEFT" : joinType.ToString()) + " " + typeOfJoin; }
+            // Example: Left with joinField T.A and onField U.B gives "LEFT JOIN T ON T.A = U.B".
             JoinList.Add(string.Format("{0} {1} ON {1}.{2} = {3}.{4}", typeOfJoin, joinTable, joinFieldName, onTable, onFieldName, typeOfJoin));
         }
 

@@ -16,7 +16,7 @@ if ! echo '#include <archive.h>' | "$cc" -E -x c - >/dev/null 2>&1; then
 	exit 1
 fi
 
-$cc $cflags -o "$out/libstubkernel32.so" "$here/stubkernel32.c" "$here/kernel32ver.c" -ldl -lpthread
+$cc $cflags -o "$out/libstubkernel32.so" "$here/stubkernel32.c" "$here/kernel32ver.c" "$here/kernel32mem.c" -ldl -lpthread
 $cc $cflags -o "$out/libstubversion.so" "$here/stubversion.c"
 $cc $cflags -o "$out/libstubsfc.so" "$here/stubsfc.c" -lpthread
 $cc $cflags -o "$out/libstubshell32.so" "$here/stubshell32.c"

@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Products
         {
             ScriptItem scriptITem;
             bool isPresent = ScriptItemList.TryGetValue("ComputerName", out scriptITem);
-            String userDomainName = OsVarTbl.Get<string>(Db, OsVarTbl.VarType.Os, "USERDOMAIN");
+            String userDomainName = OsVarTbl.Get<string>(Db, OsVarTbl.VarType.Os, "USERDOMAIN", (string)null);
             userDomainName = userDomainName?.ToLower();
 
             // Any failure leaves the flag null and adds no test, so the report can hold no

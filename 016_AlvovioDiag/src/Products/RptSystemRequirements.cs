@@ -122,7 +122,9 @@ namespace Alvovio.Diag.Products
             {
                 mhz = sql.ExecuteScalar<int>();
             }
-            catch (DbException)
+            // No CPU row gives a null scalar, which ExecuteScalar<int> turns into a
+            // NullReferenceException rather than a DbException: the speed is unknown either way.
+            catch (Exception)
             {
             }
 
