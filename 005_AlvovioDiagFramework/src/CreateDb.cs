@@ -155,7 +155,7 @@ namespace Alvovio.Diag.Framework
         public void TableCreate(Table table)
         {
             // A table that already exists is skipped, and its indexes are not queued again.
-            if (!_Db.IsValidTable(table.ToString()))
+            if (!_Db.IsValidTable(GetTableName(table.ToString())))
             {
                 List<String> indexList;
                 string tableSql = CreateTable.Sql(table, out indexList);

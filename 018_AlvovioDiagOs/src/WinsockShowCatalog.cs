@@ -27,11 +27,13 @@ namespace Alvovio.Diag.Os
 
 			// 0x202 requests Winsock 2.2. Startup must succeed before the catalog can be
 			// enumerated. A nonzero result throws with the last error code as the message.
+			// The finalizer's cleanup balances a startup that succeeded only, so it is off until then.
+			GC.SuppressFinalize(this);
 			if (NetSeter.WSAStartup((short)0x202, ref dat) != 0)
 			{
 				throw new System.ComponentModel.Win32Exception("" + NetSeter.WSAGetLastError());
 			}
-
+			GC.ReRegisterForFinalize(this);
 		}
 
 		/// <summary>

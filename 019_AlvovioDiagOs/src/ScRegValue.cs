@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Os
     {
       // The expanded string is split with Path helpers: for example "HKLM\A\B\Name" becomes key
       // "HKLM\A\B" and value "Name".
-      long uid = reg.CollectValue(Path.GetDirectoryName(ExpandedValue), Path.GetFileName(ExpandedValue), view);
+      long uid = reg.CollectValue(KeyOf(ExpandedValue), NameOf(ExpandedValue), view);
       StRegValue v = StRegValue.Lookup(reg.Db, uid);
       long u = v.ParentUID;
       Uids.Add(new RegUid(uid, u));
@@ -166,6 +166,12 @@ namespace Alvovio.Diag.Os
     }
 
     //------------------------------------------------------------------------
+    // A value path is split after its last backslash or '/', as Path splits it on Windows; Path under Mono's
+    // MONO_IOMAP returns the key with '/' separators, which the registry calls do not read.
+    static readonly char[] Separators = { '\\', '/' };
+    static string KeyOf(string valuePath) { return valuePath.Substring(0, Math.Max(0, valuePath.LastIndexOfAny(Separators))); }
+    static string NameOf(string valuePath) { return valuePath.Substring(valuePath.LastIndexOfAny(Separators) + 1); }
+
     internal void ReadAndRegister(Db db, ScriptCmd parent)
     {
       // Unlike CollectValue, this has no null check, so a null expansion result throws here.
@@ -177,13 +183,13 @@ namespace Alvovio.Diag.Os
         {
           if ((SystemView & SystemView.Reg) == SystemView.Reg)
           {
-            StRegValue rvr = StRegValue.LookupByPath(db, Path.GetDirectoryName(path), Path.GetFileName(path), SystemView.Reg);
+            StRegValue rvr = StRegValue.LookupByPath(db, KeyOf(path), NameOf(path), SystemView.Reg);
             if (rvr != null)
               Uids.Add(new RegUid(rvr.UID, rvr.ParentUID));
           }
           if ((SystemView & SystemView.Wow) == SystemView.Wow)
           {
-            StRegValue rvw = StRegValue.LookupByPath(db, Path.GetDirectoryName(path), Path.GetFileName(path), SystemView.Wow);
+            StRegValue rvw = StRegValue.LookupByPath(db, KeyOf(path), NameOf(path), SystemView.Wow);
             if (rvw != null)
               Uids.Add(new RegUid(rvw.UID, rvw.ParentUID));
           }

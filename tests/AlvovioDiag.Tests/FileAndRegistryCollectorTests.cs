@@ -13,7 +13,7 @@ namespace Alvovio.Diag.Tests
 		const string WinNt = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion";
 		const string SqlLog = @"C:\Program Files\Microsoft SQL Server\MSSQL10_50.MSSQLSERVER\MSSQL\Log\";
 
-		// ScRegValue splits a value path with System.IO.Path: Windows splits at '\\' and '/', Mono only at '/'.
+		// ScRegValue splits a value path after its last backslash or '/', as Windows' Path does (Mono's Path splits only at '/').
 		[Fact]
 		public void RegistryCollectorsStoreAKeyTreeAndValuesThatReadBack()
 		{
