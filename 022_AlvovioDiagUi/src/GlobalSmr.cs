@@ -243,8 +243,8 @@ namespace Alvovio.Diag.Ui
             return ScanGuid;
         }
         /// <summary>
-        /// Collects file info and both hashes for SymDiag.exe in the execution folder, then reads
-        /// the row again so the new hash values are loaded.
+        /// Collects file info and both hashes for the running program's own file, then reads the
+        /// row again so the new hash values are loaded.
         /// </summary>
         private SmrFileInfo GetSymHelpSmrFileInfo()
         {
@@ -252,7 +252,7 @@ namespace Alvovio.Diag.Ui
 
             using (Db db = App.Current.Sdb.OpenDb(new ObjectName()))
             {
-                string fileName = Path.Combine(App.Current.ExecutionDir, "SymDiag.exe");
+                string fileName = (System.Reflection.Assembly.GetEntryAssembly() ?? typeof(App).Assembly).Location;
                 FileInfoCollector fileInfoCollector = new FileInfoCollector(db);
 
                 long FileId = fileInfoCollector.CollectFileInfo(fileName, SystemView.Current);

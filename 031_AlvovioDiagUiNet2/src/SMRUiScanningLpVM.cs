@@ -47,6 +47,7 @@ namespace Alvovio.Diag.Ui.Net2 {
 		/// database check has finished.
 		/// </summary>
 		private void DoScan( object sender, RunWorkerCompletedEventArgs e ) {
+			( _SMRHomePageButton.SmrScan as SmrScanLPA ).LpSettings = ( _SMRHomePageButton.ViewModel as LPAUiMainViewModel ).LpSettings;
 			_SMRHomePageButton.SmrScan.ScanComplete += new SmrScanBase.SmrScanCompleteHandler( ScanComplete );
 			_SMRHomePageButton.SmrScan.StartScan();
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 
@@ -208,14 +209,89 @@ namespace Alvovio.Diag.Ui.Net2
     }
 
     /// <summary>
-    /// The Load Point Analysis scan: the engine lists the programs started from load points.
+    /// The Load Point Analysis scan: the engine lists the programs started from load points. The
+    /// files found, and those the settings add, are recorded with their hashes (SmrLpFile), then
+    /// the registry values the engine named, the files' reputation (when the reputation database
+    /// answered) and their load point tests; the results page reads those rows.
     /// </summary>
     public class SmrScanLPA : SmrScan
     {
+        /// <summary>
+        /// What to scan, as the settings page set it; null scans the load points only.
+        /// </summary>
+        public LpSettings LpSettings { get; set; }
+
         protected override SmrProgramList Scan()
         {
             new PingStart(SmrType.Lpa, ScanGuid);
-            return Smr.FindLoadpoints();
+            LpSettings settings = LpSettings ?? new LpSettings();
+            SmrProgramList programs = settings.ScanLP.IsSelected ? Smr.FindLoadpoints() : null;
+            using (Db db = App.Current.Sdb.OpenDb(new ObjectName()))
+            {
+                Os.FileInfoCollector collector = new Os.FileInfoCollector(db);
+                foreach (SmrProgram program in (IEnumerable<SmrProgram>)programs ?? new SmrProgram[0])
+                {
+                    Record(db, collector, program.Target, program.Type);
+                }
+                Os.WinFolder winFolder = settings.ScanProgramFiles.IsSelected ? Os.WinFolder.Lookup(db) : null;
+                if (winFolder != null)
+                {
+                    RecordDirectory(db, collector, winFolder.ProgramFiles, SearchOption.AllDirectories);
+                }
+                foreach (ScanMore scanMore in settings.ScanAdditional.IsSelected ? settings.ScanMoreList : new List<ScanMore>())
+                {
+                    if (scanMore.Type == ScanMore.ScanMoreType.File)
+                        Record(db, collector, scanMore.Path, Smr.ProgramType.Other);
+                    else
+                        RecordDirectory(db, collector, scanMore.Path, scanMore.Type == ScanMore.ScanMoreType.DirWithSubs ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
+                }
+            }
+            new Os.LpaRegistry().Collect(SmrMessageList);
+            if (IsRepDbAvailable)
+            {
+                new Os.SmrLpRep().Collect();
+                new Os.SmrLpTest().Test();
+            }
+            new Os.LpaStatus().Save(IsRepDbAvailable ? Os.LpaStatus.StatusType.DetectionsSent : Os.LpaStatus.StatusType.SummaryReady);
+            return programs;
+        }
+
+        /// <summary>
+        /// A file that is there gets both hashes and its load point row.
+        /// </summary>
+        static void Record(Db db, Os.FileInfoCollector collector, string path, Smr.ProgramType type)
+        {
+            try
+            {
+                long fileId = collector.CollectFileInfo(path, SystemView.Native);
+                Os.FileInfo file = fileId == 0 ? null : Os.FileInfo.Lookup(db, fileId);
+                if (file != null && file.IsPresent())
+                {
+                    collector.CollectFileHash(file, Os.FileInfoCollector.HashType.Md5);
+                    collector.CollectFileHash(file, Os.FileInfoCollector.HashType.Sha256);
+                    new SmrLpFile(file.UID, file.Name, type).Write(db);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        static void RecordDirectory(Db db, Os.FileInfoCollector collector, string path, SearchOption option)
+        {
+            string[] files;
+            try
+            {
+                files = Directory.GetFiles(path, "*", option);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            foreach (string file in files)
+            {
+                Record(db, collector, file, Smr.ProgramType.File);
+            }
         }
     }
 
