@@ -104,6 +104,31 @@ using Alvovio.Diag.Framework.Win;
                     case AppUi.Button.SpeButton:
                         new SPEViewModel();
                         break;
+
+                    // The buttons a tool leaves when it ends (ProductScanViewModel, WidgetToolsViewModel).
+                    case AppUi.Button.Start:
+                    case AppUi.Button.eToolUi:
+                        // The tools, to start one again.
+                        new MenuButton(new WidgetToolsViewModel(), button.ToString()
+                            , "Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24.png"
+                            , "Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24_gray.png");
+                        break;
+
+                    case AppUi.Button.Back:
+                    case AppUi.Button.eMain:
+                        // The home page.
+                        new MenuButton(this.MenuButtons.MenuButtonList.Find(b => b.Name == AppUi.Button.Home.ToString()).ViewModel, button.ToString()
+                            , "Alvovio.Diag.Ui.Net2.Images.Home_reflective_24.png"
+                            , "Alvovio.Diag.Ui.Net2.Images.Home_reflective_24_gray.png");
+                        break;
+
+                    case AppUi.Button.Result:
+                    case AppUi.Button.eResultsUi:
+                        // The load points the tool recorded in the session, with their reputation.
+                        new MenuButton(new SMRUiScanExVM(), button.ToString()
+                            , "Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24.png"
+                            , "Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24_gray.png");
+                        break;
                 }
             }
         }

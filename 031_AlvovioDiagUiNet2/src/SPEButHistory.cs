@@ -57,8 +57,13 @@ namespace Alvovio.Diag.Ui.Net2
         #endregion Public
 
         #region Internal
+        /// <summary>
+        /// Shows the removal read back from the history, to restore files of it.
+        /// </summary>
         internal void DisplaySmr()
         {
+            ((SPEUiMainViewModel)this.ViewModel).SPEUiViewModel.DisplayPanel(
+                new SMRUiRecoverViewModel(((SPEUiMainViewModel)this.ViewModel).SPEUiViewModel, this).Control as SdUserControl, this.CloseButton);
         }
         #endregion Internal
 

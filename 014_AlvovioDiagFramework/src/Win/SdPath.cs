@@ -68,9 +68,10 @@ namespace Alvovio.Diag.Framework.Win
 			String fullParentPath = String.Empty;
 			foreach (String s in pathParts) {
 				if (String.IsNullOrEmpty(fullParentPath)) {
-					// The first component, normally a drive like "C:", must already exist;
-					// relative paths whose first folder is missing fail.
-					if (Directory.Exists(s) == false) {
+					// The first component, normally a drive like "C:" (empty for a path from the
+					// root), must already exist as a root; relative paths whose first folder is
+					// missing fail.
+					if (Directory.Exists(s + System.IO.Path.DirectorySeparatorChar) == false) {
 						return false;
 					}
 					fullParentPath = s + System.IO.Path.DirectorySeparatorChar;
