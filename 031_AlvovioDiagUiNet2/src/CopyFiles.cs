@@ -29,7 +29,12 @@ namespace Alvovio.Diag.Ui.Net2
                 }
                 try
                 {
-                    File.Copy(item.FilePath, FreeName(folder, Path.GetFileName(item.FilePath)));
+                    // Opened through the framework's file calls, as the collectors open the files they hash.
+                    using (FileStream source = new FileStream(new Microsoft.Win32.SafeHandles.SafeFileHandle(Alvovio.Diag.Framework.WinApi.FileSystem.OpenFileForReading(item.FilePath, false), true), FileAccess.Read))
+                    using (FileStream target = new FileStream(FreeName(folder, Path.GetFileName(item.FilePath)), FileMode.CreateNew))
+                    {
+                        source.CopyTo(target);
+                    }
                     item.IsCopied = true;
                     count++;
                 }
