@@ -233,6 +233,9 @@ namespace Alvovio.Diag.Ui
                 try
                 {
                     FileInfo = Alvovio.Diag.Os.FileInfo.Lookup(db, fileId);
+                    // The file's folders are read (and kept) while the database is open: the path
+                    // (FilePath) is made from them later.
+                    string nativePath = FileInfo.NativePath;
                 }
                 catch (Exception)
                 {
