@@ -127,9 +127,10 @@ namespace Alvovio.Diag.Os
     //------------------------------------------------------------------------
     void CollectExpandedValue(RegistryCollector reg, Collector scriptCmd, string ExpandedValue, SystemView view)
     {
-      // The expanded string is split with Path helpers: for example "HKLM\A\B\Name" becomes key
-      // "HKLM\A\B" and value "Name".
-      long uid = reg.CollectValue(Path.GetDirectoryName(ExpandedValue), Path.GetFileName(ExpandedValue), view);
+      // The expanded string is split as Path splits it on Windows: for example "HKLM\A\B\Name" becomes
+      // key "HKLM\A\B" and value "Name".
+      string name;
+      long uid = reg.CollectValue(KeyOf(ExpandedValue, out name), name, view);
       StRegValue v = StRegValue.Lookup(reg.Db, uid);
       long u = v.ParentUID;
       Uids.Add(new RegUid(uid, u));
@@ -175,15 +176,16 @@ namespace Alvovio.Diag.Os
         // A failed lookup for one path is skipped and the rest are still read.
         try
         {
+          string name, key = KeyOf(path, out name);
           if ((SystemView & SystemView.Reg) == SystemView.Reg)
           {
-            StRegValue rvr = StRegValue.LookupByPath(db, Path.GetDirectoryName(path), Path.GetFileName(path), SystemView.Reg);
+            StRegValue rvr = StRegValue.LookupByPath(db, key, name, SystemView.Reg);
             if (rvr != null)
               Uids.Add(new RegUid(rvr.UID, rvr.ParentUID));
           }
           if ((SystemView & SystemView.Wow) == SystemView.Wow)
           {
-            StRegValue rvw = StRegValue.LookupByPath(db, Path.GetDirectoryName(path), Path.GetFileName(path), SystemView.Wow);
+            StRegValue rvw = StRegValue.LookupByPath(db, key, name, SystemView.Wow);
             if (rvw != null)
               Uids.Add(new RegUid(rvw.UID, rvw.ParentUID));
           }
@@ -194,6 +196,16 @@ namespace Alvovio.Diag.Os
       // Rows come from data already stored, so the item is registered with Dup status rather than
       // collected again.
       Register(parent, new ObjectName(this), SdCmdTbl.Status.Dup);
+    }
+
+    //------------------------------------------------------------------------
+    // Key path and value name, split at the last '\' or '/' as Path does on Windows (Mono's Path on
+    // Linux splits at '/' only, or turns every '\' into '/' under MONO_IOMAP).
+    static string KeyOf(string path, out string name)
+    {
+      int at = path.LastIndexOfAny(new char[] { '\\', '/' });
+      name = path.Substring(at + 1);
+      return at < 0 ? "" : path.Substring(0, at);
     }
 
     //------------------------------------------------------------------------

@@ -1,0 +1,1 @@
+Incident 1042: SMTP message, policy "Customer Data", 3 matches
