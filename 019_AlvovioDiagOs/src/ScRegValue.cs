@@ -127,10 +127,9 @@ namespace Alvovio.Diag.Os
     //------------------------------------------------------------------------
     void CollectExpandedValue(RegistryCollector reg, Collector scriptCmd, string ExpandedValue, SystemView view)
     {
-      // The expanded string is split as Path splits it on Windows: for example "HKLM\A\B\Name" becomes
-      // key "HKLM\A\B" and value "Name".
-      string name;
-      long uid = reg.CollectValue(KeyOf(ExpandedValue, out name), name, view);
+      // The expanded string is split with Path helpers: for example "HKLM\A\B\Name" becomes key
+      // "HKLM\A\B" and value "Name".
+      long uid = reg.CollectValue(KeyOf(ExpandedValue), NameOf(ExpandedValue), view);
       StRegValue v = StRegValue.Lookup(reg.Db, uid);
       long u = v.ParentUID;
       Uids.Add(new RegUid(uid, u));
@@ -167,6 +166,12 @@ namespace Alvovio.Diag.Os
     }
 
     //------------------------------------------------------------------------
+    // A value path is split after its last backslash or '/', as Path splits it on Windows; Path under Mono's
+    // MONO_IOMAP returns the key with '/' separators, which the registry calls do not read.
+    static readonly char[] Separators = { '\\', '/' };
+    static string KeyOf(string valuePath) { return valuePath.Substring(0, Math.Max(0, valuePath.LastIndexOfAny(Separators))); }
+    static string NameOf(string valuePath) { return valuePath.Substring(valuePath.LastIndexOfAny(Separators) + 1); }
+
     internal void ReadAndRegister(Db db, ScriptCmd parent)
     {
       // Unlike CollectValue, this has no null check, so a null expansion result throws here.
@@ -176,16 +181,15 @@ namespace Alvovio.Diag.Os
         // A failed lookup for one path is skipped and the rest are still read.
         try
         {
-          string name, key = KeyOf(path, out name);
           if ((SystemView & SystemView.Reg) == SystemView.Reg)
           {
-            StRegValue rvr = StRegValue.LookupByPath(db, key, name, SystemView.Reg);
+            StRegValue rvr = StRegValue.LookupByPath(db, KeyOf(path), NameOf(path), SystemView.Reg);
             if (rvr != null)
               Uids.Add(new RegUid(rvr.UID, rvr.ParentUID));
           }
           if ((SystemView & SystemView.Wow) == SystemView.Wow)
           {
-            StRegValue rvw = StRegValue.LookupByPath(db, key, name, SystemView.Wow);
+            StRegValue rvw = StRegValue.LookupByPath(db, KeyOf(path), NameOf(path), SystemView.Wow);
             if (rvw != null)
               Uids.Add(new RegUid(rvw.UID, rvw.ParentUID));
           }
@@ -196,16 +200,6 @@ namespace Alvovio.Diag.Os
       // Rows come from data already stored, so the item is registered with Dup status rather than
       // collected again.
       Register(parent, new ObjectName(this), SdCmdTbl.Status.Dup);
-    }
-
-    //------------------------------------------------------------------------
-    // Key path and value name, split at the last '\' or '/' as Path does on Windows (Mono's Path on
-    // Linux splits at '/' only, or turns every '\' into '/' under MONO_IOMAP).
-    static string KeyOf(string path, out string name)
-    {
-      int at = path.LastIndexOfAny(new char[] { '\\', '/' });
-      name = path.Substring(at + 1);
-      return at < 0 ? "" : path.Substring(0, at);
     }
 
     //------------------------------------------------------------------------
