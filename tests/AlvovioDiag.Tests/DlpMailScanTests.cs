@@ -31,11 +31,6 @@ namespace Alvovio.Diag.Tests
 
 			using (Db db = app.Sdb.OpenDb())
 			{
-				// ScMemory answers nothing without the kernel32 stand-in's GlobalMemoryStatusEx: the machine then has 8 GB.
-				if (Memory.Lookup(db, app.ExecutionDir) == null)
-				{
-					new Memory { TotalPhys = 8UL << 30, TotalPhysStr = "8 GB" }.Write(db);
-				}
 				if (processesCollected)
 				{
 					Sql<SdCmdTbl> sql = new Sql<SdCmdTbl>(db);
