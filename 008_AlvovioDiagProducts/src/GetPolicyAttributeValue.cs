@@ -26,6 +26,15 @@ namespace Alvovio.Diag.Products
             get { return true; }
         }
 
+        /// <summary>
+        /// The form a script creates: VarName, Node1, Node2, AttributeName and PolicyLink come from
+        /// its attributes, the items from the script when it runs.
+        /// </summary>
+        public GetPolicyAttributeValue()
+        {
+            PolicyLink = string.Empty;
+        }
+
         public GetPolicyAttributeValue(string varName,string node1, string node2, string attributeName, Dictionary<string, ScriptItem> dCItems, string policyLink)
         {
             this.VarName = varName;

@@ -24,6 +24,14 @@ namespace Alvovio.Diag.Products
             get { return true; }
         }
 
+        /// <summary>
+        /// The form a script creates: VarName, Node1 and Node2 come from its attributes, the items
+        /// from the script when it runs.
+        /// </summary>
+        public GetPolicyElementValue()
+        {
+        }
+
         public GetPolicyElementValue(string varName, string node1, string node2, Dictionary<string, ScriptItem> dCItems)
         {
             VarName = varName;

@@ -65,7 +65,8 @@ namespace Alvovio.Diag.Os
 				return "";
 			}
 			string trimmed = TrimEndSeparators (path);
-			int pos = trimmed.LastIndexOf ('\\');
+			// '/' separates as '\' does (Windows takes both; Path.Combine under Mono joins with '/').
+			int pos = trimmed.LastIndexOfAny (new char[] { '\\', '/' });
 			if (pos < 0) {
 				return "";
 			}
@@ -103,7 +104,7 @@ namespace Alvovio.Diag.Os
 				return "";
 			}
 			string trimmed = TrimEndSeparators (bare);
-			int pos = trimmed.LastIndexOf ('\\');
+			int pos = trimmed.LastIndexOfAny (new char[] { '\\', '/' });
 			return pos < 0 ? trimmed : trimmed.Substring (pos + 1);
 		}
 

@@ -22,3 +22,4 @@ $cc $cflags -o "$out/libstubsfc.so" "$here/stubsfc.c" -lpthread
 $cc $cflags -o "$out/libstubshell32.so" "$here/stubshell32.c"
 $cc $cflags -o "$out/libstub7z.so" "$here/stub7z.c" -larchive -lpthread
 $cc $cflags -o "$out/libstubole32.so" "$here/ole32.c"
+$cc $cflags -o "$out/libstubstlibc.so" "$here/stubstlibc.c"

@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Tests
 				Dictionary<string, SdProd> products = SdProd.LookupList(db).GroupBy(p => p.ShortName).ToDictionary(g => g.Key, g => g.OrderByDescending(p => p.Status).First());
 				Assert.Equal(new[] { "BESR", "BE_MS", "BE_RA", "Detection", "EDPA", "EPClient", "EPConsole", "Enforce", "MsftExchange", "MsftOs", "MsftSQL", "MsftSQLNC", "SMSMSE", "SSR", "SYVENOR" },
 					products.Keys.OrderBy(k => k, StringComparer.Ordinal));
-				Assert.Equal(new[] { "EPClient", "MsftOs", "MsftSQL", "MsftSQLNC" },
+				Assert.Equal(new[] { "EPClient", "EPConsole", "MsftOs", "MsftSQL", "MsftSQLNC" },
 					products.Values.Where(p => p.Status == SdProdTbl.ProductStatus.Installed).Select(p => p.ShortName).OrderBy(k => k, StringComparer.Ordinal));
 				Assert.Equal("14.3.558.0000", products["EPClient"].Version);
 				Assert.Equal("10.50.1600.1", products["MsftSQL"].Version);
@@ -60,8 +60,8 @@ namespace Alvovio.Diag.Tests
 		/// <summary>The version the machine has of the client (none: not installed) and the scans its product XML gives it
 		/// (categories: 1 ProductHealth, 2 PreProductInstall, 3 ForSupport, 9 DefinitionsMalware).</summary>
 		[Theory]
-		[InlineData("14.3.558.0000", "Definitions(9):Definitions|ForSupport(3):Logs|HealthCheck(1):Communication,HealthCheck")]
-		[InlineData("12.1.6867.6400", "Definitions(9):Definitions_12_1|ForSupport(3):Logs|HealthCheck(1):Communication,HealthCheck")]
+		[InlineData("14.3.558.0000", "Definitions(9):Definitions|ForSupport(3):EnableDebug,Logs|HealthCheck(1):Communication,HealthCheck")]
+		[InlineData("12.1.6867.6400", "Definitions(9):Definitions_12_1|ForSupport(3):EnableDebug,Logs|HealthCheck(1):Communication,HealthCheck")]
 		[InlineData(null, "PreInstall(2):PreInstall")]
 		public void InitProductRecordsTheScansOfItsProductXml(string version, string scans)
 		{
