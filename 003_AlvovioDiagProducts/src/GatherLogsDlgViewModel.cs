@@ -42,36 +42,36 @@ namespace Alvovio.Diag.Products
         private void CreateOptions()
         {
             OptionList.Add(new BeOption(BeOption.OptionType.BEDiag, "Generate BEDiag dump",
-                "Alvovio.Diag.Products.Scripts.BEDIAG_Collection.xaml", "BackupExec.dll"));
+                "Alvovio.Diag.Products.Scripts.BEDIAG_Collection.xaml", "AlvovioDiagProducts.dll"));
             // The last argument is the minutes shown in the warning: 5 gives "may add an
             // additional 5 minutes".
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.DebugLog, "Debug Logs",
-                "Alvovio.Diag.Products.Scripts.DebugLogs.xaml", "BackupExec.dll",
+                "Alvovio.Diag.Products.Scripts.DebugLogs.xaml", "AlvovioDiagProducts.dll",
                 BeOptionWarn.WarnType.Both, 5));
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.JobLog, "Job Logs",
-               "Alvovio.Diag.Products.Scripts.JobLogs.xaml", "BackupExec.dll",
+               "Alvovio.Diag.Products.Scripts.JobLogs.xaml", "AlvovioDiagProducts.dll",
                BeOptionWarn.WarnType.Both, 5));
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.IDR, "Intelligent Disaster Recovery (IDR) Logs and Files",
-               "Alvovio.Diag.Products.Scripts.IDR_Files.xaml", "BackupExec.dll",
+               "Alvovio.Diag.Products.Scripts.IDR_Files.xaml", "AlvovioDiagProducts.dll",
                BeOptionWarn.WarnType.Both, 10));
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.CrashDump_Be, "Backup Exec Crash Dumps",
-               "Alvovio.Diag.Products.Scripts.BECrashDumps.xaml", "BackupExec.dll",
+               "Alvovio.Diag.Products.Scripts.BECrashDumps.xaml", "AlvovioDiagProducts.dll",
                 BeOptionWarn.WarnType.Both, 2));
             // Windows crash dumps are written against a different resource file than the other
             // options.
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.CrashDump_Win, "Windows Crash Dumps",
-              "Alvovio.Diag.Products.Scripts.CrashDumps.xaml", "MsftOS.dll",
+              "Alvovio.Diag.Products.Scripts.CrashDumps.xaml", "AlvovioDiag.dll",
                BeOptionWarn.WarnType.Both, 10));
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.Dir_B2D, "Backup-To-Disk Folder Directory Listing",
-                "Alvovio.Diag.Products.Scripts.EnumB2D.xaml", "BackupExec.dll",
+                "Alvovio.Diag.Products.Scripts.EnumB2D.xaml", "AlvovioDiagProducts.dll",
                 BeOptionWarn.WarnType.Time, 120));
             // With 1200 minutes the prompt reads "an additional 1200 minutes", the longest wait of
             // all options.
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.PDDE_logs, "Deduplication Logs",
-                "Alvovio.Diag.Products.Scripts.DeduplicationLogs.xaml", "BackupExec.dll",
+                "Alvovio.Diag.Products.Scripts.DeduplicationLogs.xaml", "AlvovioDiagProducts.dll",
                 BeOptionWarn.WarnType.Both, 1200));
             OptionList.Add(new BeOptionWarn(BeOption.OptionType.Dir_PDDE, "Deduplication Directory Listing",
-                "Alvovio.Diag.Products.Scripts.EnumDeDupFolder.xaml", "BackupExec.dll",
+                "Alvovio.Diag.Products.Scripts.EnumDeDupFolder.xaml", "AlvovioDiagProducts.dll",
                 BeOptionWarn.WarnType.Time, 120));
             // Raised so the binding picks up the filled list even though the collection itself
             // already notifies on each Add.
@@ -124,9 +124,9 @@ namespace Alvovio.Diag.Products
             {
                 foreach (var vm in OptionList)
                 {
-                    // The ticked state travels in the last argument; the zeros are passed as they
-                    // stand for every option.
-                    new ScriptFile(vm.ResourceFile, vm.ResourceName, 0, vm.Text, 0, vm.IsChecked).Write(db);
+                    // The ticked state travels in the last argument; level -1 runs the ticked ones
+                    // in the script engine's pass after the reboot pass.
+                    new ScriptFile(vm.ResourceFile, vm.ResourceName, -1, vm.Text, 0, vm.IsChecked).Write(db);
                 }
             }
         }

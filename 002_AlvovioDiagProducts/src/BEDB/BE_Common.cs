@@ -180,6 +180,11 @@ namespace Alvovio.Diag.Products.BEDB
     public abstract class BEDbCmd : ScriptCmd
     {
         public abstract void Run(Db db, BEDB_Common BEDatbase);
+
+        /// <summary>
+        /// The collector that runs the command hands it its database, where the command logs.
+        /// </summary>
+        internal void SetDb(Db db) { Db = db; }
     }
 
     /// <summary>
@@ -187,7 +192,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// shared BEDB connection.
     /// </summary>
     [ContentProperty("BEDB_Commands")]
-    class ScBEDB : Collector
+    public class ScBEDB : Collector
     {
 
         public List<BEDbCmd> BEDB_Commands { get; private set; }
@@ -218,6 +223,7 @@ namespace Alvovio.Diag.Products.BEDB
             {
                 try
                 {
+                    cmd.SetDb(Db);
                     cmd.Run(Db, BE_Database);
                 }
                 catch (Exception ex)
@@ -247,7 +253,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Writes the backup-to-disk devices attached to this machine into BEDB_BtoDTbl and adds grid
     /// views over that table.
     /// </summary>
-    class Sc_BEDbBtoD : BEDbCmd
+    public class Sc_BEDbBtoD : BEDbCmd
     {
         /// <summary>
         /// Argument {0} is the device type and {2} is the machine type; {1} is the machine name and

@@ -7,7 +7,7 @@ using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products.BEDB
 {
-	class ScEnumB2DContents : Collector
+	public class ScEnumB2DContents : Collector
 	{
 		protected override bool AddNameToSource { get { return true; } }
 

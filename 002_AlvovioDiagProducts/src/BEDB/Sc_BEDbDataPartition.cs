@@ -9,7 +9,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Copies every DataPartition row from BEDB into BEDB_DataPartitionTbl and adds a grid view of
     /// it.
     /// </summary>
-    class Sc_BEDbDataPartition : BEDbCmd
+    public class Sc_BEDbDataPartition : BEDbCmd
     {
         private const string BEDBQuery = @"SELECT DataPartition.PartitionID, DataPartition.PartitionName, DataPartition.PartitionGUID from DataPartition";
 

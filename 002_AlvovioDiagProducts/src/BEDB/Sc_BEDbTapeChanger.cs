@@ -7,7 +7,7 @@ using System.Data;
 
 namespace Alvovio.Diag.Products.BEDB
 {
-    class Sc_BEDbTapeChanger : BEDbCmd
+    public class Sc_BEDbTapeChanger : BEDbCmd
     {
         /// <summary>
         /// Placeholder {0} is the changer device type. {1} is the escaped machine name. {2} is the

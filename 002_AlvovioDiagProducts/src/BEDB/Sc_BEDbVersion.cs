@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Products.BEDB
 	/// grid. It runs only through the two-argument Run, because the plain Run reports
 	/// NotApplicable.
 	/// </summary>
-	class Sc_BEDbVersion : BEDbCmd
+	public class Sc_BEDbVersion : BEDbCmd
 	{
 		const string BEDBQuery = "SELECT VersionName, VersionNumber, VersionDateTime, Notes from Version";
 

@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
-        /// ShortName is always "Unknown"; nothing in this class changes it.
+        /// ShortName is the product the script names in SetShortName, "Unknown" when it names none.
         /// </summary>
         private string _shortname = "Unknown";
         private string RptGuid = "RBP_VSSProviderInstall";
@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Products
 
         public override string ShortName
         {
-            get { return _shortname; }
+            get { return string.IsNullOrEmpty(SetShortName) ? _shortname : SetShortName; }
         }
 
         #endregion

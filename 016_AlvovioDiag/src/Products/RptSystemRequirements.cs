@@ -84,8 +84,10 @@ namespace Alvovio.Diag.Products
                 return;
             }
 
-            // The system drive is the drive of the Windows folder, such as "C:\".
-            string systemDrive = System.IO.Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+            // The system drive is the drive of the Windows folder, such as "C:\"; none where the
+            // machine names no system folder (Mono on Linux), which leaves the disk space unknown.
+            string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+            string systemDrive = systemFolder.Length == 0 ? systemFolder : System.IO.Path.GetPathRoot(systemFolder);
             FsDrive drive = null;
             foreach (FsDrive row in FsDrive.LookupList(Db))
             {
@@ -122,8 +124,10 @@ namespace Alvovio.Diag.Products
             {
                 mhz = sql.ExecuteScalar<int>();
             }
-            catch (DbException)
+            catch (Exception)
             {
+                // A database error, or no CPU row at all (the scalar of an empty result does not
+                // convert to int), leaves the speed unknown.
             }
 
             if (mhz <= 0)
