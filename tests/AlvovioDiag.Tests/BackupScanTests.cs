@@ -90,9 +90,12 @@ namespace Alvovio.Diag.Tests
 			var reports = RunSupportScan(app, "BE_MS");
 
 			Assert.Equal(new[] { "BEMS_ReportInstallReq", "BE_MS_SEPExceptions" }, reports.Keys.OrderBy(k => k, StringComparer.Ordinal));
-			// Mono gives no free space of the system drive nor CPU speed: unknown; no backup-to-disk folder to check.
-			Assert.Equal(SdRptTbl.StatusType.Unknown, reports["BEMS_ReportInstallReq"].Item1);
-			Assert.Contains(reports["BEMS_ReportInstallReq"].Item2, t => t.Item2.StartsWith("BEMS_SysReq_CpuSpeedUnknown_"));
+			// Each requirement is checked against what the machine gave (Mono gives no free space of the system drive nor CPU speed:
+			// unknown); the report takes the worst of them. No backup-to-disk folder to check for exclusions.
+			var requirements = reports["BEMS_ReportInstallReq"];
+			Assert.All(new[] { "DiskSpace", "CpuSpeed", "Ram", "Resolution", "DotNet", "IEVersion", "TermServ" },
+				check => Assert.Contains(requirements.Item2, t => t.Item2.Contains("BEMS_SysReq_" + check)));
+			Assert.Equal(requirements.Item2.Max(t => t.Item1), requirements.Item1);
 			Assert.Equal(SdRptTbl.StatusType.Ok, reports["BE_MS_SEPExceptions"].Item1);
 			using (Db db = app.Sdb.OpenDb())
 			{
@@ -112,7 +115,9 @@ namespace Alvovio.Diag.Tests
 			var reports = RunSupportScan(app, "BE_RA");
 
 			Assert.Equal("BERA_ReportInstallReq", reports.Keys.Single());
-			Assert.Contains(reports["BERA_ReportInstallReq"].Item2, t => t.Item2.StartsWith("BERA_SysReq_"));
+			// The agent's requirements are the server's but for the browser.
+			Assert.Contains(reports["BERA_ReportInstallReq"].Item2, t => t.Item2.Contains("BERA_SysReq_Ram"));
+			Assert.DoesNotContain(reports["BERA_ReportInstallReq"].Item2, t => t.Item2.Contains("IEVersion"));
 			using (Db db = app.Sdb.OpenDb())
 			{
 				Assert.Equal("1", StRegValue.LookupByPath(db, @"HKLM\SOFTWARE\Alvovio\Backup Exec for Windows\adamm", "DioLogAll", SystemView.AllUsers).Value);

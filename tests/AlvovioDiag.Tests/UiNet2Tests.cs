@@ -72,7 +72,7 @@ namespace Alvovio.Diag.Tests
 
 				Assert.Contains("MsftOs", installed);
 				Assert.Contains("MsftSQLNC", installed);
-				Assert.DoesNotContain("SSR", installed);
+				Assert.DoesNotContain("SYVENOR", installed);
 			}
 			finally
 			{

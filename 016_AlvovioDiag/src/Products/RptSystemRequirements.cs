@@ -124,10 +124,10 @@ namespace Alvovio.Diag.Products
             {
                 mhz = sql.ExecuteScalar<int>();
             }
+            // No CPU row gives a null scalar, which ExecuteScalar<int> turns into a
+            // NullReferenceException rather than a DbException: the speed is unknown either way.
             catch (Exception)
             {
-                // A database error, or no CPU row at all (the scalar of an empty result does not
-                // convert to int), leaves the speed unknown.
             }
 
             if (mhz <= 0)
@@ -150,6 +150,12 @@ namespace Alvovio.Diag.Products
                 system = DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir);
             }
             catch (Exception)
+            {
+                memory = null;
+                system = null;
+            }
+            // No memory or system record (ScMemory answers nothing under Mono) leaves the RAM unknown.
+            if (memory == null || system == null)
             {
                 if (RamMB32bitRequired > 0 || RamMB64bitRequired > 0)
                 {
