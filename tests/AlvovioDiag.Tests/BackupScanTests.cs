@@ -102,7 +102,7 @@ namespace Alvovio.Diag.Tests
 				Assert.Equal(BeDir + "Logs", FsRegMap.GetPath(db, "BE.Folder.Debug"));
 				Assert.Equal(SdCmdTbl.Status.Success, TestScript.CmdStatus(db, "Alvovio.Diag.Products.BEDB.ScBEDB.BE_MS_BEDB"));
 				Assert.Equal(new[] { "Sc_BEDbBtoD", "Sc_BEDbDataPartition", "Sc_BEDbTapeChanger", "Sc_BEDbVersion" }, SdCmdLog.LookupList(db)
-					.Where(l => l.EntryType == SdCmdLogTbl.EntryType.CommandFailed && l.Entry.Contains("Snix_Connect")).Select(l => l.Source.Name.Split('.').Last()).OrderBy(n => n));
+					.Where(l => l.EntryType == SdCmdLogTbl.EntryType.CommandFailed && l.Entry.Contains("DbException")).Select(l => l.Source.Name.Split('.').Last()).OrderBy(n => n));
 			}
 		}
 
@@ -138,6 +138,15 @@ namespace Alvovio.Diag.Tests
 			Assert.Equal(names, string.Join(",", reports.Keys.OrderBy(k => k, StringComparer.Ordinal)));
 			Assert.Equal(SdRptTbl.StatusType.Warning, reports[product + "_VSSProviderInst"].Item1);
 			Assert.Contains(reports[product + "_VSSProviderInst"].Item2, t => t.Item1 == SdRptTbl.StatusType.Warning && t.Item2 == "MsftOs_RBP_VSSProviderInstall_Error_LT");
+			using (Db db = app.Sdb.OpenDb())
+			{
+				// The summary page the product wrote when it found itself: a WPF flow document.
+				Sql<SdFlowDocTbl> sql = new Sql<SdFlowDocTbl>(db);
+				sql.AddField(SdFlowDocTbl.Xaml);
+				sql.Where.And(SdFlowDocTbl.Name, SqlWhere.Operator.Equal, product + "Summary");
+				Assert.Equal("{http://schemas.microsoft.com/winfx/2006/xaml/presentation}FlowDocument",
+					System.Xml.Linq.XDocument.Parse(sql.ExecuteScalar<string>()).Root.Name.ToString());
+			}
 		}
 
 		static readonly string[] Options = { "BEDIAG_Collection", "DebugLogs", "JobLogs", "IDR_Files", "BECrashDumps", "EnumB2D", "EnumDeDupFolder", "DeduplicationLogs" };
