@@ -84,8 +84,10 @@ namespace Alvovio.Diag.Products
                 return;
             }
 
-            // The system drive is the drive of the Windows folder, such as "C:\".
-            string systemDrive = System.IO.Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+            // The system drive is the drive of the Windows folder, such as "C:\"; none where the
+            // machine names no system folder (Mono on Linux), which leaves the disk space unknown.
+            string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+            string systemDrive = systemFolder.Length == 0 ? systemFolder : System.IO.Path.GetPathRoot(systemFolder);
             FsDrive drive = null;
             foreach (FsDrive row in FsDrive.LookupList(Db))
             {
@@ -148,6 +150,12 @@ namespace Alvovio.Diag.Products
                 system = DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir);
             }
             catch (Exception)
+            {
+                memory = null;
+                system = null;
+            }
+            // No memory or system record (ScMemory answers nothing under Mono) leaves the RAM unknown.
+            if (memory == null || system == null)
             {
                 if (RamMB32bitRequired > 0 || RamMB64bitRequired > 0)
                 {
