@@ -1698,11 +1698,11 @@ namespace Alvovio.Diag.Os
 			} else {
 				// With no directory given, the full source directory is flattened into one name by
 				// replacing ':' and '\' with '_', so distinct source paths stay distinct inside
-				// the archive.
+				// the archive; the file goes in that folder.
 				string dir = LongPath.GetDirectory(original_file_path);
 				dir = dir.Replace(':', '_');
 				dir = dir.Replace('\\', '_');
-				return dir + LongPath.GetFilename (original_file_path);
+				return dir + "\\" + LongPath.GetFilename (original_file_path);
 			}
 		}
 		#endregion
