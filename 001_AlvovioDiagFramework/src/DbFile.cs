@@ -59,7 +59,9 @@ namespace Alvovio.Diag.Framework
 
                 try
                 {
-                    File.Copy(FileNameOriginal, FileNameInTemp, true);
+                    // A file already in the temp directory is not copied onto itself (Mono would empty it).
+                    if (!string.Equals(Path.GetFullPath(FileNameOriginal), Path.GetFullPath(FileNameInTemp), StringComparison.OrdinalIgnoreCase))
+                        File.Copy(FileNameOriginal, FileNameInTemp, true);
                 }
                 catch (Exception ) 
                 { 

@@ -767,6 +767,14 @@ uint32_t ExtractFile2(const uint16_t *archive_path, const uint16_t *file_path_in
 			}
 			free(name);
 			index++;
+			/* The data of the entries passed over is read, not skipped: libarchive 3.6 finds the
+			   next entry of a solid block "truncated" after skipping one of some sizes (1 MiB). */
+			char skipped[4096];
+			ssize_t n = 0;
+			while (!done && (n = archive_read_data(r, skipped, sizeof skipped)) > 0)
+				;
+			if (n < 0)
+				break;
 		}
 		if (!done && rc != ARCHIVE_EOF)
 			hr = archive_failure(r, 1);
