@@ -39,7 +39,15 @@ namespace Alvovio.Diag.Ui.Net2
 
         public void Save()
         {
-            string folder = DestFolder.Text.Trim();
+            Save(DestFolder);
+        }
+
+        /// <summary>
+        /// Saves the session as a report in the folder of destFolder; the wizard's Save page saves this way too.
+        /// </summary>
+        internal static void Save(TextBox destFolder)
+        {
+            string folder = destFolder.Text.Trim();
             if (string.IsNullOrEmpty(folder) || !SdPath.CreateDirPath(folder))
             {
                 SdMessageBox.Show("Unable to create the folder: " + folder);

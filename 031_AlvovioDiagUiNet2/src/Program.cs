@@ -73,6 +73,8 @@ namespace Alvovio.Diag.Ui.Net2
 
 		        // The product wizard takes the place of the main window, as in the WPF start.
 		        case RunMode.Wizard:
+			        // The product list the wizard's pages show, filled as the main window fills it.
+			        (AppUi.Current as AppUi1).FillProductList();
 			        Application.Run(WizProd.Create());
 			        break;
 

@@ -64,6 +64,7 @@ using System.ComponentModel;
         void PageProductViewModel_Created(object sender, object eventArgs)
         {
             CreateGridColumns();
+            FillGrid();
         }
 
         private void CreateGridColumns()
@@ -113,6 +114,15 @@ using System.ComponentModel;
 
         private void FillGrid()
         {
+            // One row for each installed product, every one of them checked to scan.
+            ProductModelList = new SortableBindingList<ProductModel>();
+            foreach (Product product in AppUi.Current.InstalledProductList)
+            {
+                ProductModel productModel = new ProductModel(product.DisplayName);
+                productModel.IsScan = true;
+                ProductModelList.Add(productModel);
+            }
+            DataGridView.DataSource = ProductModelList;
         }
     }
 
@@ -159,6 +169,7 @@ using System.ComponentModel;
 
         public void Save()
         {
+            MainAppSaveViewModel.Save(DestFolder);
         }
 
 
