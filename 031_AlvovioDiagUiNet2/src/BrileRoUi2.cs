@@ -57,8 +57,8 @@ using Alvovio.Diag.Framework.Win;
 
         public void AddButton(AppUi.Button button)
         {
-            // A button already present is skipped, which also stops the recursive Reports calls
-            // below from adding duplicates.
+            // A button already present is not made again, which also stops the recursive Reports
+            // calls below from adding duplicates; its reports page is refilled below.
             if (!this.MenuButtons.IsPresent(button.ToString()))
             {
                 switch (button)
@@ -130,6 +130,13 @@ using Alvovio.Diag.Framework.Win;
                             , "Alvovio.Diag.Ui.Net2.Images.Reports_reflective_24_gray.png");
                         break;
                 }
+            }
+            else if (button == AppUi.Button.Reports || button == AppUi.Button.ValidationReports)
+            {
+                // A later scan: the page an earlier scan made is emptied and refilled from SdRptTbl.
+                TabReportViewModel page = this.MenuButtons.MenuButtonList.Find(b => b.Name == button.ToString()).ViewModel as TabReportViewModel;
+                page.TabControl.Controls.Clear();
+                page.TabReportViewModel_Created();
             }
         }
         
