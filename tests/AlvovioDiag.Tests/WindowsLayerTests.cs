@@ -62,6 +62,8 @@ namespace Alvovio.Diag.Tests
 
 			Assert.Equal(sdb, relaunched.Sdb.FileNameInTemp);
 			Assert.False(relaunched.Sdb.IsReadOnly);
+			// The first app's finalizer would delete the session file the relaunch reopens.
+			GC.KeepAlive(app);
 		}
 	}
 }
