@@ -19,18 +19,8 @@ namespace Alvovio.Diag.Tests
 		static TestApp LoadProducts()
 		{
 			TestApp app = TestApp.New();
-			new TestAppUi();
 			TestScript.StandInDriveC();
-			string bin = Path.GetDirectoryName(typeof(App).Assembly.Location);
-			File.WriteAllText(Path.Combine(app.ExecutionDir, "plugins.xml"), "<AlvovioDiag>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiag.dll") + "</Plugin></Plugins>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiagProducts.dll") + "</Plugin></Plugins></AlvovioDiag>");
-			// The script files name their DLLs in the program folder.
-			foreach (string dll in new[] { "AlvovioDiag.dll", "AlvovioDiagProducts.dll" })
-			{
-				File.Copy(Path.Combine(bin, dll), Path.Combine(app.ExecutionDir, dll));
-			}
-			new AppPlugins(app).Load(false);
+			TestScript.LoadPlugins(app);
 			return app;
 		}
 

@@ -19,15 +19,8 @@ namespace Alvovio.Diag.Tests
 		static TestApp Scan(string product, bool processesCollected = false)
 		{
 			TestApp app = TestApp.New();
-			new TestAppUi();
 			TestScript.StandInDriveC();
-			string bin = Path.GetDirectoryName(typeof(App).Assembly.Location);
-			// The product XML names its scripts' DLL beside the program.
-			File.Copy(Path.Combine(bin, "AlvovioDiagProducts.dll"), Path.Combine(app.ExecutionDir, "AlvovioDiagProducts.dll"));
-			File.WriteAllText(Path.Combine(app.ExecutionDir, "plugins.xml"), "<AlvovioDiag>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiag.dll") + "</Plugin></Plugins>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiagProducts.dll") + "</Plugin></Plugins></AlvovioDiag>");
-			new AppPlugins(app).Load(false);
+			TestScript.LoadPlugins(app);
 
 			using (Db db = app.Sdb.OpenDb())
 			{

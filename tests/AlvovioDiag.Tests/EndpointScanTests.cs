@@ -22,14 +22,7 @@ namespace Alvovio.Diag.Tests
 		/// product XML), enables the product's scans of the categories and runs the script engine; returns the reports by source.</summary>
 		static Dictionary<string, SdRpt> RunScan(TestApp app, string product, params SdProdScanTbl.CategoryType[] categories)
 		{
-			new TestAppUi();
-			string bin = Path.GetDirectoryName(typeof(App).Assembly.Location);
-			File.WriteAllText(Path.Combine(app.ExecutionDir, "plugins.xml"), "<AlvovioDiag>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiag.dll") + "</Plugin></Plugins>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiagProducts.dll") + "</Plugin></Plugins></AlvovioDiag>");
-			// The script files name their DLL relative to the program's folder.
-			File.Copy(Path.Combine(bin, "AlvovioDiagProducts.dll"), Path.Combine(app.ExecutionDir, "AlvovioDiagProducts.dll"));
-			new AppPlugins(app).Load(false);
+			TestScript.LoadPlugins(app);
 			using (Db db = app.Sdb.OpenDb())
 			{
 				foreach (SdProdScanTbl.CategoryType category in categories)

@@ -29,15 +29,10 @@ namespace Alvovio.Diag.Tests
 		public void PluginLoaderDetectsTheProductsTheMachineHasAndMapsTheirFolders()
 		{
 			TestApp app = TestApp.New();
-			new TestAppUi();
 			TestScript.DriveC(EpData + @"Logs\SecLog.log", "", SqlRoot + @"MSSQL10_50.MSSQLSERVER\MSSQL\Log\ERRORLOG", "",
 				SqlRoot + @"100\Tools\Binn\SQLCMD.EXE", "");
-			string bin = Path.GetDirectoryName(typeof(App).Assembly.Location);
-			File.WriteAllText(Path.Combine(app.ExecutionDir, "plugins.xml"), "<AlvovioDiag>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiag.dll") + "</Plugin></Plugins>" +
-				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiagProducts.dll") + "</Plugin></Plugins></AlvovioDiag>");
 
-			new AppPlugins(app).Load(false);
+			TestScript.LoadPlugins(app);
 
 			using (Db db = app.Sdb.OpenDb())
 			{

@@ -20,6 +20,24 @@ namespace Alvovio.Diag.Tests
 			return script;
 		}
 
+		/// <summary>
+		/// Loads the program's plugins into the app as the program does (system data, then the products, which detect themselves
+		/// and record their scans from their product XML); the script files name their DLLs in the program folder, so both are there.
+		/// </summary>
+		public static void LoadPlugins(TestApp app)
+		{
+			new TestAppUi();
+			string bin = Path.GetDirectoryName(typeof(App).Assembly.Location);
+			File.WriteAllText(Path.Combine(app.ExecutionDir, "plugins.xml"), "<AlvovioDiag>" +
+				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiag.dll") + "</Plugin></Plugins>" +
+				"<Plugins><Plugin>" + Path.Combine(bin, "AlvovioDiagProducts.dll") + "</Plugin></Plugins></AlvovioDiag>");
+			foreach (string dll in new[] { "AlvovioDiag.dll", "AlvovioDiagProducts.dll" })
+			{
+				File.Copy(Path.Combine(bin, dll), Path.Combine(app.ExecutionDir, dll));
+			}
+			new AppPlugins(app).Load(false);
+		}
+
 		/// <summary>Final status of the command whose source name starts with source.</summary>
 		public static SdCmdTbl.Status CmdStatus(Db db, string source)
 		{
