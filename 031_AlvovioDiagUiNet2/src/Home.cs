@@ -107,18 +107,28 @@ namespace Alvovio.Diag.Ui.Net2
                 return;
             }
 
-            AppUi.Current.OnDisplayUiExt(AppUi.DotNet.Load_2_0, productScanViewModel.uiProductScan);
+            Scan(productScanViewModel.uiProductScan);
+        }
+
+        /// <summary>
+        /// Runs the enabled scans in the scanning window, after the products' scan options (shown
+        /// when there are any); false when the options were canceled. The wizard scans the same way.
+        /// </summary>
+        internal static bool Scan(UiProductScans uiProductScan)
+        {
+            AppUi.Current.OnDisplayUiExt(AppUi.DotNet.Load_2_0, uiProductScan);
             if (AppUi.Current.ScanUiExtList.Count > 0)
             {
-                ScanOptionViewModel scanOptionViewModel = new ScanOptionViewModel(productScanViewModel.uiProductScan);
+                ScanOptionViewModel scanOptionViewModel = new ScanOptionViewModel(uiProductScan);
                 scanOptionViewModel.ShowDialog();
                 if (scanOptionViewModel.IsCanceled)
                 {
-                    return;
+                    return false;
                 }
             }
 
             new ScanningViewModel().ShowDialog();
+            return true;
         }
     }
 }

@@ -1,8 +1,11 @@
 namespace Alvovio.Diag.Ui.Net2
 {
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
+using Alvovio.Diag.Tables;
+using CategoryType = Alvovio.Diag.Tables.SdProdScanTbl.CategoryType;
 
     /// <summary>
     /// Binds a wizard page to a UserControl of type T, created through its parameterless
@@ -67,6 +70,40 @@ using System.ComponentModel;
             FillGrid();
         }
 
+        /// <summary>
+        /// Next scans the ticked products for support as the main window's Start does; with none
+        /// ticked, or the scan options canceled, the page stays.
+        /// </summary>
+        public override bool IsNextPageOk
+        {
+            get
+            {
+                // A Scan box still being edited holds its value until the edit ends.
+                DataGridView.EndEdit();
+                List<string> productNames = new List<string>();
+                UiProductScans uiProductScan = new UiProductScans();
+                foreach (ProductModel productModel in ProductModelList)
+                {
+                    if (productModel.IsScan)
+                    {
+                        productNames.Add(productModel.ShortName);
+                        uiProductScan.AddToChecked(CategoryType.ForSupport);
+                    }
+                }
+                if (productNames.Count == 0)
+                {
+                    return false;
+                }
+
+                using (var db = Alvovio.Diag.Framework.App.Current.Sdb.OpenDb())
+                {
+                    SdProdScan.EnableProductScans(db, CategoryType.DeviceAndSafetyNet, productNames, null);
+                    SdProdScan.EnableProductScans(db, CategoryType.ForSupport, productNames, null);
+                }
+                return Home.Scan(uiProductScan);
+            }
+        }
+
         private void CreateGridColumns()
         {
             // Columns are added by hand, so each DataPropertyName must match a property name on
@@ -120,6 +157,7 @@ using System.ComponentModel;
             {
                 ProductModel productModel = new ProductModel(product.DisplayName);
                 productModel.IsScan = true;
+                productModel.ShortName = product.ShortName;
                 ProductModelList.Add(productModel);
             }
             DataGridView.DataSource = ProductModelList;
@@ -132,6 +170,8 @@ using System.ComponentModel;
         public string Debug { get; set; }
         public string ProductName { get; set; }
         public string Settings { get; set; }
+        // The product the row shows, by the name its scans are enabled under.
+        internal string ShortName { get; set; }
 
         public ProductModel(string productName)
         {

@@ -107,6 +107,24 @@ namespace Alvovio.Diag.Tests
 			Assert.Equal(RunMode.Wizard, startup.RunMode);
 		}
 
+		[Fact]
+		public void WizardScansTheTickedProductsBeforeTheSavePage()
+		{
+			string dir = ProgramCopy.Make();
+			try
+			{
+				List<string> lines = ProgramCopy.Probe(dir, "wizard MsftOs_LT EPClient_LT", Registry(dir), "");
+
+				// With no product ticked Next stays on the product page; with two it scans them and shows the Save page.
+				Assert.Equal(new[] { "page: Select Product", "page: Save" }, lines.Where(l => l.StartsWith("page: ")));
+				Assert.Equal(new[] { "report: EPClient", "report: MsftOs" }, lines.Where(l => l.StartsWith("report: ")).OrderBy(l => l));
+			}
+			finally
+			{
+				ProgramCopy.Delete(dir);
+			}
+		}
+
 		/// <summary>
 		/// The registry of the test machine, copied into dir once.
 		/// </summary>

@@ -145,7 +145,9 @@ namespace Alvovio.Diag.Tests
 		{
 			bool mono = Type.GetType("Mono.Runtime") != null;
 			string exe = Path.Combine(dir, "UiNet2Probe.exe");
-			ProcessStartInfo start = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + step);
+			// The wizard's forms need a display: under Mono the probe gets one of Xvfb.
+			string display = mono && step.StartsWith("wizard") ? "-a mono " : null;
+			ProcessStartInfo start = new ProcessStartInfo(display != null ? "xvfb-run" : mono ? "mono" : exe, display + (mono ? "\"" + exe + "\" " : "") + step);
 			start.WorkingDirectory = dir;
 			start.UseShellExecute = false;
 			start.RedirectStandardOutput = true;

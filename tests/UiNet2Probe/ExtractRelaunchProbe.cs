@@ -93,7 +93,7 @@ namespace Alvovio.Diag.Tests
 		/// <summary>
 		/// Program.Main up to its switch on the run mode.
 		/// </summary>
-		static StartupSymHelp Start(params string[] options)
+		internal static StartupSymHelp Start(params string[] options)
 		{
 			CmdLine cmdLine = new CmdLine(new[] { typeof(DllVerify).Assembly.Location }.Concat(options).ToArray());
 			BrileRoUi2.Current.CreateSingleton();
@@ -108,7 +108,7 @@ namespace Alvovio.Diag.Tests
 		/// <summary>
 		/// The end of Program.Main.
 		/// </summary>
-		static void End()
+		internal static void End()
 		{
 			CommonEvents.DoDuringAppShutdown();
 			if (UserSdb.Current != null)

@@ -64,8 +64,11 @@ namespace Alvovio.Diag.Tests
 				case "-relaunch":
 					return ExtractRelaunchProbe.Run(args);
 
+				case "wizard":
+					return WizardProbe.Run(args);
+
 				default:
-					Console.Error.WriteLine("usage: UiNet2Probe.exe verify|products|report|-extractfiles|-extractevtlogs|-relaunch");
+					Console.Error.WriteLine("usage: UiNet2Probe.exe verify|products|report|-extractfiles|-extractevtlogs|-relaunch|wizard");
 					return 2;
 			}
 		}
