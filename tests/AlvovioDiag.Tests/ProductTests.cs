@@ -53,10 +53,10 @@ namespace Alvovio.Diag.Tests
 		}
 
 		/// <summary>The version the machine has of the client (none: not installed) and the scans its product XML gives it
-		/// (categories: 1 ProductHealth, 2 PreProductInstall, 3 ForSupport, 9 DefinitionsMalware).</summary>
+		/// (categories: 1 ProductHealth, 2 PreProductInstall, 3 ForSupport, 4 Application, 5 Configuration, 9 DefinitionsMalware).</summary>
 		[Theory]
-		[InlineData("14.3.558.0000", "Definitions(9):Definitions|ForSupport(3):Communication,EnableDebug,HealthCheck,Logs|HealthCheck(1):Communication,HealthCheck")]
-		[InlineData("12.1.6867.6400", "Definitions(9):Definitions_12_1|ForSupport(3):Communication,EnableDebug,HealthCheck,Logs|HealthCheck(1):Communication,HealthCheck")]
+		[InlineData("14.3.558.0000", "Application(4):Logs|Configuration(5):Communication,HealthCheck|Definitions(9):Definitions|ForSupport(3):Communication,EnableDebug,HealthCheck,Logs|HealthCheck(1):Communication,HealthCheck")]
+		[InlineData("12.1.6867.6400", "Application(4):Logs|Configuration(5):Communication,HealthCheck|Definitions(9):Definitions_12_1|ForSupport(3):Communication,EnableDebug,HealthCheck,Logs|HealthCheck(1):Communication,HealthCheck")]
 		[InlineData(null, "PreInstall(2):PreInstall")]
 		public void InitProductRecordsTheScansOfItsProductXml(string version, string scans)
 		{
