@@ -98,9 +98,11 @@ namespace Alvovio.Diag.Ui.Net3
         {
             try
             {
-                // When CreateSmr fails the session ends as Canceled instead of showing a result
-                // panel.
-                if (this.GlobalSmr.CreateSmr(Framework.App.Current.MachineId))
+                this.GlobalSmr.CreateSmr(Framework.App.Current.MachineId);
+
+                // A rootkit scan runs at boot: the session ends for the reboot instead of scanning
+                // now.
+                if (this.GlobalSmr.IsScanRootKit == false)
                 {
                     // In silent mode no dialog is shown; the scanning view model is driven through
                     // Silent instead.
@@ -126,7 +128,7 @@ namespace Alvovio.Diag.Ui.Net3
                 }
                 else
                 {
-                    (this.ViewModel as SPEMainViewModel).SPEUiViewModel.ExitHome(Alvovio.Diag.Ui.GlobalSmr.FinalResultType.Canceled);
+                    (this.ViewModel as SPEMainViewModel).SPEUiViewModel.ExitHome(Alvovio.Diag.Ui.GlobalSmr.FinalResultType.PsdOnly);
                 }
             }
             catch (System.Runtime.InteropServices.COMException ex)
