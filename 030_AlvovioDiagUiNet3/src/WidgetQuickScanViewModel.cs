@@ -207,10 +207,14 @@ namespace Alvovio.Diag.Ui.Net3
         private void SetScanStatusList(Db db, SdRptTbl.StatusType reportStatus)
         {
             int scanCount = 0;
+            int reportCount = 0;
             try
             {
                 // The status name is written into the SQL text; the count is 0 on any DbException.
                 scanCount = Sql.ExecuteScalar<int>(db, string.Format("select count(*) from StRpt where FRptStatusGuid = '{0}'", reportStatus.ToString()));
+                // Those not of best practice (category 7) are on the Reports page, the others on
+                // the best-practice page.
+                reportCount = Sql.ExecuteScalar<int>(db, string.Format("select count(*) from SdRptTbl where CategoryI <> 7 and StatusI = {0}", (int)reportStatus));
             }
             catch (DbException)
             {
@@ -219,11 +223,11 @@ namespace Alvovio.Diag.Ui.Net3
             // Categories with no rows add no entry.
             if (scanCount > 0)
             {
-                CreateScanStatus(reportStatus, scanCount);
+                CreateScanStatus(reportStatus, scanCount, (reportCount > 0) ? TabReportViewModel.TabType.Report : TabReportViewModel.TabType.BestPractice);
             }
         }
 
-        private void CreateScanStatus(SdRptTbl.StatusType reportStatus, int count)
+        private void CreateScanStatus(SdRptTbl.StatusType reportStatus, int count, TabReportViewModel.TabType tabType)
         {
             string ss = "";
             SolidColorBrush color = Brushes.Black;
@@ -258,7 +262,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
 
             // For example "2 errors"; clicking it opens the reports of that status.
-            ScanStatusList.Add(new ScanStatusError(string.Format("{0} {1}", count, ss), color, TabReportViewModel.TabType.Report, reportStatus));
+            ScanStatusList.Add(new ScanStatusError(string.Format("{0} {1}", count, ss), color, tabType, reportStatus));
         }
 
         public void DisplayScanReport(ScanStatusError scanStatusError)

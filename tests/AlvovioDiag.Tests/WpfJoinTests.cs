@@ -9,7 +9,8 @@ using Xunit;
 
 namespace Alvovio.Diag.Tests
 {
-	/// <summary>What the WPF front end reads from the core: the report grid's status icons and the home page's status counts.</summary>
+	/// <summary>What the WPF front end reads from the core: the report grid's status icons, the home page's status counts and the
+	/// wizard's scans.</summary>
 	public class WpfJoinTests
 	{
 		[Fact]
@@ -38,11 +39,14 @@ namespace Alvovio.Diag.Tests
 			{
 				new SdRpt { Source = new ObjectName("A"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Error }.Write(db);
 				new SdRpt { Source = new ObjectName("B"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Fail }.Write(db);
-				new SdRpt { Source = new ObjectName("C"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Warning }.Write(db);
+				new SdRpt { Source = new ObjectName("C"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Warning, Category = SdProdScanTbl.CategoryType.PreProductBestPractice }.Write(db);
 
 				// The query of WidgetQuickScanViewModel.SetScanStatusList.
 				Func<SdRptTbl.StatusType, int> count = status => Sql.ExecuteScalar<int>(db, string.Format("select count(*) from StRpt where FRptStatusGuid = '{0}'", status.ToString()));
 				Assert.Equal(new[] { 2, 1, 0 }, new[] { count(SdRptTbl.StatusType.Error), count(SdRptTbl.StatusType.Warning), count(SdRptTbl.StatusType.OK) });
+				// Its link opens the Reports page when some of them are not best practice, else the best-practice page.
+				Func<SdRptTbl.StatusType, int> onReports = status => Sql.ExecuteScalar<int>(db, string.Format("select count(*) from SdRptTbl where CategoryI <> 7 and StatusI = {0}", (int)status));
+				Assert.Equal(new[] { 2, 0 }, new[] { onReports(SdRptTbl.StatusType.Error), onReports(SdRptTbl.StatusType.Warning) });
 			}
 		}
 
