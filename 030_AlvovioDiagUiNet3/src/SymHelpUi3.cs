@@ -107,6 +107,11 @@ namespace Alvovio.Diag.Ui.Net3
                         AddButton(AppUi.Button.SAVE);
                         break;
 
+                    // Power Eraser's results, once applied, are shown by its results page.
+                    case AppUi.Button.Repair:
+                        AddButton(AppUi.Button.SPE_RESULTS);
+                        break;
+
                     case AppUi.Button.INFORMATION:
                         new InformationViewModel();
                         break;
