@@ -141,7 +141,7 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Removal exists only on the scan view model; on report screens the cast gives null.
+        /// Removal exists only on the scan view model; report screens do not show the button.
         /// </summary>
         private void Button_Remove(object sender, RoutedEventArgs e)
         {

@@ -27,6 +27,9 @@ namespace Alvovio.Diag.Ui.Net3
         public ObservableCollection<SmrItem> SmrItemList { get; private set; }
 
         public virtual bool IsDisplayedDefintions { get { return true; } }
+        // The view shows the definitions link and Close under the names of the report pages.
+        public bool IsVisibleDefinitions { get { return IsDisplayedDefintions; } }
+        public bool IsVisibleCancelButton { get { return true; } }
         public virtual bool IsVisibleCopyButton { get { return true; } }
         public virtual string RemoveButtonText { get { return "Remove"; } }
         public virtual bool IsVisibleRemoveButton { get { return true; } }
