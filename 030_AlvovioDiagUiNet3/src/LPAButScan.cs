@@ -112,6 +112,13 @@ namespace Alvovio.Diag.Ui.Net3
 
         public override void CloseButton()
         {
+            if (base.GlobalSmr.Smr != null)
+            {
+                base.GlobalSmr.Smr.Dispose();
+                base.GlobalSmr.Smr = null;
+            }
+
+            this.ViewModel.LPAUiViewModel.DisplayHome();
         }
 
         private List<SmrItem> CreateDisplayList()
