@@ -138,6 +138,8 @@ namespace Alvovio.Diag.Ui.Net3
 
         public void DetailScanButtonClicked()
         {
+            // The scans run for the products checked in the products pane: it opens for the choice.
+            SymHelpUi3.Current.ProductsViewUi.Open();
         }
 
         #region UpdateStatus
