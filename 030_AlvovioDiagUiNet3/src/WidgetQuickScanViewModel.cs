@@ -209,14 +209,17 @@ namespace Alvovio.Diag.Ui.Net3
         private void SetScanStatusList(Db db, SdRptTbl.StatusType reportStatus)
         {
             int scanCount = 0;
-            int reportCount = 0;
+            bool isOnReports = false;
             try
             {
                 // The status name is written into the SQL text; the count is 0 on any DbException.
                 scanCount = Sql.ExecuteScalar<int>(db, string.Format("select count(*) from StRpt where FRptStatusGuid = '{0}'", reportStatus.ToString()));
-                // Those not of best practice (category 7) are on the Reports page, the others on
-                // the best-practice page.
-                reportCount = Sql.ExecuteScalar<int>(db, string.Format("select count(*) from SdRptTbl where CategoryI <> 7 and StatusI = {0}", (int)reportStatus));
+                // Those not of best practice are on the Reports page, the others on the
+                // best-practice page.
+                Sql<SdRptTbl> sql = new Sql<SdRptTbl>(db);
+                sql.Where.And<int>(SdRptTbl.CategoryI, SqlWhere.Operator.NotEqualT, (int)SdProdScanTbl.CategoryType.Alert);
+                sql.Where.And<int>(SdRptTbl.StatusI, SqlWhere.Operator.EqualT, (int)reportStatus);
+                isOnReports = sql.IsRowsReturned();
             }
             catch (DbException)
             {
@@ -225,7 +228,7 @@ namespace Alvovio.Diag.Ui.Net3
             // Categories with no rows add no entry.
             if (scanCount > 0)
             {
-                CreateScanStatus(reportStatus, scanCount, (reportCount > 0) ? TabReportViewModel.TabType.Report : TabReportViewModel.TabType.BestPractice);
+                CreateScanStatus(reportStatus, scanCount, isOnReports ? TabReportViewModel.TabType.Report : TabReportViewModel.TabType.BestPractice);
             }
         }
 

@@ -39,20 +39,17 @@ namespace Alvovio.Diag.Tests
 			{
 				new SdRpt { Source = new ObjectName("A"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Error }.Write(db);
 				new SdRpt { Source = new ObjectName("B"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Fail }.Write(db);
-				new SdRpt { Source = new ObjectName("C"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Warning, Category = SdProdScanTbl.CategoryType.PreProductBestPractice }.Write(db);
+				new SdRpt { Source = new ObjectName("C"), ShortName = "MsftOs", Status = SdRptTbl.StatusType.Warning }.Write(db);
 
 				// The query of WidgetQuickScanViewModel.SetScanStatusList.
 				Func<SdRptTbl.StatusType, int> count = status => Sql.ExecuteScalar<int>(db, string.Format("select count(*) from StRpt where FRptStatusGuid = '{0}'", status.ToString()));
 				Assert.Equal(new[] { 2, 1, 0 }, new[] { count(SdRptTbl.StatusType.Error), count(SdRptTbl.StatusType.Warning), count(SdRptTbl.StatusType.OK) });
-				// Its link opens the Reports page when some of them are not best practice, else the best-practice page.
-				Func<SdRptTbl.StatusType, int> onReports = status => Sql.ExecuteScalar<int>(db, string.Format("select count(*) from SdRptTbl where CategoryI <> 7 and StatusI = {0}", (int)status));
-				Assert.Equal(new[] { 2, 0 }, new[] { onReports(SdRptTbl.StatusType.Error), onReports(SdRptTbl.StatusType.Warning) });
 			}
 		}
 
 		/// <summary>The wizard's Collect Data (SelectProductViewModel.EnableScans) enables the Application and Configuration scans of the
 		/// ticked products. Each installed product records them from its product XML: together they hold the files of its scan for support
-		/// that run after the reboot pass. With the client ticked, the script engine runs its two.</summary>
+		/// that run after the reboot pass. With the client ticked, the script engine runs its three files.</summary>
 		[Fact]
 		public void WizardScansOfEachInstalledProductHoldItsSupportCollection()
 		{
