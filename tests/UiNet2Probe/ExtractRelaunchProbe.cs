@@ -11,7 +11,6 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net2;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
-using Alvovio.Help.UI;
 
 namespace Alvovio.Diag.Tests
 {
@@ -34,7 +33,7 @@ namespace Alvovio.Diag.Tests
 
 			if (args[0] == "report")
 			{
-				StartupSymHelp report = Start("-dest", args[1]);
+				StartupSymHelp report = Probe.Start("-dest", args[1]);
 				using (Db db = App.Current.Sdb.OpenDb(new ObjectName()))
 				{
 					long uid;
@@ -56,11 +55,11 @@ namespace Alvovio.Diag.Tests
 				App.Current.SilentSave();
 				// The session database as a run that reboots leaves it.
 				File.Copy(App.Current.Sdb.FileNameInTemp, Path.Combine(args[1], "session.sdb"));
-				End();
+				Probe.End();
 				return 0;
 			}
 
-			StartupSymHelp startup = Start(args);
+			StartupSymHelp startup = Probe.Start(args);
 			try
 			{
 				switch (startup.RunMode)
@@ -86,35 +85,8 @@ namespace Alvovio.Diag.Tests
 			{
 				Console.WriteLine("message: " + ex.Message);
 			}
-			End();
+			Probe.End();
 			return 0;
-		}
-
-		/// <summary>
-		/// Program.Main up to its switch on the run mode.
-		/// </summary>
-		internal static StartupSymHelp Start(params string[] options)
-		{
-			CmdLine cmdLine = new CmdLine(new[] { typeof(DllVerify).Assembly.Location }.Concat(options).ToArray());
-			BrileRoUi2.Current.CreateSingleton();
-			string ignore = SymHelp.Current.ToString();
-
-			StartupSymHelp startup = new StartupSymHelp(cmdLine);
-			startup.Initialize(new UiProperties("Alvovio Diagnostic Tool", cmdLine, UiDotNet.NET_2_0));
-			startup.DetectInstalledProducts();
-			return startup;
-		}
-
-		/// <summary>
-		/// The end of Program.Main.
-		/// </summary>
-		internal static void End()
-		{
-			CommonEvents.DoDuringAppShutdown();
-			if (UserSdb.Current != null)
-				UserSdb.Current.Dispose();
-			if (SymHelpProperties.Current.PrivateTempDir != null)
-				SymHelpProperties.Current.PrivateTempDir.Dispose();
 		}
 	}
 }

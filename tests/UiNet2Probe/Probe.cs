@@ -35,27 +35,13 @@ namespace Alvovio.Diag.Tests
 					return 0;
 
 				case "products":
-					string program = typeof(DllVerify).Assembly.Location;
-					CmdLine cmdLine = new CmdLine(new[] { program });
-					BrileRoUi2.Current.CreateSingleton();
-					string ignore = SymHelp.Current.ToString();
-
-					StartupSymHelp startup = new StartupSymHelp(cmdLine);
-					startup.Initialize(new UiProperties("Alvovio Diagnostic Tool", cmdLine, UiDotNet.NET_2_0));
-					startup.DetectInstalledProducts();
-
+					Start();
 					BrileRoUi2.Current.FillProductList();
 					foreach (Product product in AppUi.Current.InstalledProductList)
 					{
 						Console.WriteLine("installed: " + product.ShortName);
 					}
-
-					// The end of Program.Main.
-					CommonEvents.DoDuringAppShutdown();
-					if (UserSdb.Current != null)
-						UserSdb.Current.Dispose();
-					if (SymHelpProperties.Current.PrivateTempDir != null)
-						SymHelpProperties.Current.PrivateTempDir.Dispose();
+					End();
 					return 0;
 
 				case "report":
@@ -74,6 +60,33 @@ namespace Alvovio.Diag.Tests
 		}
 
 		const string FailuresKey = "DllVerify.Failures";
+
+		/// <summary>
+		/// Program.Main up to its switch on the run mode.
+		/// </summary>
+		internal static StartupSymHelp Start(params string[] options)
+		{
+			CmdLine cmdLine = new CmdLine(new[] { typeof(DllVerify).Assembly.Location }.Concat(options).ToArray());
+			BrileRoUi2.Current.CreateSingleton();
+			string ignore = SymHelp.Current.ToString();
+
+			StartupSymHelp startup = new StartupSymHelp(cmdLine);
+			startup.Initialize(new UiProperties("Alvovio Diagnostic Tool", cmdLine, UiDotNet.NET_2_0));
+			startup.DetectInstalledProducts();
+			return startup;
+		}
+
+		/// <summary>
+		/// The end of Program.Main.
+		/// </summary>
+		internal static void End()
+		{
+			CommonEvents.DoDuringAppShutdown();
+			if (UserSdb.Current != null)
+				UserSdb.Current.Dispose();
+			if (SymHelpProperties.Current.PrivateTempDir != null)
+				SymHelpProperties.Current.PrivateTempDir.Dispose();
+		}
 
 		static void Verify()
 		{

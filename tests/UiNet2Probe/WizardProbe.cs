@@ -18,7 +18,7 @@ namespace Alvovio.Diag.Tests
 	{
 		internal static int Run(string[] args)
 		{
-			ExtractRelaunchProbe.Start("-wizprod");
+			Probe.Start("-wizprod");
 			BrileRoUi2.Current.FillProductList();
 			// WizProd.Create.
 			Wiz<WizUiViewModel> wiz = new Wiz<WizUiViewModel>();
@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Tests
 					Console.WriteLine("report: " + shortName);
 				}
 			}
-			ExtractRelaunchProbe.End();
+			Probe.End();
 			return 0;
 		}
 	}
