@@ -263,8 +263,10 @@ namespace Alvovio.Diag.Framework
 
             if (zip.ExtractFile("sdupdate.signed", temp_file_path, null))
             {
-                System.IO.StreamReader file = new System.IO.StreamReader(temp_file_path, System.Text.Encoding.UTF8);
-                return file.ReadToEnd();
+                using (System.IO.StreamReader file = new System.IO.StreamReader(temp_file_path, System.Text.Encoding.UTF8))
+                {
+                    return file.ReadToEnd();
+                }
             }
             return null;
         }
