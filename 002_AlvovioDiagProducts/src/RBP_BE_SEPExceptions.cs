@@ -163,7 +163,7 @@ namespace Alvovio.Diag.Products
         /// <returns></returns>
         internal DirectoryExceptionToCheck GetDeDupFolder()
         {
-            // The dedup entry is filled in only when PDDEFeatureInstalled returns false. Otherwise
+            // The dedup entry is filled in only when PDDEFeatureInstalled returns true. Otherwise
             // the entry returned is a default-constructed DirectoryExceptionToCheck that is still
             // added to the list.
             DirectoryExceptionToCheck dirToCheck = new DirectoryExceptionToCheck();
@@ -171,7 +171,7 @@ namespace Alvovio.Diag.Products
             {
                 RHC_PDDE_Postgresql rhc = new RHC_PDDE_Postgresql();
                 bool PDDEFeatureInstalled = rhc.PDDEFeatureInstalled();
-                if (PDDEFeatureInstalled == false)
+                if (PDDEFeatureInstalled == true)
                 {                  
                         dirToCheck.ExpandByType = Expand.By.FsRegMap;
                         // Value is the variable BE.Folder.PDDE, which the product classes map
