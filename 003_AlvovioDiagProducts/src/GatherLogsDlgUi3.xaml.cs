@@ -42,13 +42,7 @@ namespace Alvovio.Diag.Products
 
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-            // Any ticked item clears Select All first, so from then on the else branch runs and
-            // every item is unticked.
-            if (ViewModel.AreAnyChecked())
-            {
-                CheckAll.IsChecked = false;
-            }
-
+            // Select All keeps the state the user just gave it; unticking it unticks every item.
             if (CheckAll.IsChecked.Value)
             {
                 // One warning covers all options; choosing No leaves Select All ticked but the
