@@ -32,6 +32,11 @@ namespace Alvovio.Diag.Framework
                 return EncodingType.Binary;
         }
 
+        internal static System.Text.Encoding UnicodeFor(byte[] d)
+        {
+            return (d.Length > 1 && d[0] == 0xfe && d[1] == 0xff) ? UTF8Encoding.BigEndianUnicode : UTF8Encoding.Unicode;
+        }
+
         /// <summary>
         /// Text that fails to decode falls back to the same hex dump as Binary, e.g. "48 65 6C".
         /// This method never throws for a non-null buffer.
@@ -49,7 +54,7 @@ namespace Alvovio.Diag.Framework
                         // decodes with the machine's default code page.
                         return (AnsiEncoding ?? UTF8Encoding.Default).GetString(data);
                     case EncodingType.Unicode:
-                        return UTF8Encoding.Unicode.GetString(data);
+                        return UnicodeFor(data).GetString(data);
                     case EncodingType.UTF8:
                         return UTF8Encoding.UTF8.GetString(data);
                     default:
@@ -80,7 +85,7 @@ namespace Alvovio.Diag.Framework
                         s = (AnsiEncoding ?? UTF8Encoding.Default).GetString(data);
                         return true;
                     case EncodingType.Unicode:
-                        s = UTF8Encoding.Unicode.GetString(data);
+                        s = UnicodeFor(data).GetString(data);
                         return true;
                     case EncodingType.UTF8:
                         s = UTF8Encoding.UTF8.GetString(data);
@@ -337,6 +342,10 @@ namespace Alvovio.Diag.Framework
                             isValidUTF8 = false;
                         }
                     }
+                }
+                else if (charByteCount != 0)
+                {
+                    isValidUTF8 = false;
                 }
             }
             // Zero bytes count as bad characters here too. With fewer than 100 bytes, length / 100

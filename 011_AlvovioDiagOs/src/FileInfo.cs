@@ -287,7 +287,7 @@ namespace Alvovio.Diag.Os
         }
         case  Blob.EncodingType.Unicode:
         {
-          return  Encoding.Unicode.GetString (file_content);
+          return  Blob.UnicodeFor (file_content).GetString (file_content);
         }
         default:
         {
