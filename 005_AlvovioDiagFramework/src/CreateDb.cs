@@ -67,7 +67,7 @@ namespace Alvovio.Diag.Framework
             OpenDb();
 
             // Tables, indexes, views and data all go into one transaction. A failed commit or
-            // ANALYZE is swallowed, and _Status is returned as it stands.
+            // ANALYZE sets _Status to Error.
             Sql.TransactionBegin(_Db);
 
             RefelectOverDb();
@@ -88,6 +88,7 @@ namespace Alvovio.Diag.Framework
             }
             catch (DbException)
             {
+                _Status = Status.Error;
             }
             if (_Db != null)
             {
@@ -118,7 +119,7 @@ namespace Alvovio.Diag.Framework
         {
             try
             {
-                // Any load or type error stops reflection silently and leaves only the tables
+                // Any load or type error stops reflection, sets _Status to Error and leaves only the tables
                 // already created. All tables are created before any view, so views can refer to
                 // every table.
                 Assembly Assembly = Assembly.LoadFrom(_DatabaseDefinitionFile);
@@ -143,7 +144,8 @@ namespace Alvovio.Diag.Framework
             }
             catch (Exception)
             {
-                // Something broke. Ignore it.
+                // Something broke. Report it through the status.
+                _Status = Status.Error;
             }
         }
 
@@ -166,14 +168,17 @@ namespace Alvovio.Diag.Framework
                 }
                 catch (DbException ex)
                 {
+                    _Status = Status.Error;
                     MessageBox.Show(string.Format("CreateTable {0}, SQL: {1},  Error: DbException: {2}", GetTableName(table.ToString()), tableSql, ex.ToString()));
                 }
                 catch (InvalidOperationException ex)
                 {
+                    _Status = Status.Error;
                     MessageBox.Show(string.Format("CreateTable {0} Error: InvalidOperationException: {1}", GetTableName(table.ToString()), ex.ToString()));
                 }
                 catch (StackOverflowException ex)
                 {
+                    _Status = Status.Error;
                     MessageBox.Show(string.Format("CreateTable {0} Error: StackOverflowException: {1}", GetTableName(table.ToString()), ex.ToString()));
                 }
             }
@@ -201,14 +206,17 @@ namespace Alvovio.Diag.Framework
             }
             catch (DbException ex)
             {
+                _Status = Status.Error;
                 MessageBox.Show(string.Format("CreateView {0} Error: DbException: {1}", plugin.ToString(), ex.ToString()));
             }
             catch (InvalidOperationException ex)
             {
+                _Status = Status.Error;
                 MessageBox.Show(string.Format("CreateView {0} Error: InvalidOperationException:{1} ", plugin.ToString(), ex.ToString()));
             }
             catch (StackOverflowException ex)
             {
+                _Status = Status.Error;
                 MessageBox.Show(string.Format("CreateView {0} Error: StackOverflowException: {1}", plugin.ToString(), ex.ToString()));
             }
         }
