@@ -97,7 +97,7 @@ namespace Alvovio.Diag.Framework {
                         translation = m_dbLang.Text(sourceValue, m_isoLang);
 					    _lookupDictionary.Add(sourceValue, translation);
 				    }
-                } catch (Exception e) {}
+                } catch (Exception e) { translation = String.Empty; }
                 // An empty translation leaves the stored value in place.
                 if (translation.Length > 0) {
                     dr[columnIndex] = (object)translation;
