@@ -55,7 +55,7 @@ namespace Alvovio.Diag.Framework {
             // Closes only a database this instance owns, and only once. _IsDisposed stops a second
             // Close.
             if (!_IsDisposed) {
-                if (!_UsingAnotherDb) {
+                if (!_UsingAnotherDb && this.Db != null) {
                     this.Db.Close();
                 }
             }
