@@ -125,9 +125,9 @@ namespace Alvovio.Diag.Framework {
                 // example, fields a and b on table T with no where clause or order give "SELECT a,
                 // b FROM T  ". At least one field is needed for valid SQL.
                 if (JoinList.Count == 0) {
-                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Where.ClauseWithWhere + " " + GetOrderBy();
+                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Where.ClauseWithWhere + (string.IsNullOrEmpty(_UnionQuery) ? "" : " UNION " + _UnionQuery) + " " + GetOrderBy();
                 } else {
-                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Delimit(JoinList, " ") + " " + Where.ClauseWithWhere + " " + GetOrderBy();
+                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Delimit(JoinList, " ") + " " + Where.ClauseWithWhere + (string.IsNullOrEmpty(_UnionQuery) ? "" : " UNION " + _UnionQuery) + " " + GetOrderBy();
                 }
             }
         }
