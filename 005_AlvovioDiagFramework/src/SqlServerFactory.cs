@@ -12,7 +12,8 @@ namespace Alvovio.Diag.Framework
             SqlConnectionStringBuilder builder = new System.Data.SqlClient.SqlConnectionStringBuilder();
             builder.DataSource = DataSource;
             // DBName becomes the initial catalog.
-            builder.InitialCatalog = DBName;
+            if (DBName != null)
+                builder.InitialCatalog = DBName;
             // Integrated security is used only when both user and password are null. Empty strings
             // still select a SQL login.
             if (user == null && password == null)
@@ -21,8 +22,8 @@ namespace Alvovio.Diag.Framework
             }
             else
             {
-                builder.UserID = user;
-                builder.Password = password;
+                builder.UserID = user ?? "";
+                builder.Password = password ?? "";
                 builder.IntegratedSecurity = false;
             }          
 
