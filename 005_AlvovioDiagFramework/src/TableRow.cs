@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Framework
 			{
 				lastId = sql.Insert(DbException.Throw.Yes);
 			}
-			catch (DbException)	{}
+			catch (DbException)	{ throw; }
 			if (piHasLastInserId != null)
 				piHasLastInserId.SetValue(_FromObject, lastId, null);
 			return lastId;
