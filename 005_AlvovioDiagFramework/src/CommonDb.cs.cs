@@ -480,7 +480,7 @@ namespace Alvovio.Diag.Framework
 
                 foreach (KeyValuePair<string, FieldValue> kp in parameters)
                 {
-                    command.Parameters.Add(MakeDbParameter(kp.Value));
+                    if (kp.Value != null) command.Parameters.Add(MakeDbParameter(kp.Value));
                 }
   
                 command.ExecuteNonQuery();

@@ -38,6 +38,7 @@ namespace Alvovio.Diag.Framework {
             StringBuilder sbCols = new StringBuilder();
             StringBuilder sbVals = new StringBuilder();
             foreach (KeyValuePair<string, string> kvp in _SqlFieldList) {
+                if (kvp.Value == null) continue;    // select-only field: not written
                 SdStringBuilder.AppendDelimited(sbCols, kvp.Key, ",");
                 SdStringBuilder.AppendDelimited(sbVals, kvp.Value, ",");
             }
@@ -49,6 +50,7 @@ namespace Alvovio.Diag.Framework {
             _SqlUpdate = new StringBuilder();
             StringBuilder sbUpdateCols = new StringBuilder();
             foreach (KeyValuePair<string, string> kvp in _SqlFieldList) {
+                if (kvp.Value == null) continue;    // select-only field: not written
                 SdStringBuilder.AppendDelimited(sbUpdateCols, kvp.Key + "=" + kvp.Value, ",");
                }
             _SqlUpdate.AppendFormat("UPDATE {0} SET {1}", m_tableName, sbUpdateCols.ToString());
