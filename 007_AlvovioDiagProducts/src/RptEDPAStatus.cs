@@ -124,12 +124,12 @@ namespace Alvovio.Diag.Products
 
                 }
                 AddTest(DriverTest);
-                // Reads the overall report status after AddTest, not the status of this table.
-                if (Status == SdRptTbl.StatusType.Broken)
+                // Reads the status of this table after AddTest.
+                if (DriverTest.Status == SdRptTbl.StatusType.Broken)
                 {
                     DriverTest.Title = "Some of the required drivers are not installed";
                 }
-                else if (Status == SdRptTbl.StatusType.ReadError)
+                else if (DriverTest.Status == SdRptTbl.StatusType.ReadError)
                 {
                     DriverTest.Title = "Some of the required drivers are not running";
                 }
@@ -140,8 +140,7 @@ namespace Alvovio.Diag.Products
             }
 
             /// <summary>
-            /// Each call overwrites the table status, so it ends with the status of the last driver
-            /// checked.
+            /// Each call keeps the worst table status so far: Broken over ReadError over Ok.
             /// </summary>
             private void AddDriverStatus(RptTestMultipleCol DriverTest, String DriverName)
             {
@@ -160,7 +159,8 @@ namespace Alvovio.Diag.Products
                 {
                     testStatus = SdRptTbl.StatusType.ReadError;
                 }
-                DriverTest.Status = testStatus;
+                if (testStatus == SdRptTbl.StatusType.Broken || DriverTest.Status == SdRptTbl.StatusType.Diag || DriverTest.Status == SdRptTbl.StatusType.Ok)
+                    DriverTest.Status = testStatus;
                 String status = driverStatus.ToString();
 
                 DriverTest.AddTestRow(new TestRow(testStatus, new String[] { DriverName, status }));
@@ -203,12 +203,14 @@ namespace Alvovio.Diag.Products
                             else
                             {
                                 row.Status = SdRptTbl.StatusType.Broken;
+                                table.Status = SdRptTbl.StatusType.Broken;
                             }
                             row.AddValues(values);
                             table.AddTestRow(row);
                         }
-                        // The table is marked Ok after its rows, even when some rows are broken.
-                        table.Status = SdRptTbl.StatusType.Ok;
+                        // The table is marked Ok after its rows unless some row is broken.
+                        if (table.Status != SdRptTbl.StatusType.Broken)
+                            table.Status = SdRptTbl.StatusType.Ok;
                         AddTest(table);
                     }
                     else
