@@ -179,6 +179,8 @@ namespace Alvovio.Diag.Products
                         if (FreeSpace <= 140UL * 1024 * 1024 * 1024)
                         {
                             Result = SdRptTbl.StatusType.Fail;
+                            if (Test.Status != SdRptTbl.StatusType.Pass)
+                                Test.Status = SdRptTbl.StatusType.Fail;
                         }
                         else
                         {
