@@ -277,11 +277,19 @@ namespace Alvovio.Diag.Products
                     oraDb = Utils.GetOraDb(Db);
                     if (oraDb != null)
                     {
-                        // The query result is not inspected, so reaching this point reports Ok
-                        // whenever the query itself does not throw.
+                        // No returned row means the execute privilege is not granted, which is
+                        // reported as Error; a returned row reports Ok.
                         object res = oraDb.ExecuteScalar("select PRIVILEGE from ALL_TAB_PRIVS where TABLE_NAME ='DBMS_LOB' and GRANTEE = 'PUBLIC' and PRIVILEGE = 'EXECUTE'");
-                        Status = Tables.SdRptTbl.StatusType.Ok;
-                        AddTest(new RptTestSingleCol("DBUserPermissions", Status, "Oracle DB User has execute permissions on DBMS_LOB package"));
+                        if (res == null || res is DBNull)
+                        {
+                            Status = Tables.SdRptTbl.StatusType.Error;
+                            AddTest(new RptTestSingleCol("DBUserPermissions", Status, "Oracle DB User does not have execute permissions on DBMS_LOB package"));
+                        }
+                        else
+                        {
+                            Status = Tables.SdRptTbl.StatusType.Ok;
+                            AddTest(new RptTestSingleCol("DBUserPermissions", Status, "Oracle DB User has execute permissions on DBMS_LOB package"));
+                        }
                     }
                     else
                     {
