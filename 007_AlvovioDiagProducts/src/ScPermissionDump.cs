@@ -524,11 +524,12 @@ namespace Alvovio.Diag.Products
                         {
                             string[] attributedisplay = rent.IncidentAttribute.Split(period);
 
-                            if (attributedisplay.Length >= 3)
+                            if (attributedisplay.Length >= 3 && attributedisplay[2] != "*")
                             {
                                 int attributekey;
 
-                                // The third dot-separated part must be an integer. Anything else
+                                // The third dot-separated part must be an integer; "*" (all
+                                // attributes) is left to the label map below. Anything else
                                 // throws, and the catch at the end of this method then stops
                                 // processing all the remaining role entities.
                                 attributekey = int.Parse(attributedisplay[2]);
