@@ -59,10 +59,9 @@ namespace Alvovio.Diag.Products
                         {
                             // Found client control mode node, get mode
                             foundLocation = true;
-                            // This reselects from the document root, so it always reads the first
-                            // ControlMode in the file, not necessarily the one under the matched
-                            // Location.
-                            it = nav.Select(@"/TridentConfig/Profile/Locations/Location/ControlMode");
+                            // This selects relative to the matched Location, so it reads the
+                            // ControlMode under that Location.
+                            it = it.Current.Select("ControlMode");
                             it.MoveNext();
                             controlMode = it.Current.GetAttribute("Mode", string.Empty);
                         }
