@@ -543,10 +543,6 @@ namespace Alvovio.Diag.Products
                 }
             }
             catch (Exception) { }
-            // Whatever DefinitionDir last held is mapped under the AVLogDir id and stored in
-            // Local.AVLogDir. This runs after SetAVLogDir, so it replaces that value.
-            MapDir(SystemView.X86, DefinitionDir, "EPClient.Folder.AVLogDir");
-            Local.AVLogDir = DefinitionDir;
         }
 
         private void SetInstallLogDir()
@@ -600,9 +596,8 @@ namespace Alvovio.Diag.Products
                     {
                         Local.MajorRelease = EPClient.MajorRelease.SEP_12_1;
 
-                        // If ProductType is neither "sepe" nor "sepsb", MajorVersion keeps
-                        // whatever value it already had, which is the enum default SEP_EE_11_0 on
-                        // a fresh Local.
+                        // If ProductType is neither "sepe" nor "sepsb", the edition is unknown
+                        // and MajorVersion is set to SEP_UNK_12_1.
                         if (StOsVer.ExpandedValue == "sepe")
                         {
                             Local.MajorVersion = EPClient.MajorVersion.SEP_EE_12_1;
@@ -610,6 +605,10 @@ namespace Alvovio.Diag.Products
                         else if (StOsVer.ExpandedValue == "sepsb")
                         {
                             Local.MajorVersion = EPClient.MajorVersion.SEP_SB_12_1;
+                        }
+                        else
+                        {
+                            Local.MajorVersion = EPClient.MajorVersion.SEP_UNK_12_1;
                         }
                     }
                     //For Product : SEP 12.1 RU1 and later products
@@ -636,6 +635,10 @@ namespace Alvovio.Diag.Products
                                 else if (StOsVer.ExpandedValue == "sepsb")
                                 {
                                     Local.MajorVersion = EPClient.MajorVersion.SEP_SB_JAG;
+                                }
+                                else
+                                {
+                                    Local.MajorVersion = EPClient.MajorVersion.SEP_UNK_JAG;
                                 }
                             }
                         }
