@@ -153,10 +153,9 @@ namespace Alvovio.Diag.Products
                 }.Enable();
                 EnableWppRegistry = true;
             }
-            else
+            else if (SelectedIndex != 1 && SelectedIndex != 2)
             {
-                // For any other index, or a branch that was already active, only the flags are
-                // cleared; no logger is stopped here.
+                // For any other index, only the flags are cleared; no logger is stopped here.
                 _IsWppRunning = false;
                 EnableWppRegistry = false;
             }
