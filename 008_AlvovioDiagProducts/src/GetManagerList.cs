@@ -89,13 +89,12 @@ namespace Alvovio.Diag.Products
                     }
 
                     string verifyCA = it.Current.GetAttribute("HttpsVerifyCA", string.Empty);
-                    // Unlike the ports, a missing or invalid HttpsVerifyCA throws and ends the
-                    // loop, so later servers are not written. Convert.ToInt32 returns 0 for a null
-                    // string.
-                    int isVerifyCA = Convert.ToInt32(verifyCA);
+                    // Unlike the ports, an invalid HttpsVerifyCA throws and ends the
+                    // loop, so later servers are not written. A missing one is stored as 0.
+                    int isVerifyCA = verifyCA == string.Empty ? 0 : Convert.ToInt32(verifyCA);
 
                     string verifySig = it.Current.GetAttribute("VerifySignatures", string.Empty);
-                    int isVerifySig = Convert.ToInt32(verifySig);
+                    int isVerifySig = verifySig == string.Empty ? 0 : Convert.ToInt32(verifySig);
 
                     // When both Http and Https Port do not exits, remap default port to Http 80
                     if (httpPort == 0 && httpsPort == 0)
