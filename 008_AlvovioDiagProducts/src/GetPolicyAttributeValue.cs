@@ -113,9 +113,9 @@ namespace Alvovio.Diag.Products
                             if (it.Current.GetAttribute("Name", string.Empty).Contains(sLocation))
                             {
                                 isSelectedLocation = true;
-                                // Node2 is evaluated from the document root, so it yields the
-                                // first Node2 match, not one under the matched node.
-                                it = navigator.Select(Node2);
+                                // Node2 is an absolute path under Node1; its rest is evaluated
+                                // from the matched node, so it yields the first match under it.
+                                it = it.Current.Select(Node2.StartsWith(Node1) ? "." + Node2.Substring(Node1.Length) : Node2);
                                 it.MoveNext();
                                 sReturnValue = it.Current.GetAttribute(AttributeName, string.Empty);                                
                             }
