@@ -46,7 +46,7 @@ namespace Alvovio.Diag.Products
                             isSelectedLocation = true;
                             // Reassigning it ends the search: the next MoveNext moves through the
                             // ControlMode results, but isSelectedLocation already stops the loop.
-                            it = navigator.Select(nodePath+"/ControlMode");
+                            it = it.Current.Select("ControlMode");
                             it.MoveNext();
                             clientControlMode = it.Current.GetAttribute("Mode", string.Empty);
                         }
