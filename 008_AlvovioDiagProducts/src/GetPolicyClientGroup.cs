@@ -23,9 +23,9 @@ namespace Alvovio.Diag.Products
                 // Check CurrentGroup
                 //  => will be returned, if it is not empty
                 StRegValue CurrentGroup = StRegValue.LookupByPath(Db, new RegPath("HKEY_LOCAL_MACHINE\\SOFTWARE\\Alvovio\\Alvovio Endpoint Protection\\SMC\\SYLINK\\SyLink"), "CurrentGroup", SystemView.Native);
-                // If the value is absent and the lookup returns null, this throws and the status
-                // becomes Error.
-                if (CurrentGroup.Value != string.Empty)
+                // If the value (or the key) is absent the lookup returns null, and
+                // PreferredGroup is used instead; if that is absent too, the group stays empty.
+                if (CurrentGroup != null && CurrentGroup.Value != string.Empty)
                 {
                     sClientGroup = CurrentGroup.Value;
                 }
@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Products
                     // If Client has not connected to manager yet,
                     // we should use PreferredGroup instead
                     StRegValue PreferredGroup = StRegValue.LookupByPath(Db, new RegPath("HKEY_LOCAL_MACHINE\\SOFTWARE\\Alvovio\\Alvovio Endpoint Protection\\SMC\\SYLINK\\SyLink"), "PreferredGroup", SystemView.Native);
-                    if (PreferredGroup.Value != string.Empty)
+                    if (PreferredGroup != null && PreferredGroup.Value != string.Empty)
                     {
                         sClientGroup = PreferredGroup.Value;
                     }
