@@ -94,9 +94,9 @@ namespace Alvovio.Diag.Products
                             {
                                 
                                 isSelectedLocation = true;
-                                // Node2 is selected from the root, so the first match in the
-                                // document is returned, whichever location matched.
-                                it = navigator.Select(Node2);
+                                // Node2 is an absolute path under Node1; its rest is selected
+                                // from the matched location, so the value comes from that location.
+                                it = it.Current.Select(Node2.StartsWith(Node1) ? "." + Node2.Substring(Node1.Length) : Node2);
                                 it.MoveNext();
                                 // If Node2 matches nothing, Current is not positioned on a result
                                 // node and the run can end in Error.
