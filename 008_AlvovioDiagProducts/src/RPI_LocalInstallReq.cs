@@ -120,13 +120,12 @@ namespace Alvovio.Diag.Products
                 if (product.Status == SdProdTbl.ProductStatus.Installed)
                 {
                     SdVersion currentVersion = new SdVersion(SdVersion.Type.Dotted, product.Version);
-                    // Gr means strictly greater, so 12.1 itself and anything below 12.1 reach the
-                    // later branches; a version above 12.2 is already above 12.1 and takes this
-                    // one.
-                    if (currentVersion.CompareTo("12.1") == SdVersion.Result.Gr) {
+                    // Below 12.1 is an upgrade, 12.1.x is installed, and 12.2 or newer gets a
+                    // downgrade warning.
+                    if (currentVersion.CompareTo("12.1") == SdVersion.Result.LessThan) {
                         AddTest(new RptTestSingleCol("ClientInstalled", SdRptTbl.StatusType.Info, BuildLT("ClientUpgrade", product.Name, product.Version)));
                     }
-                    else if (currentVersion.CompareTo("12.2") == SdVersion.Result.Gr)
+                    else if (currentVersion.CompareTo("12.2") == SdVersion.Result.LessThan)
                     {
                         AddTest(new RptTestSingleCol("ClientInstalled", SdRptTbl.StatusType.Info, BuildLT("ClientInstalled", product.Name, product.Version)));
                     }
@@ -148,11 +147,12 @@ namespace Alvovio.Diag.Products
                 if (product.Status == SdProdTbl.ProductStatus.Installed)
                 {
                     SdVersion currentVersion = new SdVersion(SdVersion.Type.Dotted, product.Version);
-                    if (currentVersion.CompareTo("12.1") == SdVersion.Result.Gr)
+                    // Only a manager in the 12.1.x range adds no warning.
+                    if (currentVersion.CompareTo("12.1") == SdVersion.Result.LessThan)
                     {
                         AddTest(new RptTestSingleCol("MgrInstalled", SdRptTbl.StatusType.Warning, BuildLT("MgrConflict", product.Name, product.Version, "EPClient_LT", "12.1")));
                     }
-                    else if (currentVersion.CompareTo("12.2") == SdVersion.Result.Gr)
+                    else if (currentVersion.CompareTo("12.2") == SdVersion.Result.LessThan)
                     {
                     }
                     else
