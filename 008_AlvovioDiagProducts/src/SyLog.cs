@@ -650,9 +650,9 @@ namespace Alvovio.Diag.Products
 
                 // return nontransform values
                 char c = s[0];
-                // Strings starting with a control character from 0 to 9 are passed through
+                // Strings starting with a digit from 0 to 9 are passed through
                 // unchanged; all others become a localisation key.
-                if (c >= '\x0' && c <= '\x9')
+                if (c >= '0' && c <= '9')
                     return s;
 
                 return "AVLog_" + s + "_LT";
@@ -1459,7 +1459,7 @@ namespace Alvovio.Diag.Products
 
             public override string ColumnsList
             {
-                get { return "SyLog_Event_LTHD,SyLog_Category_LTH,SyLog_Severity_LTHD,SyLog_Description_LTH,SyLog_Source_LTH,SyLog_Data_LTH"; }
+                get { return "SyLog_Event_LTHD,SyLog_Category_LTH,SyLog_Severity_LTHD,SyLog_Source_LTH,SyLog_Description_LTH,SyLog_Data_LTH"; }
             }
             public override string LogName
             {
