@@ -21,14 +21,15 @@ namespace Alvovio.Diag.Products
             {
                 this._EpDebugModel.EpSMCModel.IsDebug = value;
                 OnPropertyChanged("IsDebug");
+                OnPropertyChanged("IsAnyDebugEnabled");
             }
         }
         public Boolean IsAnyDebugEnabled
         {
             get
             {
-                // The SMC list is enabled only while debug is on; IsDebug's setter does not
-                // announce this property, so the enabled state may lag behind the checkbox.
+                // The SMC list is enabled only while debug is on; IsDebug's setter also
+                // announces this property, so the enabled state follows the checkbox.
                 return IsDebug;
             }
         }
