@@ -33,9 +33,9 @@ namespace Alvovio.Diag.Products
                 // In this set, port 80 is the plain IIS port; the later 11.0 sets expect it on
                 // 8014 instead.
                 _defConfigPorts.Add(new EPConsoleConfigPort("scm.iis.http.port", "11.0", "IIS", "TCP", "LocalPort_LT", "Listen_LT", "System", 80, "Required "));                          
-                // Unlike every other entry, this one passes "Listen_LT" and "Listen" in the two
-                // state arguments rather than "LocalPort_LT" and "Listen_LT".
-                _defConfigPorts.Add(new EPConsoleConfigPort("Sybase", "11.0", "Alvovio Embedded Database", "TCP", "Listen_LT", "Listen", "dbsrv9.exe", 2638, "Required "));
+                // Like every other entry, this one passes "LocalPort_LT" and "Listen_LT" in the two
+                // state arguments.
+                _defConfigPorts.Add(new EPConsoleConfigPort("Sybase", "11.0", "Alvovio Embedded Database", "TCP", "LocalPort_LT", "Listen_LT", "dbsrv9.exe", 2638, "Required "));
                 _defConfigPorts.Add(new EPConsoleConfigPort("scm.shutdown.port", "11.0", "Tomcat Shutdown", "TCP", "LocalPort_LT", "Listen_LT", "SemSvc.exe", 8005, "Required "));
                 _defConfigPorts.Add(new EPConsoleConfigPort("scm.RADIUS.port", "11.0", "RADIUS Communication", "UDP", "LocalPort_LT", "Listen_LT", "w3wp.exe", 1812, "Optional "));                
                 return _defConfigPorts;
