@@ -336,14 +336,14 @@ namespace Alvovio.Diag.Products
         private void ChkConfigPort2000(SEPMConfigPort Port)
         {
             string SelectSql =
-                "SELECT count(*) from NetworkRowTbl WHERE Type='{0}' AND {1}='{2}' AND State='{3}'";
+                "SELECT * from NetworkRowTbl WHERE Type='{0}' AND {1}='{2}' AND State='{3}'";
             string SqlQry = string.Format(SelectSql, SqlText(Port.PortType), Port.PortSide + "H", Port.Port,
                                           SqlText(Port.PortState));
             DataTable Table = Sql.ExecuteRows(Db, SqlQry, DbException.Throw.Yes);
 
             string myTestName;
-            // SELECT count(*) always returns one row, so these row-count branches test the shape
-            // of the result, not how many processes hold the port.
+            // Each matching network row is returned, so these row-count branches tell how many
+            // rows hold the port.
             if (Table == null || Table.Rows.Count == 0)
             {
                 myTestName = "| EPConsole_RHC_ConfigPorts_Test2KNoApp_LT||" + Port.PortName + "|" +
