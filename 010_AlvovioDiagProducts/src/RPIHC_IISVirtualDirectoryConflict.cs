@@ -204,9 +204,10 @@ namespace Alvovio.Diag.Products
                 }
                 catch (System.Exception)
                 {
-                    // A failed parent lookup drops an earlier conflict result too, so the title
+                    // A failed parent lookup keeps an earlier conflict result; otherwise the title
                     // falls back to ConflictUnknown.
-                    is_conflict = null;
+                    if (is_conflict != true)
+                        is_conflict = null;
                 }
             }
         }
