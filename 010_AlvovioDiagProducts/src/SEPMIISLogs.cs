@@ -35,6 +35,7 @@ namespace Alvovio.Diag.Products
                         // LogFileDirectory may list several entries split by ';'; the folder is
                         // the text before the first one.
                         int pos = iisLogDir.Value.IndexOf(';');
+                        if (pos < 0) pos = iisLogDir.Value.Length;
                         sb.AppendFormat(@"{0}\{1}{2}\*x*.log", iisLogDir.Value.Substring(0, pos), websitePathParts[0], websitePathParts[1]);
 
                         ScTextFile log = new ScTextFile();
