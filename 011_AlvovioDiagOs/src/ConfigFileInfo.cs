@@ -123,10 +123,9 @@ namespace Alvovio.Diag.Os
                         if (aliasline != null && !aliasline.StartsWith(CommectStartSequence) && aliasline.Contains("="))
                         {
                             string[] lineData = aliasline.Split('=');
-                            // Add throws on a repeated key. The catch ends reading there, so keys
-                            // read before the repeat are returned and later lines are lost. Text
-                            // after a second '=' is dropped.
-                            propertyAll.Add(lineData[0], lineData[1]);
+                            // A repeated key keeps the last value read. Text after a second '='
+                            // is dropped.
+                            propertyAll[lineData[0]] = lineData[1];
                         }
                     }
                 }
@@ -162,9 +161,8 @@ namespace Alvovio.Diag.Os
                     if (!string.IsNullOrEmpty(aliasline) && !aliasline.StartsWith(CommectStartSequence) && aliasline.Contains("="))
                     {
                         string[] lineData = aliasline.Split('=');
-                        // A repeated key throws and stops the loop, so only the keys before it
-                        // come back.
-                        propertyAll.Add(lineData[0], lineData[1]);
+                        // A repeated key keeps the last value read.
+                        propertyAll[lineData[0]] = lineData[1];
                     }
                 }
             }
