@@ -743,10 +743,10 @@ namespace Alvovio.Diag.Os
 
       Sql <FsFiles>  sql  =  new Sql <FsFiles> (db);
       sql.Join (SqlInst.JoinType.Inner,  FsDirectories.UID,         FsFiles.ParentDirectory_LTH);
-      sql.Join (SqlInst.JoinType.Inner,  FsFileVersion.FileUIDFK,   FsFiles.UID);
-      // With inner joins, only files that have a parent directory, a version row and an archive
-      // mapping are returned.
-      sql.Join (SqlInst.JoinType.Inner,  FsFile7zMap.FileUID_LTH,   FsFiles.UID);
+      sql.Join (SqlInst.JoinType.Left,   FsFileVersion.FileUIDFK,   FsFiles.UID);
+      // Only files that have a parent directory are returned; the version row and the archive
+      // mapping are optional.
+      sql.Join (SqlInst.JoinType.Left,   FsFile7zMap.FileUID_LTH,   FsFiles.UID);
 
       sql.AddFields (columns);
       sql.AddFields (DirectoryInfo.columns);
@@ -790,8 +790,8 @@ namespace Alvovio.Diag.Os
       // its rows set HasPermissions for the list built above.
       sql  =  new Sql <FsFiles>  (db);
       sql.Join (SqlInst.JoinType.Inner,  FsDirectories.UID,         FsFiles.ParentDirectory_LTH);
-      sql.Join (SqlInst.JoinType.Inner,  FsFileVersion.FileUIDFK,   FsFiles.UID);
-      sql.Join (SqlInst.JoinType.Inner,  FsFile7zMap.FileUID_LTH,   FsFiles.UID);
+      sql.Join (SqlInst.JoinType.Left,   FsFileVersion.FileUIDFK,   FsFiles.UID);
+      sql.Join (SqlInst.JoinType.Left,   FsFile7zMap.FileUID_LTH,   FsFiles.UID);
       sql.Join (SqlInst.JoinType.Left,   PermissionsOwner.ItemUID_LTH, FsFiles.UID);
 
       sql.AddField (FsFiles.UID);
@@ -827,8 +827,8 @@ namespace Alvovio.Diag.Os
       Sql <FsFiles>  sql  =  new Sql <FsFiles> (db);
       sql.Join (SqlInst.JoinType.Left,  PermissionsOwner.ItemUID_LTH,   FsFiles.UID);
       sql.Join (SqlInst.JoinType.Inner, FsDirectories.UID,              FsFiles.ParentDirectory_LTH);
-      sql.Join (SqlInst.JoinType.Inner,  FsFileVersion.FileUIDFK,       FsFiles.UID);
-      sql.Join (SqlInst.JoinType.Inner,  FsFile7zMap.FileUID_LTH,       FsFiles.UID);
+      sql.Join (SqlInst.JoinType.Left,   FsFileVersion.FileUIDFK,       FsFiles.UID);
+      sql.Join (SqlInst.JoinType.Left,   FsFile7zMap.FileUID_LTH,       FsFiles.UID);
 
       sql.AddFields (columns);
       sql.AddFields (DirectoryInfo.columns);
