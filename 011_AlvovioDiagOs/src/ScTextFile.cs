@@ -160,6 +160,7 @@ namespace Alvovio.Diag.Os
                     // files.
                     if(expandedFile.Contains("*") || expandedFile.Contains("?") )
                     {                        
+                        mostRecentFilesList.Clear();
                         List<long> dirFileId = null;
                         // With FromSubDirs, the pattern is split into a directory and a file name
                         // so subfolders are searched too.
@@ -184,7 +185,8 @@ namespace Alvovio.Diag.Os
                                 {
                                     TextFileCollector tfc = new TextFileCollector(this, expandedFile);
                                     tfc.Path = fileInfo.NativePath;
-                                    this.FileIdList.Add(tfc.Collect(db, collector));
+                                    this.FileId = tfc.Collect(db, collector);
+                                    this.FileIdList.Add(this.FileId);
                                 }
                                 catch (Exception exc)
                                 {
