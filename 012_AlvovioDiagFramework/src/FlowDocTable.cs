@@ -39,11 +39,12 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>
-        /// Builds the table at load time. The columns and row group are added on every Loaded, so
-        /// reloads repeat them.
+        /// Builds the table at load time. The columns and row group are added on the first Loaded
+        /// only, so reloads keep them as they are.
         /// </summary>
         void TableDataTable_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= new RoutedEventHandler(TableDataTable_Loaded);
             var tableColumn = new TableColumn();
             // Only the first column gets a fixed width of 150; the other cells go into columns
             // made automatically.
