@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Framework
             if (NicInstance != null)
             {
                 table.RowGroups[0].Rows.Add(NicDataRow("Host Name", NicInstance.HostName));
-                table.RowGroups[0].Rows.Add(NicDataRow("Primary Dns Suffix", NicInstance.DhcpScopeName));
+                table.RowGroups[0].Rows.Add(NicDataRow("Primary Dns Suffix", NicInstance.DomainName));
                 table.RowGroups[0].Rows.Add(NicDataRow("Node Type", NicInstance.NodeType));
                 table.RowGroups[0].Rows.Add(NicDataRow("WINS Proxy Enabled", NicInstance.IsWinsProxyEnabledStr));
                 table.RowGroups[0].Rows.Add(NicDataRow("DNS Suffix Search List", NicInstance.DomainName));
