@@ -20,11 +20,12 @@ namespace Alvovio.Diag.Framework
         #endregion
         #region Table Overrides
         /// <summary>
-        /// The handler is never removed, so each Loaded event adds another column, another row
-        /// group and a fresh set of rows.
+        /// The handler removes itself on first load, so the column, row group and rows are
+        /// added once.
         /// </summary>
         void TableSql_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= TableSql_Loaded;
             var col = new TableColumn();
             col.Width = new GridLength(150);
             Columns.Add(col);
