@@ -54,7 +54,7 @@ namespace Alvovio.Diag.Framework
 			while (!quoted || l == "")
 			{
 				string l2 = ReadLine();
-				if (l2 == null) throw new CSVException("Unterminated CSV row");
+				if (l2 == null) { if (quoted) return null; throw new CSVException("Unterminated CSV row"); }
 				// Carries the odd or even state across joined lines: the row is complete once the
 				// total quote count becomes even.
 				quoted = ((CountQuotes(l2) + (quoted ? 0 : 1) & 1) == 0);
@@ -135,6 +135,7 @@ namespace Alvovio.Diag.Framework
 				}
 			}
 
+			if (row.Length > 0 && row[row.Length - 1] == ',') l.Add("");
 			return l;
 		}
 #endregion
