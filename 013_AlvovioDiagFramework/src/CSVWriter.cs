@@ -47,9 +47,10 @@ namespace Alvovio.Diag.Framework
 		public static string ToCSV(System.Collections.ICollection row)
 		{
 			StringBuilder sb = new StringBuilder(1024);
+			int n = 0;
 			foreach (object item in row)
 			{
-				if (sb.Length > 0) sb.Append(',');
+				if (n++ > 0) sb.Append(',');
 				sb.Append(EncodeCell(item));
 			}
 			return sb.ToString();
@@ -57,9 +58,10 @@ namespace Alvovio.Diag.Framework
 		public static string ToCSV(ICollection<string> row)
 		{
 			StringBuilder sb = new StringBuilder(1024);
+			int n = 0;
 			foreach (object item in row)
 			{
-				if (sb.Length > 0) sb.Append(',');
+				if (n++ > 0) sb.Append(',');
 				sb.Append(EncodeCell(item));
 			}
 			return sb.ToString();
