@@ -79,7 +79,7 @@ namespace Alvovio.Diag.Framework {
 		public static T ChangeType<T>(object value, T defaultValue)
 		{
 			try {
-				return (T)(Convert(typeof(T), value));
+				return (T)(Convert(typeof(T), value) ?? defaultValue);
 			} catch (InvalidCastException) {
 				return defaultValue;
 			}
@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Framework {
 		/// -Handles conversion of numeric "True"/"False" to 1/0 (as opposed to -1/0).</summary>
 		public static T ChangeType<T>(object value)
 		{
-			return (T)(Convert(typeof(T), value));
+			return (T)(Convert(typeof(T), value) ?? default(T));
 		}
 
 		public static object ChangeType(Type t, object value)
@@ -102,8 +102,7 @@ namespace Alvovio.Diag.Framework {
 
 		private static object Convert(Type type, object value)
 		{
-			// Null or empty input returns null. Casting that to a value type T throws
-			// NullReferenceException, not InvalidCastException.
+			// Null or empty input returns null. The generic callers map that to the default value.
 			if (value == null || string.IsNullOrEmpty(value.ToString())) {
 				return null;
 			}
@@ -122,8 +121,12 @@ namespace Alvovio.Diag.Framework {
 				//an empty string.  You cannot call the below Parse if it is an empty string.
 				if (!fromType.Equals(typeof(string))) {
 					// A non-string value the enum converter rejects, such as a byte, is converted
-					// to int instead of to the enum type.
-					type = typeof(int);	//workaround (non-elegant) for converting a type "System.Byte" to "Alvovio.Diag.Framework.Premerge.Status"
+					// to the enum type from its underlying numeric value.
+					try {
+						return Enum.ToObject(type, value);
+					} catch (ArgumentException e) {
+						return ConvertExceptionHandler(type, value, e);
+					}
 				} else {
 					int tempInt = 0;
 					// A numeric string is returned as a boxed int, not as the enum. Casting it to
