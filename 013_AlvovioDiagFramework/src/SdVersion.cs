@@ -166,8 +166,8 @@ namespace Alvovio.Diag.Framework
             string[] thisParts = this._VersionStr.Split('.');
             string[] parts = version.Split('.');
 
-            // Only the argument's parts are walked; this version's extra parts are ignored, so
-            // "1.2.5" against "1.2" is Equal.
+            // The argument's parts are walked first; this version's extra parts are then
+            // compared against zero, so "1.2.5" against "1.2" is GreaterThan.
             foreach (string part in parts)
             {
                 int thisPart;
@@ -187,6 +187,14 @@ namespace Alvovio.Diag.Framework
                     // The compare is argument-to-this, so a positive result means this version is
                     // lower.
                     return ((result > 0) ? Result.LessThan : Result.GreaterThan);
+                }
+            }
+
+            for (; index < thisParts.Length; index++)
+            {
+                if (Convert.ToInt32(thisParts[index]) != 0)
+                {
+                    return Result.GreaterThan;
                 }
             }
 
