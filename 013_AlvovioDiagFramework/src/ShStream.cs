@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Framework
 
             // Allocate the byte array that stores the chunk of data.
             // Keeping the fixed upper bound - 4K, for optimized memory usage.
-            byte[] chunk = (from.Length < DefaultChunkSize) ? new byte[from.Length] : new byte[DefaultChunkSize];
+            byte[] chunk = (from.CanSeek && from.Length < DefaultChunkSize) ? new byte[from.Length] : new byte[DefaultChunkSize];
 
             // Read and write the stream in chunks (call them 'Chunk')
             int len;
