@@ -149,6 +149,11 @@ namespace Alvovio.Diag.Framework
 				if (_queue.Count == 0)
 				{
 					fn = null;
+
+					// The thread leaves the list under the same lock that found the queue empty, so
+					// Begin starts a new thread for any job queued after this point.
+					int tid = Thread.CurrentThread.ManagedThreadId;
+					_threads.RemoveAll(t => t.ManagedThreadId == tid);
 				}
 				else
 				{
