@@ -131,7 +131,8 @@ namespace Alvovio.Diag.Framework.Win.SMR
 			collection.Set((int)Key.ProductVersion, this.ProductVersion);
 			// The progress callback slot is always filled, even when there is no UserCallback.
 			// progress_callback itself does nothing while UserCallback is null.
-			collection.Set((int)Key.ProgressCallbacks, Invoke.CreateProgressCallback(progress_callback));
+			callback = new Invoke.ProgressFn(progress_callback);
+			collection.Set((int)Key.ProgressCallbacks, Invoke.CreateProgressCallback(callback));
 
 			// Excluded paths are passed as a nested collection. An empty list writes nothing, so
 			// there is no empty sub-collection.
