@@ -141,7 +141,7 @@ namespace Alvovio.Diag.Framework.Win
 						if ((i == s.Length) || (s[i] != 'T')) return TimeSpan.Zero;
 						D = num;
 						num = 0;
-						state++;
+						state = 6;
 						break;
 
 					  case 'T':
