@@ -30,6 +30,9 @@ namespace Alvovio.Diag.Framework.Win
 			String str = filePath.ToLower();
 			str = ReplaceFilePathString(str, "\\systemroot\\", "%systemroot%\\");
 			str = ReplaceFilePathString(str, "\\windows\\", "%windir%\\");
+			if (str.Length > 2 && str[1] == ':' && str[2] == '%') {
+				str = str.Substring(2);
+			}
 			// A relative path starting with system32 is anchored under the Windows directory.
 			if (str.StartsWith("system32\\")) {
 				// eg: implicit %systemroot%\\
