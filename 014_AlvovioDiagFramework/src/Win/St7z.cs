@@ -92,14 +92,14 @@ namespace Alvovio.Diag.Framework.Win
 
 			try
 			{
-				// On an exception this returns 0, the same value other paths treat as success, so
-				// ExceptionMessage is the only sign of the failure.
+				// On an exception this returns the exception's HRESULT, a nonzero value, and
+				// ExceptionMessage holds the details of the failure.
 				return AddFiles2(m_archive, file_paths, file_paths_in_archive, (uint)file_paths.Length, fn);
 			}
 			catch (Exception e)
 			{
 				ExceptionMessage = "AddFiles exception: " + e.ToString();
-				return 0;
+				return (uint)Marshal.GetHRForException(e);
 			}
 		}
 
@@ -112,7 +112,7 @@ namespace Alvovio.Diag.Framework.Win
 			catch (Exception e)
 			{
 				ExceptionMessage = "AddDirectoryTree exception: " + e.ToString();
-				return 0;
+				return (uint)Marshal.GetHRForException(e);
 			}
 		}
 
