@@ -307,10 +307,10 @@ namespace Alvovio.Diag.Framework.Win
 			if (path.KeyPath == "")
 				throw new ArgumentException("Key path cannot be empty.", "path");
 
-			// Open returns null if the parent is missing, so this throws NullReferenceException
-			// rather than creating parents.
+			// Open returns null if the parent is missing; then null is returned and no parents
+			// are created.
 			using (WritableRegKey parent = Open(path.Parent, view, WritableRegKey.DesiredAccess.CreateSubkey)) {
-				return parent.CreateSubkey(path.KeyName);
+				return parent == null ? null : parent.CreateSubkey(path.KeyName);
 			}
 		}
 
@@ -352,6 +352,8 @@ namespace Alvovio.Diag.Framework.Win
 			AssertOpen();
 
 			WritableRegKey key = OpenSubkeyForWriting(name, DesiredAccess.Delete);
+			if (key == null)
+				return false;
 			return key.DeleteSelf();
 		}
 
@@ -377,7 +379,7 @@ namespace Alvovio.Diag.Framework.Win
 				throw new ArgumentException("Key path cannot be empty.", "path");
 
 			using (var key = Open(path, view, WritableRegKey.DesiredAccess.Delete)) {
-				return key.DeleteSelf();
+				return key != null && key.DeleteSelf();
 			}
 		}
 
