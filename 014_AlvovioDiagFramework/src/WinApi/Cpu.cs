@@ -177,7 +177,7 @@ namespace Alvovio.Diag.Framework.WinApi
 		{
 			internal GroupAffinity(byte[] b, int offset, int index)
 			{
-				offset += (index * (4 + UIntPtr.Size));
+				offset += (index * (8 + UIntPtr.Size));
 				// The mask width follows the process bitness, and Group comes directly after it,
 				// at offset + 4 or + 8.
 				if (UIntPtr.Size == 4)
