@@ -28,7 +28,7 @@ namespace Alvovio.Diag.Framework.WinApi
 
         private class _internals
         {
-            [DllImport("advapi32.dll", EntryPoint = "GetFileSecurity", SetLastError = true)]
+            [DllImport("advapi32.dll", EntryPoint = "GetFileSecurity", CharSet = CharSet.Unicode, SetLastError = true)]
             public static extern bool GetFileSecurity
                 (string lpFileName, SecurityInformation RequestedInformation,
                 byte[] pSecurityDescriptor, uint nLength, out uint lpnLengthNeeded);
