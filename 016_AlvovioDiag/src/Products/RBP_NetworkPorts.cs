@@ -222,8 +222,8 @@ namespace Alvovio.Diag.Products
                 // default port.
                 int portnum = NewPortNum < 0 ? inPortInfo.Port : NewPortNum;
                 Sql sqlq = GenerateSQLObject(inPortInfo, portnum);
-                // Throw.Yes makes query failures raise here; the empty catch below then drops the
-                // whole table for this item without changing Rpt_Status.
+                // Throw.Yes makes query failures raise here; the catch below then reports an
+                // internal error for this item and sets Rpt_Status to Error.
                 DataTable dt = sqlq.ExecuteRows(DbException.Throw.Yes);
 
                 RptTestMultipleCol NetworkPortReady = new RptTestMultipleCol(RptGuid, "MsftOs_RBP_NetworkPorts_PortReady_LT",
@@ -281,8 +281,11 @@ namespace Alvovio.Diag.Products
                 }
                 AddTest(NetworkPortReady);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Exception, ex.StackTrace));
+                Rpt_Status = SdRptTbl.StatusType.Error;
+                AddTest(new RptTestSingleCol(RptGuid, Rpt_Status, RptInternalError));
             }
         }
 
@@ -305,7 +308,7 @@ namespace Alvovio.Diag.Products
             // The path is compared only when an expected file is given. With a File set and an
             // empty ResolvedPath, any non-empty path counts as a mismatch.
             if (!String.IsNullOrEmpty(InPortInfo.File) 
-                && sPath.ToLower() != ResolvedPath.ToLower())
+                && sPath.ToLower() != (ResolvedPath ?? "").ToLower())
             {
                 result = result + 10;
             }
