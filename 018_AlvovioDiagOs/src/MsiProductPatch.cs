@@ -109,9 +109,9 @@ namespace Alvovio.Diag.Os
 			m_product_guid = product_guid;
 			m_patch_guid = new MsiGuid(patch_key.Name);
 			m_display_name = patch_key.GetStringValue("DisplayName", "");
-			// The VersionList value is taken as a yyyyMMdd install date. Anything else becomes
+			// The Installed value is taken as a yyyyMMdd install date. Anything else becomes
 			// MinValue.
-			m_install_date_string = patch_key.GetStringValue("VersionList", "");
+			m_install_date_string = patch_key.GetStringValue("Installed", "");
 		}
 
 		internal bool Store(Db db)
