@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Management;
 using Microsoft.Win32;
 using Alvovio.Diag.Framework;
@@ -161,7 +162,7 @@ namespace Alvovio.Diag.Os
 
 				try
 				{
-					m_install_date = DateTime.Parse (value);
+					m_install_date = DateTime.Parse (value, CultureInfo.InvariantCulture);
 				}
 				catch (Exception){}
 
