@@ -72,8 +72,8 @@ namespace Alvovio.Diag.Os
         }
 
         /// <summary>
-        /// Runs inside one transaction. Only a cancel rolls it back here; any other exception
-        /// leaves without reset or end.
+        /// Runs inside one transaction. Only a cancel rolls it back here; any other exception is
+        /// rolled back by ScriptCmd.OnExecute.
         /// </summary>
         public override Tables.SdCmdTbl.Status Run()
         {
@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Os
                 try
                 {
                     // Now enumerate all the groups
-                    for (int i = 0, j = (Int32)bufPtr; i < iEntriesRead; i++)
+                    for (long i = 0, j = bufPtr.ToInt64(); i < iEntriesRead; i++)
                     {
                         CheckForCancel();
 
