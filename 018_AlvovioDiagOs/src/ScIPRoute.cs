@@ -37,7 +37,7 @@ namespace Alvovio.Diag.Os
             // Turns the shared dictionary into one IPRoute row and then empties it. Keys not
             // listed below are ignored. Callers must add each key at most once per row, since
             // Dictionary.Add throws on a duplicate. If a conversion below throws, Clear is not
-            // reached and the entries stay.
+            // reached here; the caller's catch empties the dictionary.
             IPRoute IPRoute = new IPRoute();
             //insert values into DB
             foreach (KeyValuePair<string, string> pair in dictionary)
@@ -194,6 +194,8 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception) {
             }
+            // Keys of an unfinished or failed block are dropped so that the next run starts empty.
+            dictionary.Clear();
             if (routeStarted)
                 routes.Add(route);
 
@@ -277,8 +279,8 @@ namespace Alvovio.Diag.Os
                                                                                      "SELECT * FROM Win32_IP4RouteTable");
                 
                 // Each property is converted with ToString, so a null property throws. The catch
-                // then ends the loop, with the remaining routes unread and the partly filled
-                // dictionary left as is.
+                // then ends the loop, with the remaining routes unread, and empties the partly
+                // filled dictionary.
                 foreach (ManagementObject GetIPv4InfoObj in objSearcher.Get())
                 {
                     dictionary.Add("Destination", GetIPv4InfoObj["Destination"].ToString());
@@ -291,6 +293,7 @@ namespace Alvovio.Diag.Os
                 }
             }
              catch (Exception) {
+                 dictionary.Clear();
              }
         }
     }
