@@ -94,7 +94,7 @@ namespace Alvovio.Diag.Os {
                         CheckForCancel();
                         WriteProcess(ob);
                     }
-                    if (_PidDataList.Count > 0) {
+                    if (_PidDataList.Count > 0 || dumps.processes.Count > 0) {
                         RunNativeApiServer();
                     }
                 }
@@ -106,6 +106,7 @@ namespace Alvovio.Diag.Os {
                 // If ScProcessAll is canceled clear the process tables so that
                 // views won't trigger errors if user browses around.
                 ClearProcessTables();
+                _CollectedProcessId.Clear();
                 // The transaction is ended before the cancel is rethrown, so the cleared tables
                 // are committed.
                 Sql.TransactionEnd(Db);
@@ -560,8 +561,10 @@ namespace Alvovio.Diag.Os {
             // managed data.
             for (bool done=false; !done;) {
                 try {
-                    List<NA.Cmd.GetOsProcess64.ProcInfo> procList;
-                    ((NA.NativeApiCmd) new NA.Cmd.GetOsProcess64()).Run(_PidDataList, out procList, 30000);
+                    List<NA.Cmd.GetOsProcess64.ProcInfo> procList = new List<NA.Cmd.GetOsProcess64.ProcInfo>();
+                    if (_PidDataList.Count > 0) {
+                        ((NA.NativeApiCmd) new NA.Cmd.GetOsProcess64()).Run(_PidDataList, out procList, 30000);
+                    }
                     App.Current.ProgressSubItem.Reset(Progress.ModeType.Determinate, 
                         "Collecting 64-bit process information", procList.Count);
                     foreach (NA.Cmd.GetOsProcess64.ProcInfo proc in procList) {
