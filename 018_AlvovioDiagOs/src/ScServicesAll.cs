@@ -354,8 +354,8 @@ namespace Alvovio.Diag.Os
                 service.ServiceType = (ServiceTbl.ServiceType)serviceController.ServiceType;
 
                 // ServiceTypeBasic groups the raw flags for the views. Values that combine flags,
-                // such as Win32OwnProcess with InteractiveProcess (0x110), match no case and
-                // become NotAvailable.
+                // such as Win32OwnProcess with InteractiveProcess (0x110), are Win32 when either
+                // process flag is set, else NotAvailable.
                 switch (type)
                 {
                     case ServiceType.Win32OwnProcess:    // 0x10
@@ -375,7 +375,14 @@ namespace Alvovio.Diag.Os
                         break;
 
                     default:
-                        service.ServiceTypeBasic = ServiceTbl.ServiceTypeBasic.NotAvailable;
+                        if ((type & (ServiceType.Win32OwnProcess | ServiceType.Win32ShareProcess)) != 0)
+                        {
+                            service.ServiceTypeBasic = ServiceTbl.ServiceTypeBasic.Win32;
+                        }
+                        else
+                        {
+                            service.ServiceTypeBasic = ServiceTbl.ServiceTypeBasic.NotAvailable;
+                        }
                         break;
                 }
             }
