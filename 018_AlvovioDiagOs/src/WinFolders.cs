@@ -56,10 +56,10 @@ namespace Alvovio.Diag.Os
 			winFolder.SystemX86 = 
 				OsVarTbl.Get<string>(db, OsVarTbl.VarType.ShFolder, "SystemX86", string.Empty);
 
-			// If SystemX86 was not recorded on a 64-bit OS, it is derived from System. For
-			// example, C:\Windows\System32 becomes C:\Windows\System32\SysWOW64.
+			// If SystemX86 was not recorded on a 64-bit OS, it is derived from Windows. For
+			// example, C:\Windows becomes C:\Windows\SysWOW64.
 			if (sdSystem.Architecture == OsArchitecture.Arch_64 && string.IsNullOrEmpty(winFolder.SystemX86)) {
-				winFolder.SystemX86 = Path.Combine(winFolder.System, @"SysWOW64");
+				winFolder.SystemX86 = Path.Combine(winFolder.Windows, @"SysWOW64");
 			}
 
 			winFolder.ProgramFiles = 
