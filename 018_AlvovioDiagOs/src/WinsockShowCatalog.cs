@@ -13,6 +13,7 @@ namespace Alvovio.Diag.Os
 	public class WinsockShowCatalog
 	{
 		private Db _db;
+		private bool _started;
 
 		public WinsockShowCatalog(Db db)
 		{
@@ -33,6 +34,7 @@ namespace Alvovio.Diag.Os
 			{
 				throw new System.ComponentModel.Win32Exception("" + NetSeter.WSAGetLastError());
 			}
+			_started = true;
 			GC.ReRegisterForFinalize(this);
 		}
 
@@ -42,7 +44,11 @@ namespace Alvovio.Diag.Os
 		/// </summary>
 		public void Dispose()
 		{
-			NetSeter.WSACleanup();
+			if (_started)
+			{
+				_started = false;
+				NetSeter.WSACleanup();
+			}
 			GC.SuppressFinalize(this);
 
 		}
