@@ -41,9 +41,9 @@ namespace Alvovio.Diag.Framework {
         }
 
         public override void Translate(DbLang dbLang, string isoLang) {
-            // Title is null when built by a constructor without a title, and this line then
-            // throws.
-            Title.SetTranslation(isoLang, dbLang);
+            // Title is null when built by a constructor without a title, and is then
+            // skipped.
+            if (Title != null) Title.SetTranslation(isoLang, dbLang);
             foreach (TestColHeader th in Headers) th.Translate(dbLang, isoLang);
             foreach (TestRow tr in Rows) tr.Translate(dbLang, isoLang);
         }
