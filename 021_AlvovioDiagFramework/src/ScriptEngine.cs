@@ -96,10 +96,10 @@ namespace Alvovio.Diag.Framework {
         /// <summary>
         /// Runs once per pass. After the Reboot pass it restarts the same worker for the NonReboot
         /// pass. That is legal here because the worker is no longer busy once this event is raised.
-        /// The stop report and Done come only after the second pass.
+        /// The stop report and Done come only after the second pass, or after a canceled first pass.
         /// </summary>
         private void m_bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            if (Type == ScanType.NonReboot) {
+            if (Type == ScanType.NonReboot || e.Cancelled) {
                 SendPings(e);
                 OnDone();
             }
