@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Ui
         {
             get
             {
-                return true;
+                return _IsEnabled;
             }
             set
             {
