@@ -318,8 +318,8 @@ namespace Alvovio.Diag.Ui
 
       var resultFilter = ResultFilterList.Find(p => p.Result == resultType);
       // Only Suspicious, Unverified and Infected have filters; any other status makes Find return
-      // null here.
-      if (!resultFilter.IsSelected)
+      // null here, and such files are not displayed.
+      if (resultFilter == null || !resultFilter.IsSelected)
       {
         return false;
       }
