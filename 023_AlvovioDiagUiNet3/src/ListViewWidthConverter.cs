@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Ui.Net3
                 string percentString = parameter.ToString();
                 // The last character, the percent sign, is dropped before parsing.
                 double percentageValue = double.Parse(percentString.Substring(0, percentString.Length - 1));
-                return listView.ActualWidth * percentageValue;
+                return listView.ActualWidth * percentageValue / 100;
             }
 
             #region Last column width
