@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
@@ -52,12 +53,11 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// This cast assumes every child is a WindowMenuItem; with a separator present, the foreach
-        /// cast throws.
+        /// Only children that are WindowMenuItems are changed; separators are skipped.
         /// </summary>
         public void SetAllIsChecked(bool isChecked)
         {
-            foreach (WindowMenuItem menuItem in WindowMenuItem.Items)
+            foreach (WindowMenuItem menuItem in WindowMenuItem.Items.OfType<WindowMenuItem>())
             {
                 menuItem.IsChecked = isChecked;
             }
@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         public void SetAllIsEnabled(bool isEnabled)
         {
-            foreach (WindowMenuItem menuItem in WindowMenuItem.Items)
+            foreach (WindowMenuItem menuItem in WindowMenuItem.Items.OfType<WindowMenuItem>())
             {
                 menuItem.IsEnabled = isEnabled;
             }
