@@ -161,15 +161,16 @@ namespace Alvovio.Diag.Ui.Net3
                      // counted.
                      if (item.IsSelected && !item.IsCopied && item.CanCopy)
                     {
-                        // The count is raised before the copy, so failed copies, such as an
-                        // existing target file, still count toward the ping.
-                        copyCount++;
+                        // The count is raised only after the copy succeeds, so failed copies,
+                        // such as an existing target file, are reported and not counted.
                         try
                         {
                             File.Copy(item.FilePath, Path.Combine(path, item.Name));
+                            copyCount++;
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            MessageBox.Show(item.Name + ": " + ex.Message);
                         }
                     }
                 }
