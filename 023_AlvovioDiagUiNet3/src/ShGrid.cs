@@ -40,6 +40,7 @@ namespace Alvovio.Diag.Ui.Net3
             // With no FromGrid the control stays empty; no row or column is created.
             if (FromGrid != null)
             {
+                Loaded -= new RoutedEventHandler(ReportDetailsGrid_Loaded);
                 ShowGridLines = FromGrid.ShowGridLines;
                 // One language connection serves the header and all rows and is disposed once they
                 // are built, so text lookups must not happen after this block.
