@@ -25,14 +25,15 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Searches direct children only and returns null when no child matches. Every child must
-        /// be a WindowMenuItem.
+        /// Searches direct children only and returns null when no child matches; separators are
+        /// skipped.
         /// </summary>
         public WindowMenuItem GetWindowMenuItem(string subMenuName)
         {
-            foreach (WindowMenuItem item in this.Items)
+            foreach (object child in this.Items)
             {
-                if (item.Name.Equals(subMenuName))
+                WindowMenuItem item = child as WindowMenuItem;
+                if (item != null && item.Name.Equals(subMenuName))
                 {
                     return item;
                 }
@@ -45,9 +46,13 @@ namespace Alvovio.Diag.Ui.Net3
             get
             {
                 List<WindowMenuItemState> windowMenuItemStateList = new List<WindowMenuItemState>();
-                foreach (WindowMenuItem subMenuItem in Items)
+                foreach (object child in Items)
                 {
-                    windowMenuItemStateList.Add(new WindowMenuItemState(subMenuItem));
+                    WindowMenuItem subMenuItem = child as WindowMenuItem;
+                    if (subMenuItem != null)
+                    {
+                        windowMenuItemStateList.Add(new WindowMenuItemState(subMenuItem));
+                    }
                 }
                 return windowMenuItemStateList;
             }
