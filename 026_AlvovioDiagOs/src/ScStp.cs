@@ -107,12 +107,13 @@ namespace Alvovio.Diag.Os {
             return StatusList[index];
         }
         /// <summary>
-        /// Reads every directory row regardless of defType, and appends to subDirList instead of
+        /// Reads the directory rows of defType, and appends to subDirList instead of
         /// replacing it.
         /// </summary>
         public static void Read(Db db, SyvenorDefTbl.Type defType, List<SyvenorDefDir> subDirList) {
             Sql<SyvenorDefDirTbl> sql = new Sql<SyvenorDefDirTbl>(db);
             sql.AddFields(SyvenorDefDirTbl.DefTypeIFK, SyvenorDefDirTbl.Guid, SyvenorDefDirTbl.DirUidFK, SyvenorDefDirTbl.HawkingTypeI);
+            sql.Where.And(SyvenorDefDirTbl.DefTypeIFK, SqlWhere.Operator.Equal, (int)defType);
 
             try {
                 // An empty table raises DbException here and is swallowed, so no rows simply
