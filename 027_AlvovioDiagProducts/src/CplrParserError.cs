@@ -565,9 +565,10 @@ namespace Alvovio.Diag.Products
             {
                 return version.Status != SdProdVersionTbl.VersionStatus.Current; // Don't show retired or discontinued versions.
             });
-            // This line dereferences prod even when the product lookup returned null. prodvers is
+            // These tests run only when the product lookup succeeded. prodvers is
             // filtered first, so only Current entries reach the latest-version and KB tests.
-            AddLatestVersionTests(prodvers, new SdVersion(SdVersion.Type.Advanced, prod.Version));
+            if (prod != null)
+                AddLatestVersionTests(prodvers, new SdVersion(SdVersion.Type.Advanced, prod.Version));
             return SdCmdTbl.Status.Complete;
         }
 
@@ -695,7 +696,7 @@ namespace Alvovio.Diag.Products
             out bool is_newer)
         {
             InstalledName = FullName;
-            // This starts true and is cleared as soon as any listed version compares Higher or
+            // This starts true and is cleared as soon as any listed version compares Lower or
             // Same. It stays true only when the installed version is below by comparison with none
             // of them, including when the lookup returns nothing.
             is_newer = true;
@@ -704,10 +705,10 @@ namespace Alvovio.Diag.Products
             {
                 switch (vInstalled.CompareTo(v.VersionString))
                 {
-                    // The case comments describe the relation from the database side: Higher here
-                    // means the installed version is above this listed one. The loop keeps going
+                    // The case comments describe the relation from the database side: Lower here
+                    // means the installed version is below this listed one. The loop keeps going
                     // because a later entry may still match exactly.
-                    case SdVersion.Result.Higher: // if current < database version...
+                    case SdVersion.Result.Lower: // if current < database version...
                         is_newer = false;
                         break;
                     case SdVersion.Result.Same: // if current == database version...
