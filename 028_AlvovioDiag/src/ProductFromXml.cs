@@ -123,9 +123,9 @@ namespace Alvovio.Diag
                 SdVersion sdVersionFound = new SdVersion(SdVersion.Type.ProductVersion, _Product.Version);  // 11.2.2
 
                 SdVersion.Result result = sdVersionFound.CompareTo(verXml);                                 // compare 11.2.2 sdVersionFound : 12.2.50 verXml
-                // The section is rejected only when the comparison reports Greater; Equal or Less
+                // The section is rejected only when the comparison reports Less; Equal or Greater
                 // still match.
-                if (result == SdVersion.Result.Greater)
+                if (result == SdVersion.Result.Less)
                     isEqual = false;
             }
             else    // 12.2.* or 12.2.0
