@@ -61,11 +61,14 @@ namespace Alvovio.Diag.Tables
             }
             catch (NullReferenceException)
             {
-                IISDir parent = IISDir.LookupByRowId(db, ParentId);
-                // If the property query throws NullReferenceException, the same lookup is repeated
-                // on the parent directory found through ParentId. This recurses upward one level
-                // per failure.
-                prop = parent.LookupProperty(db, PropertyName, bSearchParents);
+                // Not found here (Lookup throws NullReferenceException): with bSearchParents the same
+                // lookup is repeated on the parent directory found through ParentId, one level up per
+                // call; without it, or at a root directory (ParentId 0), null is returned.
+                if (bSearchParents && ParentId != 0)
+                {
+                    IISDir parent = IISDir.LookupByRowId(db, ParentId);
+                    prop = parent.LookupProperty(db, PropertyName, bSearchParents);
+                }
             }
             return prop;
         }
