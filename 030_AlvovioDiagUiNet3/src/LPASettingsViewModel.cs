@@ -133,9 +133,17 @@ namespace Alvovio.Diag.Ui.Net3
 
             foreach (ScanMore scan in ((Control as LPASettings).AdditionalListBox.SelectedItems))
             {
-                // Matching is by Path, so duplicate paths always resolve to the first entry;
-                // adding the same index twice makes SortedList throw.
-                index = FindSelected(scan, AdditionalList);
+                // Matching is by Path; entries already collected are skipped so that each
+                // selected duplicate resolves to its own index.
+                index = -1;
+                for (int i = 0; i < AdditionalList.Count; i++)
+                {
+                    if (scan.Path.Equals(AdditionalList[i].Path) && !list.ContainsKey(i))
+                    {
+                        index = i;
+                        break;
+                    }
+                }
 
                 if (index != -1)
                 {
