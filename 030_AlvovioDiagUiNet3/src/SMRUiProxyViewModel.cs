@@ -126,16 +126,17 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// UseAuthentication and UseAutoScript are not written back here; an out-of-range
+        /// UseAuthentication and UseAutoScript follow the credentials and the script address written
+        /// back here, which are kept only while their boxes are ticked; an out-of-range
         /// SelectedRadioBut leaves AutoConfig unchanged.
         /// </summary>
         internal void OkButton(SmrSetting smrSetting)
         {
-            smrSetting.UserName = Username;
-            smrSetting.Password = Password;
+            smrSetting.UserName = IsUserAuth ? Username : string.Empty;
+            smrSetting.Password = IsUserAuth ? Password : string.Empty;
             smrSetting.ProxyAddress = Address; 
             smrSetting.ProxyPort = Port;
-            smrSetting.AutoScriptUrl = Url;
+            smrSetting.AutoScriptUrl = UseAutoConfigScript ? Url : string.Empty;
 
             switch (SelectedRadioBut)
             {
