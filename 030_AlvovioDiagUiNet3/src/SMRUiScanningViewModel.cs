@@ -202,8 +202,9 @@ namespace Alvovio.Diag.Ui.Net3
         {
             SpeScanStatus s = new SpeScanStatus();
 
-            // Throws if SmrProgramList is null, which happens when the scan failed before
-            // assigning it.
+            // SmrProgramList is null when the scan failed before assigning it; no programs are
+            // counted then.
+            if (_SMRHomePageButton.GlobalSmr.SmrProgramList != null)
             foreach (SmrProgram p in _SMRHomePageButton.GlobalSmr.SmrProgramList)
             {
                 switch (p.Disposition)
