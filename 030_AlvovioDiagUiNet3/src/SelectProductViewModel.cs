@@ -233,6 +233,8 @@ namespace Alvovio.Diag.Ui.Net3
                 // The bound value is not yet committed when the content is clicked, so the edited
                 // value is read instead.
                 case 0: // Is Checked
+                    if (e.RowIndex < 0)
+                        break;
                     var row = dataGridView.Rows[e.RowIndex];
                     (row.DataBoundItem as WizProduct).IsChecked = (bool)row.Cells[0].EditedFormattedValue;
                     ScanRowChanged();
