@@ -96,6 +96,12 @@ namespace Alvovio.Diag.Ui.Net3
 
         private void LoadPluginsDone(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                UpdateStatusStr("Loading failed: " + e.Error.Message);
+                return;
+            }
+
             UpdateStatusStr("Capturing intial data");
 
             // Closing with null marks the close as internal.
