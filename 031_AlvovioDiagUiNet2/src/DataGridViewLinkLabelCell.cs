@@ -60,12 +60,16 @@ namespace Alvovio.Diag.Ui.Net2
                 advancedBorderStyle,
                 paintParts);
 
-            // The bitmap is reused while the cell keeps the same size and rebuilt only when width
-            // or height changes.
+            // The bitmap is reused while the cell keeps the same size and text and rebuilt when
+            // width, height or text changes.
+            string text = Convert.ToString(formattedValue);
+
             if (buffer == null ||
                 cellBounds.Width != buffer.Width ||
-                cellBounds.Height != buffer.Height)
+                cellBounds.Height != buffer.Height ||
+                link.Text != text)
             {
+                link.Text = text;
                 UpdateBuffer(cellBounds.Size);
             }
 
