@@ -47,8 +47,16 @@ namespace Alvovio.Diag.Ui.Net2
             }
         }
 
+        private Control hookedParent;
+
         private void Expander_ParentChanged(object sender, EventArgs e)
         {
+            if (hookedParent != null)
+            {
+                hookedParent.Resize -= new EventHandler(Parent_Resize);
+            }
+            hookedParent = this.Parent;
+
             if (this.Parent != null)
             {
                 this.Parent.Resize += new EventHandler(Parent_Resize);
