@@ -92,6 +92,10 @@ namespace Alvovio.Diag.Ui.Net2
             {
                 butAddFile.Enabled = true;
                 butAddDir.Enabled = true;
+                if (DataContext != null)
+                {
+                    UpdateListItems();
+                }
             }
 
             else
