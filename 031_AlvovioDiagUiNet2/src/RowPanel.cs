@@ -19,8 +19,17 @@ namespace Alvovio.Diag.Ui.Net2
             this.AutoSize = false;
         }
 
+        private Control subscribedParent;
+
         private void RowPanel_ParentChanged(object sender, EventArgs e)
         {
+            if (this.subscribedParent != null)
+            {
+                this.subscribedParent.Resize -= new EventHandler(Parent_Resize);
+            }
+
+            this.subscribedParent = this.Parent;
+
             if (this.Parent != null)
             {
                 this.Parent.Resize += new EventHandler(Parent_Resize);
