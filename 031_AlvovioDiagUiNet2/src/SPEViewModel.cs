@@ -283,15 +283,17 @@ namespace Alvovio.Diag.Ui.Net2
         }
 
         /// <summary>
-        /// Selected items are re-marked Remove, overwriting the Repair action set in ButtonRemove,
-        /// before undo info is saved.
+        /// Selected items that are not protected are re-marked Remove, overwriting the Repair action
+        /// set in ButtonRemove, before undo info is saved.
         /// </summary>
         private void SaveHistory()
         {
             int SaveCnt = 0;
             foreach (SmrItem item in this.SmrItemList)
             {
-                if (item.IsSelected)
+                if (item.IsSelected &&
+                    (item as SpeSmrItem).SmrProgram.Disposition != ProgramDisposition.ProtectedWindows &&
+                    (item as SpeSmrItem).SmrProgram.Disposition != ProgramDisposition.WindowsAmbiguous)
                 {
                     (item as SpeSmrItem).SmrProgram.Action = SmrAction.Remove;
                     ++SaveCnt;
