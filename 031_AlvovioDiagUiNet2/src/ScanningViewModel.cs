@@ -205,6 +205,7 @@ namespace Alvovio.Diag.Ui.Net2
                 {
                     Canceled = true;
                     ((Scanning)Control).ScanFinished = true;
+                    ((SdForm)Control).Close();
                 }
                 DialogOpen = false;
             }
