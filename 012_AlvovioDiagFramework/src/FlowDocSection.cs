@@ -334,8 +334,8 @@ namespace Alvovio.Diag.Framework
         /// <param name="e"></param>
         void RegKeyList_Loaded(object sender, RoutedEventArgs e)
         {
-            // One connection serves all keys. This handler is not removed, so a second Loaded
-            // appends the list again.
+            Loaded -= new RoutedEventHandler(RegKeyList_Loaded);
+            // One connection serves all keys. The handler removes itself, so the list is added once.
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 foreach (var key in Keys)
@@ -496,6 +496,7 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         void TextFile_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= new RoutedEventHandler(TextFile_Loaded);
             using ( Db db = App.Current.Sdb.OpenDb() )
             {
                 var fileInfo = Os.FileInfo.LookupByPath(db, File, SystemView);
