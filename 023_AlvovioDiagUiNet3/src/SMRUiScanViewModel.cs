@@ -228,8 +228,7 @@ namespace Alvovio.Diag.Ui.Net3
         #region Copy
 
         /// <summary>
-        /// Same copy rules as the base view model. It also reports how many items were attempted,
-        /// counted before each copy and whether or not the copy worked.
+        /// Same copy rules as the base view model. It also reports how many items were copied.
         /// </summary>
         public void ButtonCopy()
         {
@@ -244,11 +243,10 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     if (item.IsSelected && !item.IsCopied && item.CanCopy)
                     {
-                        cnt++;
-
                         try
                         {
                             File.Copy(item.FilePath, Path.Combine(copyToFolder, item.Name));
+                            cnt++;
                         }
                         catch
                         {
