@@ -186,7 +186,7 @@ namespace Alvovio.Diag.Os
                 for (int i = 0; i < entriesread; i++)
                 {
                     info[i] = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(iter, typeof(LOCALGROUP_USERS_INFO_0));
-                    iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0)));
+                    iter = (IntPtr)((long)iter + Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0)));
                     GroupList.Add(info[i].groupname);
                 }
 
