@@ -81,12 +81,14 @@ namespace Alvovio.Diag.Tests
 
 			Assert.Equal(new[] { "BEMS_ReportInstallReq", "BE_MS_SEPExceptions" }, reports.Keys.OrderBy(k => k, StringComparer.Ordinal));
 			// Each requirement is checked against what the machine gave (Mono gives no free space of the system drive nor CPU speed:
-			// unknown); the report takes the worst of them. No backup-to-disk folder to check for exclusions.
+			// unknown); the report takes the worst of them. No backup-to-disk folder to check for exclusions; the deduplication
+			// folder of the installed deduplication feature is checked and the endpoint client does not exclude it.
 			var requirements = reports["BEMS_ReportInstallReq"];
 			Assert.All(new[] { "DiskSpace", "CpuSpeed", "Ram", "Resolution", "DotNet", "IEVersion", "TermServ" },
 				check => Assert.Contains(requirements.Item2, t => t.Item2.Contains("BEMS_SysReq_" + check)));
 			Assert.Equal(requirements.Item2.Max(t => t.Item1), requirements.Item1);
-			Assert.Equal(SdRptTbl.StatusType.Ok, reports["BE_MS_SEPExceptions"].Item1);
+			Assert.Equal(SdRptTbl.StatusType.Warning, reports["BE_MS_SEPExceptions"].Item1);
+			Assert.Contains(reports["BE_MS_SEPExceptions"].Item2, t => t.Item1 == SdRptTbl.StatusType.Warning && t.Item2.Contains("BackupExecDeduplicationStorageFolder"));
 			using (Db db = app.Sdb.OpenDb())
 			{
 				Assert.Equal(BeDir + "Logs", FsRegMap.GetPath(db, "BE.Folder.Debug"));
