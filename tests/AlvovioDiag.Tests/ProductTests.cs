@@ -45,6 +45,8 @@ namespace Alvovio.Diag.Tests
 				Assert.Equal("10.50.1600.1", products["MsftSQL"].Version);
 				Assert.Equal("MSSQLSERVER", SdVarClass.Lookup<MsftSQLVC>(db, products["MsftSQL"].VarClassUID, app.ExecutionDir).InstanceName);
 				Assert.Equal(EpData + "Logs", FsRegMap.GetPath(db, "EPClient.Folder.LogDir"));
+				// The AV logs' folder (SAVLOGDIR), not the definitions folder mapped after it.
+				Assert.Equal(EpData + @"Logs\AV", FsRegMap.GetPath(db, "EPClient.Folder.AVLogDir"));
 				Assert.Equal(EpData + "Config", FsRegMap.GetPath(db, "EPClient.Folder.ConfigDir"));
 				Assert.Equal(SqlRoot + @"MSSQL10_50.MSSQLSERVER\MSSQL\Log", FsRegMap.GetPath(db, "MsftSQL.Folder.ServerLogsDir.MSSQLSERVER"));
 				Assert.Equal(SqlRoot + @"100\Tools", FsRegMap.GetPath(db, "MsftSQL.Folder.ClientToolsDir.MSSQLSERVER"));
