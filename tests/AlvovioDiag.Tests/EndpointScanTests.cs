@@ -67,9 +67,14 @@ namespace Alvovio.Diag.Tests
 			});
 			try
 			{
-				TestScript.StandInDriveC(EpData + @"Config\SyLink.xml", "<ServerSettings><CommConf><AgentCommunicationSetting AlwaysConnect='1' />" +
+				string root = TestScript.StandInDriveC(EpData + @"Config\SyLink.xml", "<ServerSettings><CommConf><AgentCommunicationSetting AlwaysConnect='1' />" +
 					"<ServerList Name='Default Management Server List'><ServerPriorityBlock Name='Priority1'>" +
 					"<Server Address='127.0.0.1' HttpPort='" + port + "' HttpsVerifyCA='0' VerifySignatures='1' /></ServerPriorityBlock></ServerList></CommConf></ServerSettings>");
+				// The policy gets a location and a security setting of another name before the current location's (Default).
+				string serdef = Path.Combine(root, (EpData + @"Config\serdef.dat").Substring(3).Replace('\\', '/'));
+				File.WriteAllText(serdef, File.ReadAllText(serdef)
+					.Replace("<Location Name=\"Default\">", "<Location Name=\"Office\"><ControlMode Mode=\"2\"/><OSProtectionSettingGroupLink>ADC Office</OSProtectionSettingGroupLink></Location><Location Name=\"Default\">")
+					.Replace("<SecuritySetting Name=\"Default\"", "<SecuritySetting Name=\"Office\" EnableIds=\"0\"/><SecuritySetting Name=\"Default\""));
 
 				Dictionary<string, SdRpt> reports = RunScan(app, "EPClient", SdProdScanTbl.CategoryType.ProductHealth);
 
@@ -84,8 +89,10 @@ namespace Alvovio.Diag.Tests
 				Assert.Contains(reports.Keys, k => k.StartsWith("RptExceptions.RptSqlExceptions"));
 				using (Db db = app.Sdb.OpenDb())
 				{
-					Assert.Equal(new[] { "Default", "Server(0)", "B205-12/12/2026 16:20:00 120", @"My Company\Default Group", "1" },
-						new[] { "Location", "ClientControlMode", "SN", "ClientGroup", "EnableIds" }.Select(n => DbVar.Get<string>(db, "EPClient.Policy." + n)));
+					// The control mode, IPS setting and links are those of the current location, not of the first in the policy.
+					Assert.Equal(new[] { "Default", "Server(0)", "B205-12/12/2026 16:20:00 120", @"My Company\Default Group", "1", "ADC Default" },
+						new[] { "Location", "ClientControlMode", "SN", "ClientGroup", "EnableIds", "OSProtectionSettingGroupLink" }.Select(n => DbVar.Get<string>(db, "EPClient.Policy." + n)));
+					Assert.Equal(SdProdSettingTbl.State.Enabled, SdProdSetting.Get<SdProdSettingTbl.State>(db, "EPClient.IPSStatus"));
 				}
 			}
 			finally
