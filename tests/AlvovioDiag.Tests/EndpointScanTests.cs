@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using Xunit;
 
@@ -17,6 +18,7 @@ namespace Alvovio.Diag.Tests
 	{
 		const string EpData = @"C:\ProgramData\Alvovio\Alvovio Endpoint Protection\14.3.558.0000.105\Data\";
 		const string ConsoleDir = @"C:\Program Files (x86)\Alvovio\Alvovio Endpoint Protection Manager\";
+		const string SyLinkKey = @"HKLM\SOFTWARE\Alvovio\Alvovio Endpoint Protection\SMC\SYLINK\SyLink";
 
 		/// <summary>Loads the plugins as the program does (system data, then the products, which record their scans from their
 		/// product XML), enables the product's scans of the categories and runs the script engine; returns the reports by source.</summary>
@@ -75,6 +77,11 @@ namespace Alvovio.Diag.Tests
 				File.WriteAllText(serdef, File.ReadAllText(serdef)
 					.Replace("<Location Name=\"Default\">", "<Location Name=\"Office\"><ControlMode Mode=\"2\"/><OSProtectionSettingGroupLink>ADC Office</OSProtectionSettingGroupLink></Location><Location Name=\"Default\">")
 					.Replace("<SecuritySetting Name=\"Default\"", "<SecuritySetting Name=\"Office\" EnableIds=\"0\"/><SecuritySetting Name=\"Default\""));
+				// Without CurrentGroup (the client has not joined its group yet) the group is the PreferredGroup.
+				using (WritableRegKey key = WritableRegKey.Open(SyLinkKey, SystemView.Native, WritableRegKey.DesiredAccess.Full, true))
+				{
+					key.DeleteValue("CurrentGroup");
+				}
 
 				Dictionary<string, SdRpt> reports = RunScan(app, "EPClient", SdProdScanTbl.CategoryType.ProductHealth);
 
@@ -98,6 +105,10 @@ namespace Alvovio.Diag.Tests
 			finally
 			{
 				manager.Stop();
+				using (WritableRegKey key = WritableRegKey.Open(SyLinkKey, SystemView.Native, WritableRegKey.DesiredAccess.Full, true))
+				{
+					key.SetValue("CurrentGroup", @"My Company\Default Group");
+				}
 			}
 		}
 
