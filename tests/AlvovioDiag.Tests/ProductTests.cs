@@ -102,7 +102,8 @@ namespace Alvovio.Diag.Tests
 			TestApp app = TestApp.New();
 			string syslog = SyLogFile(0, "65", "8", "Security Engine", "The client security engine has started.");
 			TestScript.DriveC(EpData + @"Logs\AV\12132026.Log",
-				"380B0D0F1E00,5,1,2,PC01,Support,EICAR Test String,\"C:\\Users\\Support\\Downloads\\eicar.com\",4,4,5,256,0,\"Real Time Scan\",0\r\n",
+				"380B0D0F1E00,5,1,2,PC01,Support,EICAR Test String,\"C:\\Users\\Support\\Downloads\\eicar.com\",4,4,5,256,0,\"Real Time Scan\",0\r\n" +
+				"380B0D0F1E00,200,1,2,PC01,Support,,,4,4,5,256,0,\"Real Time Scan\",0\r\n",
 				EpData + @"Logs\syslog.log", syslog);
 			TestScript.Run(@"<Script.Collectors>
 				<pp:ScParseAVLogs><os:ScTextFile File='" + EpData + @"Logs\AV\*.log' /></pp:ScParseAVLogs>
@@ -111,13 +112,17 @@ namespace Alvovio.Diag.Tests
 
 			using (Db db = app.Sdb.OpenDb())
 			{
-				LogEntry av = LogEntry.LookupList(db, "EPClient_AVLogs_LT").Single();
+				LogEntry av = LogEntry.LookupList(db, "EPClient_AVLogs_LT").Single(e => e.Fields.Contains("EICAR"));
 				Assert.Equal(new DateTime(2026, 12, 13, 15, 30, 0), av.Timestamp);
 				Assert.StartsWith("AVLog_Infection_LT,", av.Fields);
 				Assert.Contains(@"EICAR Test String,C:\Users\Support\Downloads\eicar.com,", av.Fields);
+				// An event id with no name is shown as its number.
+				Assert.StartsWith("200,", LogEntry.LookupList(db, "EPClient_AVLogs_LT").Single(e => !e.Fields.Contains("EICAR")).Fields);
 				LogEntry sys = LogEntry.LookupList(db, "EPClient_SystemLog_LT").Single();
 				Assert.Equal(new DateTime(2026, 12, 13, 15, 30, 0, DateTimeKind.Utc), sys.Timestamp.ToUniversalTime());
 				Assert.StartsWith("SyLog_System_SecurityEngineStarted_LT,0,SyLog_System_Info_LT,Security Engine,The client security engine has started.", sys.Fields);
+				// The system log's column names are in the order of its fields: the source before the description.
+				Assert.Contains("SyLog_Source_LTH,SyLog_Description_LTH", LogType.Lookup(db, "EPClient_SystemLog_LT").Columns);
 			}
 		}
 
