@@ -116,7 +116,8 @@ namespace Alvovio.Diag.Tests
 		public void ConsoleHealthCheckChecksThePortsOfTheConsolesConfiguration()
 		{
 			TestApp app = TestApp.New();
-			TestScript.StandInDriveC(ConsoleDir + @"tomcat\etc\conf.properties", "#ENDPOINT\r\nscm.webserver.port=8099\r\nscm.server.port=8443\r\n");
+			// A repeated key keeps its last value and does not stop the reading of the keys after it.
+			TestScript.StandInDriveC(ConsoleDir + @"tomcat\etc\conf.properties", "#ENDPOINT\r\nscm.server.port=8440\r\nscm.server.port=8443\r\nscm.webserver.port=8099\r\n");
 
 			Dictionary<string, SdRpt> reports = RunScan(app, "EPConsole", SdProdScanTbl.CategoryType.ProductHealth);
 
@@ -125,6 +126,7 @@ namespace Alvovio.Diag.Tests
 				SdProd console = SdProd.Lookup(db, "EPConsole");
 				Assert.Equal(new object[] { SdProdTbl.ProductStatus.Installed, "14.3.558.0000" }, new object[] { console.Status, console.Version });
 				Assert.Equal(8099L, Sql.ExecuteScalar<long>(db, "SELECT Port_LTH FROM SEPMConfigPortsTbl WHERE PortName_LTH = 'Client Communication'"));
+				Assert.Equal(8443L, Sql.ExecuteScalar<long>(db, "SELECT Port_LTH FROM SEPMConfigPortsTbl WHERE PortName_LTH = 'Remote Management Console'"));
 			}
 			Assert.Equal(new[] { "RHC_ConfigPorts", "RHC_ConsoleSecurityAdvisories.EPConsole_SecurityAdvisories", "RHC_ConsoleServices.RHC_ConsoleServices",
 				"RHC_IISStatus", "RHC_ManagerSelfCommunications", "RHC_SybaseService.Sybase", "RPI_SQLServerStatus" }, reports.Keys.OrderBy(k => k, StringComparer.Ordinal));
