@@ -121,6 +121,10 @@ namespace Alvovio.Diag.Tests
 				Assert.Equal(5, found.Count);
 				Assert.Equal(2, all.Count);
 				Assert.True(uid > 0);
+
+				// A row that cannot be written (its table is gone) throws rather than returning 0.
+				Sql.ExecuteNonScalar(t.Db, "DROP TABLE NoteTbl");
+				Assert.Throws<DbException>(() => new Note { Name = "third", Count = 1 }.Write(t.Db));
 			}
 		}
 
