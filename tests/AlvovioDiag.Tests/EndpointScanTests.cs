@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using Xunit;
 
@@ -17,6 +18,7 @@ namespace Alvovio.Diag.Tests
 	{
 		const string EpData = @"C:\ProgramData\Alvovio\Alvovio Endpoint Protection\14.3.558.0000.105\Data\";
 		const string ConsoleDir = @"C:\Program Files (x86)\Alvovio\Alvovio Endpoint Protection Manager\";
+		const string SyLinkKey = @"HKLM\SOFTWARE\Alvovio\Alvovio Endpoint Protection\SMC\SYLINK\SyLink";
 
 		/// <summary>Loads the plugins as the program does (system data, then the products, which record their scans from their
 		/// product XML), enables the product's scans of the categories and runs the script engine; returns the reports by source.</summary>
@@ -67,9 +69,19 @@ namespace Alvovio.Diag.Tests
 			});
 			try
 			{
-				TestScript.StandInDriveC(EpData + @"Config\SyLink.xml", "<ServerSettings><CommConf><AgentCommunicationSetting AlwaysConnect='1' />" +
+				string root = TestScript.StandInDriveC(EpData + @"Config\SyLink.xml", "<ServerSettings><CommConf><AgentCommunicationSetting AlwaysConnect='1' />" +
 					"<ServerList Name='Default Management Server List'><ServerPriorityBlock Name='Priority1'>" +
 					"<Server Address='127.0.0.1' HttpPort='" + port + "' HttpsVerifyCA='0' VerifySignatures='1' /></ServerPriorityBlock></ServerList></CommConf></ServerSettings>");
+				// The policy gets a location and a security setting of another name before the current location's (Default).
+				string serdef = Path.Combine(root, (EpData + @"Config\serdef.dat").Substring(3).Replace('\\', '/'));
+				File.WriteAllText(serdef, File.ReadAllText(serdef)
+					.Replace("<Location Name=\"Default\">", "<Location Name=\"Office\"><ControlMode Mode=\"2\"/><OSProtectionSettingGroupLink>ADC Office</OSProtectionSettingGroupLink></Location><Location Name=\"Default\">")
+					.Replace("<SecuritySetting Name=\"Default\"", "<SecuritySetting Name=\"Office\" EnableIds=\"0\"/><SecuritySetting Name=\"Default\""));
+				// Without CurrentGroup (the client has not joined its group yet) the group is the PreferredGroup.
+				using (WritableRegKey key = WritableRegKey.Open(SyLinkKey, SystemView.Native, WritableRegKey.DesiredAccess.Full, true))
+				{
+					key.DeleteValue("CurrentGroup");
+				}
 
 				Dictionary<string, SdRpt> reports = RunScan(app, "EPClient", SdProdScanTbl.CategoryType.ProductHealth);
 
@@ -84,13 +96,19 @@ namespace Alvovio.Diag.Tests
 				Assert.Contains(reports.Keys, k => k.StartsWith("RptExceptions.RptSqlExceptions"));
 				using (Db db = app.Sdb.OpenDb())
 				{
-					Assert.Equal(new[] { "Default", "Server(0)", "B205-12/12/2026 16:20:00 120", @"My Company\Default Group", "1" },
-						new[] { "Location", "ClientControlMode", "SN", "ClientGroup", "EnableIds" }.Select(n => DbVar.Get<string>(db, "EPClient.Policy." + n)));
+					// The control mode, IPS setting and links are those of the current location, not of the first in the policy.
+					Assert.Equal(new[] { "Default", "Server(0)", "B205-12/12/2026 16:20:00 120", @"My Company\Default Group", "1", "ADC Default" },
+						new[] { "Location", "ClientControlMode", "SN", "ClientGroup", "EnableIds", "OSProtectionSettingGroupLink" }.Select(n => DbVar.Get<string>(db, "EPClient.Policy." + n)));
+					Assert.Equal(SdProdSettingTbl.State.Enabled, SdProdSetting.Get<SdProdSettingTbl.State>(db, "EPClient.IPSStatus"));
 				}
 			}
 			finally
 			{
 				manager.Stop();
+				using (WritableRegKey key = WritableRegKey.Open(SyLinkKey, SystemView.Native, WritableRegKey.DesiredAccess.Full, true))
+				{
+					key.SetValue("CurrentGroup", @"My Company\Default Group");
+				}
 			}
 		}
 
@@ -98,7 +116,8 @@ namespace Alvovio.Diag.Tests
 		public void ConsoleHealthCheckChecksThePortsOfTheConsolesConfiguration()
 		{
 			TestApp app = TestApp.New();
-			TestScript.StandInDriveC(ConsoleDir + @"tomcat\etc\conf.properties", "#ENDPOINT\r\nscm.webserver.port=8099\r\nscm.server.port=8443\r\n");
+			// A repeated key keeps its last value and does not stop the reading of the keys after it.
+			TestScript.StandInDriveC(ConsoleDir + @"tomcat\etc\conf.properties", "#ENDPOINT\r\nscm.server.port=8440\r\nscm.server.port=8443\r\nscm.webserver.port=8099\r\n");
 
 			Dictionary<string, SdRpt> reports = RunScan(app, "EPConsole", SdProdScanTbl.CategoryType.ProductHealth);
 
@@ -107,6 +126,7 @@ namespace Alvovio.Diag.Tests
 				SdProd console = SdProd.Lookup(db, "EPConsole");
 				Assert.Equal(new object[] { SdProdTbl.ProductStatus.Installed, "14.3.558.0000" }, new object[] { console.Status, console.Version });
 				Assert.Equal(8099L, Sql.ExecuteScalar<long>(db, "SELECT Port_LTH FROM SEPMConfigPortsTbl WHERE PortName_LTH = 'Client Communication'"));
+				Assert.Equal(8443L, Sql.ExecuteScalar<long>(db, "SELECT Port_LTH FROM SEPMConfigPortsTbl WHERE PortName_LTH = 'Remote Management Console'"));
 			}
 			Assert.Equal(new[] { "RHC_ConfigPorts", "RHC_ConsoleSecurityAdvisories.EPConsole_SecurityAdvisories", "RHC_ConsoleServices.RHC_ConsoleServices",
 				"RHC_IISStatus", "RHC_ManagerSelfCommunications", "RHC_SybaseService.Sybase", "RPI_SQLServerStatus" }, reports.Keys.OrderBy(k => k, StringComparer.Ordinal));
