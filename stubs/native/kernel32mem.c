@@ -1,5 +1,5 @@
 /*
- * Stands in for GlobalMemoryStatusEx of kernel32.dll, which ScMemory (018_AlvovioDiagOs/src/Memory.cs)
+ * Stands in for GlobalMemoryStatusEx of kernel32.dll, which ScMemory (AlvovioDiag/Os/Memory.cs)
  * calls when BeforeProductPlugins collects the machine at start. Without it no Memory row is written
  * and the checks that read one (RptSystemRequirements' RAM test, the OS summary) know no memory.
  * Built into the kernel32.dll stand-in (libstubkernel32.so) with stubkernel32.c; AlvovioDiag.dll.config

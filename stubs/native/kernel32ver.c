@@ -1,5 +1,5 @@
 /*
- * Stands in for the version calls of kernel32.dll that ScSdSystem (018_AlvovioDiagOs/src/ScSdSystem.cs)
+ * Stands in for the version calls of kernel32.dll that ScSdSystem (AlvovioDiag/Os/ScSdSystem.cs)
  * makes when BeforeProductPlugins collects the operating system at start: GetVersionEx and
  * GetProductInfo. Without them the collector fails, no SdSystem row is written, and the product
  * plugins that read it (SdSystem.GetView, e.g. Syvenor.FindProduct) fail, so no product is listed.

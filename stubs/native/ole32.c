@@ -1,6 +1,6 @@
 /*
  * Stands in for ole32.dll: CoInitializeSecurity, the one use in
- * 014_AlvovioDiagFramework/src/Win/SdCom.cs (SdCom.InitializeSecurity), which the Windows Forms
+ * AlvovioDiag/Framework/Win/SdCom.cs (SdCom.InitializeSecurity), which the Windows Forms
  * front end (031 Program.Main) calls first thing, before any COM call.
  * Mono maps [DllImport("ole32.dll")] here through AlvovioDiag.dll.config.
  *

@@ -1,5 +1,5 @@
 /*
- * Stands in for ST_7z.dll (the 7-Zip archive library of 014_AlvovioDiagFramework/src/Win/St7z.cs):
+ * Stands in for ST_7z.dll (the 7-Zip archive library of AlvovioDiag/Framework/Win/St7z.cs):
  * AddFile2, AddFiles2, AddDirectoryTree2, ExtractFile2, ListPackedFiles, GetMyThreadId, Cancel.
  * Callers: 001 DbFile.Save (the saved report: database, files.7z, Version), 011 FileInfoCollector
  * (collected files into PrivateTempDir\Files.7z) and FileInfo (reading them back), 022

@@ -1,5 +1,5 @@
 /*
- * Stands in for kernel32.dll: the file calls of 014_AlvovioDiagFramework/src/WinApi/FileSystem.cs
+ * Stands in for kernel32.dll: the file calls of AlvovioDiag/Framework/WinApi/FileSystem.cs
  * that the file collectors (011: FileInfoCollector, LongPath, FileInfo, DirectoryInfo, ScFile(s),
  * ScDir(s), ScTextFile(s), ScBinaryFile) reach: FindFirstFile, FindNextFile, FindClose, CreateFile,
  * SetFilePointerEx, ReadFile, CloseHandle. Mono maps [DllImport("kernel32.dll")] here through

@@ -1,5 +1,5 @@
 /*
- * Stands in for sfc.dll: SfcIsFileProtected, as 014_AlvovioDiagFramework/src/WinApi/FileSystem.cs
+ * Stands in for sfc.dll: SfcIsFileProtected, as AlvovioDiag/Framework/WinApi/FileSystem.cs
  * calls it (FileSystem.IsFileProtected, which 011 FileInfoCollector.StoreFileInfo calls for every
  * collected file). Mono maps [DllImport("sfc.dll")] here through AlvovioDiag.dll.config.
  *

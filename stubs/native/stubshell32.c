@@ -1,6 +1,6 @@
 /*
  * Stands in for Shell32.dll: SHGetFileInfo with SHGFI_EXETYPE, the one use in
- * 014_AlvovioDiagFramework/src/WinApi/FileSystem.cs (SHGetFileInfoExeType), which
+ * AlvovioDiag/Framework/WinApi/FileSystem.cs (SHGetFileInfoExeType), which
  * 011 FileInfoCollector.GetExecutableFileType calls for every collected file.
  * Mono maps [DllImport("Shell32.dll")] here through AlvovioDiag.dll.config.
  *

@@ -1,7 +1,7 @@
 /*
  * Stands in for SmrEngine.dll, the maker's SMR scanning and reputation engine that Power Eraser and
- * Load Point Analysis run on (014_AlvovioDiagFramework/src/Win/SMR: Invoke.cs, VTables.cs;
- * 022_AlvovioDiagUi/src/SMR: SmrProgram.VTables.cs). The engine is not rebuilt: this is a plain
+ * Load Point Analysis run on (AlvovioDiag/Framework/Win/SMR: Invoke.cs, VTables.cs,
+ * SmrProgram.VTables.cs). The engine is not rebuilt: this is a plain
  * stand-in that lets the project's code run. Mono maps [DllImport("SmrEngine.dll")] here through
  * AlvovioDiag.dll.config.
  *

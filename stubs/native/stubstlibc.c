@@ -1,5 +1,5 @@
 /*
- * Stands in for StLibC.dll: DecryptSepDatFile, the one use in 026_AlvovioDiagOs/src/ScSepDatFiles.cs
+ * Stands in for StLibC.dll: DecryptSepDatFile, the one use in AlvovioDiag/Os/ScSepDatFiles.cs
  * (ScSepDatFiles.GetSepDat), which reads the endpoint client's data files (serdef.dat, ...) for the
  * file collector. Mono maps [DllImport("StLibC.dll")] here through AlvovioDiag.dll.config.
  *

@@ -1,6 +1,6 @@
 /*
  * Stands in for version.dll: GetFileVersionInfoSize, GetFileVersionInfo and VerQueryValue as
- * 014_AlvovioDiagFramework/src/WinApi/FileSystem.cs calls them (FileSystem.GetVersionInfo and
+ * AlvovioDiag/Framework/WinApi/FileSystem.cs calls them (FileSystem.GetVersionInfo and
  * FileSystem.VersionInfo, reached from 011 FileVersion.GetFileVersion for every collected file).
  * Mono maps [DllImport("version.dll")] here through AlvovioDiag.dll.config.
  *
