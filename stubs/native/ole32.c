@@ -1,7 +1,7 @@
 /*
  * Stands in for ole32.dll: CoInitializeSecurity, the one use in
  * AlvovioDiag/Framework/Win/SdCom.cs (SdCom.InitializeSecurity), which the Windows Forms
- * front end (031 Program.Main) calls first thing, before any COM call.
+ * front end (Program.Main) calls first thing, before any COM call.
  * Mono maps [DllImport("ole32.dll")] here through AlvovioDiag.dll.config.
  *
  * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstubole32.so ole32.c

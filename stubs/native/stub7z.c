@@ -1,9 +1,9 @@
 /*
  * Stands in for ST_7z.dll (the 7-Zip archive library of AlvovioDiag/Framework/Win/St7z.cs):
  * AddFile2, AddFiles2, AddDirectoryTree2, ExtractFile2, ListPackedFiles, GetMyThreadId, Cancel.
- * Callers: 001 DbFile.Save (the saved report: database, files.7z, Version), 011 FileInfoCollector
- * (collected files into PrivateTempDir\Files.7z) and FileInfo (reading them back), 022
- * OpenReportFile and 031 SymHelp.ExtractFiles (opening a report), 001 InitialDataPatcher.
+ * Callers: DbFile.Save (the saved report: database, files.7z, Version), FileInfoCollector
+ * (collected files into PrivateTempDir\Files.7z) and FileInfo (reading them back),
+ * OpenReportFile and SymHelp.ExtractFiles (opening a report), InitialDataPatcher.
  * Mono maps [DllImport("ST_7z.dll")] here through AlvovioDiag.dll.config.
  *
  * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstub7z.so stub7z.c -larchive -lpthread

@@ -1,6 +1,6 @@
 /*
  * Stands in for kernel32.dll: the file calls of AlvovioDiag/Framework/WinApi/FileSystem.cs
- * that the file collectors (011: FileInfoCollector, LongPath, FileInfo, DirectoryInfo, ScFile(s),
+ * that the file collectors (FileInfoCollector, LongPath, FileInfo, DirectoryInfo, ScFile(s),
  * ScDir(s), ScTextFile(s), ScBinaryFile) reach: FindFirstFile, FindNextFile, FindClose, CreateFile,
  * SetFilePointerEx, ReadFile, CloseHandle. Mono maps [DllImport("kernel32.dll")] here through
  * AlvovioDiag.dll.config; nothing else of kernel32 is in this library.

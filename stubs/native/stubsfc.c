@@ -1,6 +1,6 @@
 /*
  * Stands in for sfc.dll: SfcIsFileProtected, as AlvovioDiag/Framework/WinApi/FileSystem.cs
- * calls it (FileSystem.IsFileProtected, which 011 FileInfoCollector.StoreFileInfo calls for every
+ * calls it (FileSystem.IsFileProtected, which FileInfoCollector.StoreFileInfo calls for every
  * collected file). Mono maps [DllImport("sfc.dll")] here through AlvovioDiag.dll.config.
  *
  * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstubsfc.so stubsfc.c -lpthread

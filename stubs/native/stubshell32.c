@@ -1,7 +1,7 @@
 /*
  * Stands in for Shell32.dll: SHGetFileInfo with SHGFI_EXETYPE, the one use in
  * AlvovioDiag/Framework/WinApi/FileSystem.cs (SHGetFileInfoExeType), which
- * 011 FileInfoCollector.GetExecutableFileType calls for every collected file.
+ * FileInfoCollector.GetExecutableFileType calls for every collected file.
  * Mono maps [DllImport("Shell32.dll")] here through AlvovioDiag.dll.config.
  *
  * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstubshell32.so stubshell32.c

@@ -1,7 +1,7 @@
 /*
  * Stands in for version.dll: GetFileVersionInfoSize, GetFileVersionInfo and VerQueryValue as
  * AlvovioDiag/Framework/WinApi/FileSystem.cs calls them (FileSystem.GetVersionInfo and
- * FileSystem.VersionInfo, reached from 011 FileVersion.GetFileVersion for every collected file).
+ * FileSystem.VersionInfo, reached from FileVersion.GetFileVersion for every collected file).
  * Mono maps [DllImport("version.dll")] here through AlvovioDiag.dll.config.
  *
  * Build:  gcc -shared -fPIC -O2 -Wall -o bin/libstubversion.so stubversion.c
