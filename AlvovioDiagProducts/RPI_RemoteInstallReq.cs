@@ -118,12 +118,12 @@ namespace Alvovio.Diag.Products
                 if (product.Status == SdProdTbl.ProductStatus.Installed)
                 {
                     SdVersion currentVersion = new SdVersion(SdVersion.Type.Dotted, product.Version);
-                    // Gr is strictly greater, so exactly 12.1 is not below the first limit and
-                    // falls to the next comparison, where it ends as Installed.
-                    if (new SdVersion(SdVersion.Type.Dotted, "12.1").CompareTo(product.Version) == SdVersion.Result.Gr) {
+                    // Exactly 12.1 is not below the first limit and falls to the next comparison,
+                    // where it ends as Installed.
+                    if (currentVersion.CompareTo("12.1") == SdVersion.Result.LessThan) {
                         AddTest(new RptTestSingleCol("ClientInstalled", SdRptTbl.StatusType.Info, BuildLT("ClientUpgrade", product.Name, product.Version)));
                     }
-                    else if (new SdVersion(SdVersion.Type.Dotted, "12.2").CompareTo(product.Version) == SdVersion.Result.Gr)
+                    else if (currentVersion.CompareTo("12.2") == SdVersion.Result.LessThan)
                     {
                         AddTest(new RptTestSingleCol("ClientInstalled", SdRptTbl.StatusType.Info, BuildLT("ClientInstalled", product.Name, product.Version)));
                     }
@@ -145,11 +145,11 @@ namespace Alvovio.Diag.Products
                 if (product.Status == SdProdTbl.ProductStatus.Installed)
                 {
                     SdVersion currentVersion = new SdVersion(SdVersion.Type.Dotted, product.Version);
-                    if (new SdVersion(SdVersion.Type.Dotted, "12.1").CompareTo(product.Version) == SdVersion.Result.Gr)
+                    if (currentVersion.CompareTo("12.1") == SdVersion.Result.LessThan)
                     {
                         AddTest(new RptTestSingleCol("MgrInstalled", SdRptTbl.StatusType.Warning, BuildLT("MgrConflict", product.Name, product.Version, "EPClient_LT", "12.1")));
                     }
-                    else if (new SdVersion(SdVersion.Type.Dotted, "12.2").CompareTo(product.Version) == SdVersion.Result.Gr)
+                    else if (currentVersion.CompareTo("12.2") == SdVersion.Result.LessThan)
                     {
                     }
                     else
