@@ -80,12 +80,7 @@ namespace Alvovio.Diag.Framework
 				}
 				catch (Exception) { /* Not all property names have a Field attribute */ }
 			}
-			long lastId = 0;
-			try
-			{
-				lastId = sql.Insert(DbException.Throw.Yes);
-			}
-			catch (DbException)	{ throw; }
+			long lastId = sql.Insert(DbException.Throw.Yes);
 			if (piHasLastInserId != null)
 				piHasLastInserId.SetValue(_FromObject, lastId, null);
 			return lastId;
