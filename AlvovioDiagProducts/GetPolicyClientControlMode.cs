@@ -34,8 +34,7 @@ namespace Alvovio.Diag.Products
                     XPathNavigator navigator = document.CreateNavigator();
 
                     XPathNodeIterator it;
-                    string nodePath = "/TridentConfig/Profile/Locations/Location";
-                    it = navigator.Select(nodePath);
+                    it = navigator.Select("/TridentConfig/Profile/Locations/Location");
                     bool hasNode = it.MoveNext();
                     bool isSelectedLocation = false;
                     while (!isSelectedLocation && hasNode)
