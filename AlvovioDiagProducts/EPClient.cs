@@ -514,9 +514,7 @@ namespace Alvovio.Diag.Products
                     regID = regCol.CollectValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\InstalledApps",
                         "AVENGEDEFS", SystemView.X64);
                     StRegValue sRV = StRegValue.Lookup(Db, regID);
-                    // Each definitions value is mapped only if the registry value exists. The
-                    // second lookup reuses DefinitionDir, so the IPS path overwrites the AV one
-                    // when both exist.
+                    // Each definitions value is mapped only if the registry value exists.
                     if (sRV.Exists)
                     {
                         DefinitionDir = sRV.ExpandedValue;
