@@ -170,8 +170,7 @@ namespace Alvovio.Diag.Products
             try
             {
                 RHC_PDDE_Postgresql rhc = new RHC_PDDE_Postgresql();
-                bool PDDEFeatureInstalled = rhc.PDDEFeatureInstalled();
-                if (PDDEFeatureInstalled == true)
+                if (rhc.PDDEFeatureInstalled())
                 {                  
                         dirToCheck.ExpandByType = Expand.By.FsRegMap;
                         // Value is the variable BE.Folder.PDDE, which the product classes map
