@@ -202,7 +202,7 @@ namespace Alvovio.Diag.Framework.Win.SMR
 			if (this.TargetOS != null)
 				collection.Set((int)Key.TargetOS, this.TargetOS);
 
-			// Here the delegate is kept in the callback field, and the same slot is written again.
+			// As above, the delegate is kept in the callback field, and the same slot is written again.
 			// A delegate held only by a temporary can be garbage collected while native code still
 			// holds a pointer to it, so the field keeps it reachable for as long as this
 			// configuration object lives.
