@@ -52,7 +52,6 @@ namespace Alvovio.Diag.Products
             }
             else
             {
-                CheckAll.IsChecked = false;
                 ViewModel.CheckAll(false);
             }
         }
