@@ -135,15 +135,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 // Matching is by Path; entries already collected are skipped so that each
                 // selected duplicate resolves to its own index.
-                index = -1;
-                for (int i = 0; i < AdditionalList.Count; i++)
-                {
-                    if (scan.Path.Equals(AdditionalList[i].Path) && !list.ContainsKey(i))
-                    {
-                        index = i;
-                        break;
-                    }
-                }
+                index = FindSelected(scan, AdditionalList, list);
 
                 if (index != -1)
                 {
@@ -175,12 +167,12 @@ namespace Alvovio.Diag.Ui.Net3
         /// Returns the position of the first entry with an equal Path (case-sensitive), or -1 if
         /// none.
         /// </summary>
-        private int FindSelected(ScanMore scan, IList<ScanMore> list)
+        private int FindSelected(ScanMore scan, IList<ScanMore> list, SortedList skip = null)
         {
             int index = 0;
             foreach (ScanMore listScan in list)
             {
-                if (scan.Path.Equals(listScan.Path))
+                if (scan.Path.Equals(listScan.Path) && (skip == null || !skip.ContainsKey(index)))
                 {
                     return index;
                 }
