@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System;
 
@@ -30,10 +31,9 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         public WindowMenuItem GetWindowMenuItem(string subMenuName)
         {
-            foreach (object child in this.Items)
+            foreach (WindowMenuItem item in this.Items.OfType<WindowMenuItem>())
             {
-                WindowMenuItem item = child as WindowMenuItem;
-                if (item != null && item.Name.Equals(subMenuName))
+                if (item.Name.Equals(subMenuName))
                 {
                     return item;
                 }
@@ -46,13 +46,9 @@ namespace Alvovio.Diag.Ui.Net3
             get
             {
                 List<WindowMenuItemState> windowMenuItemStateList = new List<WindowMenuItemState>();
-                foreach (object child in Items)
+                foreach (WindowMenuItem subMenuItem in Items.OfType<WindowMenuItem>())
                 {
-                    WindowMenuItem subMenuItem = child as WindowMenuItem;
-                    if (subMenuItem != null)
-                    {
-                        windowMenuItemStateList.Add(new WindowMenuItemState(subMenuItem));
-                    }
+                    windowMenuItemStateList.Add(new WindowMenuItemState(subMenuItem));
                 }
                 return windowMenuItemStateList;
             }
