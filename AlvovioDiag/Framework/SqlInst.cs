@@ -124,10 +124,11 @@ namespace Alvovio.Diag.Framework {
                 // The pieces are joined with single spaces, and the keys are used verbatim. For
                 // example, fields a and b on table T with no where clause or order give "SELECT a,
                 // b FROM T  ". At least one field is needed for valid SQL.
+                string union = string.IsNullOrEmpty(_UnionQuery) ? "" : " UNION " + _UnionQuery;
                 if (JoinList.Count == 0) {
-                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Where.ClauseWithWhere + (string.IsNullOrEmpty(_UnionQuery) ? "" : " UNION " + _UnionQuery) + " " + GetOrderBy();
+                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Where.ClauseWithWhere + union + " " + GetOrderBy();
                 } else {
-                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Delimit(JoinList, " ") + " " + Where.ClauseWithWhere + (string.IsNullOrEmpty(_UnionQuery) ? "" : " UNION " + _UnionQuery) + " " + GetOrderBy();
+                    return "SELECT " + Delimit(_Fields) + " FROM " + TableName + " " + Delimit(JoinList, " ") + " " + Where.ClauseWithWhere + union + " " + GetOrderBy();
                 }
             }
         }
