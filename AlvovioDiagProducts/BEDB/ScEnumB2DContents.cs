@@ -15,10 +15,11 @@ namespace Alvovio.Diag.Products.BEDB
 
 		public override SdCmdTbl.Status Run()
 		{
-			EnumB2DPaths(GetB2DFolders());
-			// If nothing set an error status, the run is reported as NotApplicable rather than
-			// Collected.
-			if( _CmdStatus == SdCmdTbl.Status.Collected )
+			List<string> B2DPaths = GetB2DFolders();
+			EnumB2DPaths(B2DPaths);
+			// If nothing set an error status and there was no disk storage folder to collect, the
+			// run is reported as NotApplicable rather than Collected.
+			if( _CmdStatus == SdCmdTbl.Status.Collected && B2DPaths.Count == 0 )
 			{
 				_CmdStatus = SdCmdTbl.Status.NotApplicable;
 			}
