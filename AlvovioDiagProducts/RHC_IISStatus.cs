@@ -488,7 +488,7 @@ namespace Alvovio.Diag.Products
             }
             
             CheckPriv("SeIncreaseQuotaPrivilege", "EPConsole_RHC_IISStatus_LocalPrivTest1_LT");            
-            CheckPriv("SeIncreaseQuotaPrivilege", "EPConsole_RHC_IISStatus_LocalPrivTest2_LT");            
+            CheckPriv("SeAssignPrimaryTokenPrivilege", "EPConsole_RHC_IISStatus_LocalPrivTest2_LT");            
 
         }
 
