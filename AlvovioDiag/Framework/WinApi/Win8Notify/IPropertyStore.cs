@@ -15,9 +15,9 @@ namespace Alvovio.Diag.Framework.WinApi.Win8Notify
 
         PropertyKey GetAt(uint iProp);
 
-        PropVariant GetValue(PropertyKey key);
+        PropVariant GetValue(ref PropertyKey key);
 
-        void SetValue(PropertyKey key, PropVariant propvar);
+        void SetValue(ref PropertyKey key, ref PropVariant propvar);
 
         void Commit();
     }
