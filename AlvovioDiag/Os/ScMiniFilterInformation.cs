@@ -96,6 +96,7 @@ namespace Alvovio.Diag.Os
 											 MiniFilterTbl.Altitude_LTH,
 											 MiniFilterTbl.Frame_LTH
 			});
+			tbl1_sql.Where.And(MiniFilterTbl.FilterTypeI, SqlWhere.Operator.Equal, (int)MiniFilterTbl.FilterType.Filter);
 			tbl1_sql.AddOrderBy(MiniFilterTbl.Name_LTH,SqlInst.OrderBy.Ascending);
 			((SdvView)(new ScGridView (tbl1_sql, this.Source, @"Os_LT\MiniFilters_LT\Filters_LT"))).Write (db);
 
@@ -107,6 +108,7 @@ namespace Alvovio.Diag.Os
 											 MiniFilterTbl.InstanceName_LTH,
 											 MiniFilterTbl.VlStatus_LTH
 			});
+			tbl2_sql.Where.And(MiniFilterTbl.FilterTypeI, SqlWhere.Operator.Equal, (int)MiniFilterTbl.FilterType.Instance);
 			tbl2_sql.AddOrderBy(MiniFilterTbl.Name_LTH,SqlInst.OrderBy.Ascending);
 			((SdvView)(new ScGridView (tbl2_sql, this.Source, @"Os_LT\MiniFilters_LT\Instances_LT"))).Write (db);
 		}
