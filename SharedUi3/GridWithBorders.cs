@@ -39,6 +39,8 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         protected override void OnRender(DrawingContext dc)
         {
+            // Called before the lines are drawn, so the background it paints does not cover them.
+            base.OnRender(dc);
             if (ShowGridLines)
             {
                 bool skipFirst = false;
@@ -63,8 +65,6 @@ namespace Alvovio.Diag.Ui.Net3
 
                 dc.DrawRectangle(Brushes.Transparent, new Pen(GridLineBrush, GridLineThickness), new Rect(0, 0, ActualWidth, ActualHeight));
             }
-            // Called after the lines are drawn; child elements still render above them.
-            base.OnRender(dc);
         }
     }
 }
