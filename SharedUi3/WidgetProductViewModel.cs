@@ -15,14 +15,15 @@ namespace Alvovio.Diag.Ui.Net3 {
         /// through the single change notification after the loop rather than on every Add.
         /// </summary>
         private void WidgetProductViewModel_Created(object sender, object eventArgs) {
-            // The language database stays open only while scans and translations are attached to
-            // each product.
+            // The data and language databases stay open only while scans and translations are
+            // attached to each product.
+            using (Db db = App.Current.Sdb.OpenDb(new ObjectName(this)))
             using (DbLang dbLang = App.Current.Sdb.OpenDbLang(new ObjectName(this))) {
                 ProductList = new ObservableCollection<ProductScanStatus>();
                 // One entry per product known to the app, in that order; an empty product list
                 // leaves an empty collection.
                 foreach (Product product in AppUi.Current.ProductList) {
-                    ProductList.Add(new ProductScanStatus(product).SetScans(dbLang).SetTranslation(App.Current.Iso, dbLang));
+                    ProductList.Add(new ProductScanStatus(product).SetScans(db).SetTranslation(App.Current.Iso, dbLang));
                 }
             }
             OnPropertyChanged("ProductList");
