@@ -29,17 +29,15 @@ namespace Alvovio.Diag.Products
                 //File value write out as local date and then synchronize it
                 // to UTC. This is done to remove any timezone information.
                DateTime utcFileTime = localFileTime.ToUniversalTime();
-               // The UTC wall-clock fields are relabelled as Local and converted again, so the
-               // stored value is shifted twice by the machine's UTC offset. For example, at UTC+2,
-               // a local 12:00 becomes 10:00 UTC, is relabelled as local 10:00, and is stored as
-               // 08:00.
+               // The UTC wall-clock fields are labelled as UTC, so converting them again leaves
+               // them as they are: at UTC+2, a local 12:00 is stored as 10:00.
                DtUpdate = new DateTime(utcFileTime.Year,
                   utcFileTime.Month,
                   utcFileTime.Day,
                   utcFileTime.Hour,
                   utcFileTime.Minute,
                   utcFileTime.Second,
-                  DateTimeKind.Local
+                  DateTimeKind.Utc
                   );
 
                DtUpdate = DtUpdate.ToUniversalTime();

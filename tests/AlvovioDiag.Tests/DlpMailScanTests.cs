@@ -106,10 +106,24 @@ namespace Alvovio.Diag.Tests
 		[Fact]
 		public void MailSecurityScanReportsFromItsRegistryAndAntiSpamSettings()
 		{
-			TestApp app = Scan("SMSMSE");
+			// On a machine east of UTC, the anti-spam update time read from the registry is still stored as UTC.
+			string tz = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+			TimeZoneInfo.ClearCachedData();
+			TestApp app;
+			try
+			{
+				app = Scan("SMSMSE");
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", tz);
+				TimeZoneInfo.ClearCachedData();
+			}
 
 			using (Db db = app.Sdb.OpenDb())
 			{
+				Assert.Equal(DateTime.FromFileTimeUtc(134414103000000000), SdProdSetting.Get<DateTime>(db, "SMSMSE.SPAM.UpdateDateTime"));
 				Assert.Equal(new[] { "Enabled", "Started", "3", "26140512", "Enabled" }, new[] { "AutoProtectStatus", "AutoProtectState", "VDRevision", "VDCount", "SPAEnabled" }
 					.Select(v => SdProdVar.Get<string>(db, v, "SMSMSE")));
 				Assert.Equal(SdProdSettingTbl.State.Enabled, SdProdSetting.Get<SdProdSettingTbl.State>(db, "SMSMSE.SPAMEnabled"));
