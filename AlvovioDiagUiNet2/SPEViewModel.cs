@@ -50,6 +50,8 @@ namespace Alvovio.Diag.Ui.Net2
             DisplayList(true);
             // Button enablement depends on the list just built, so this must follow DisplayList.
             SmrItemCheck();
+            // The rows read from the database have no scan behind them to remove their files.
+            (Control as SPE).RemoveButton.Visible = false;
         }
 
         public SPEViewModel(SMRUiViewModel iSMRHomeViewModel, SMRHomePageButton sMRHomePageButton)
@@ -224,8 +226,8 @@ namespace Alvovio.Diag.Ui.Net2
             {
                 if (item.IsSelected)
                 {
-                    // The as casts assume every item is a SpeSmrItem; SpeDbSmrItem rows reach this
-                    // loop when the list came from the database.
+                    // The as casts assume every item is a SpeSmrItem; the list read from the
+                    // database, of SpeDbSmrItem rows, has no Remove button.
                     if ((item as SpeSmrItem).SmrProgram.Disposition == ProgramDisposition.ProtectedWindows ||
                         (item as SpeSmrItem).SmrProgram.Disposition == ProgramDisposition.WindowsAmbiguous)
                     {
