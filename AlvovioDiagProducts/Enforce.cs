@@ -63,8 +63,8 @@ namespace Alvovio.Diag.Products
 
         private bool bPasswordUIAdded = false;
         /// <summary>
-        /// Loads the password extension for quick or full scans. The flag is set even when no scan
-        /// was checked or the runtime is not Dot_NET_1, so later calls do nothing.
+        /// Loads the password extension for quick or full scans. The flag is set once a quick or
+        /// full scan was checked, even when the runtime is not Dot_NET_1, so later calls do nothing.
         /// </summary>
         private void DLP_DisplayUiExt(AppUi.DotNet dotNet, UiProductScans uiProductScan)
         {
@@ -84,8 +84,8 @@ namespace Alvovio.Diag.Products
                                       
                         break;
                 }
+                bPasswordUIAdded = true;
             }       
-            bPasswordUIAdded = true;
         }
         /// <summary>
         /// Enforce database password given in the password extension. It is kept in the
