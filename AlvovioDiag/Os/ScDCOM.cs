@@ -28,7 +28,7 @@ namespace Alvovio.Diag.Os {
 		/// DCOM application setting
 		/// </summary>
 		private void CollectnDCOMProperties() {
-            // One row object serves every WMI instance. Each field is assigned only when WMI
+            // Each WMI instance gets a row object of its own. Each field is assigned only when WMI
             // returns a value for it, so the null checks below must stay in front of every
             // ToString call.
             DCOM DcomInfoTbl = new DCOM();
@@ -37,6 +37,7 @@ namespace Alvovio.Diag.Os {
                 ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(@"root\CIMV2",
                                                                               "SELECT * FROM Win32_DCOMApplicationSetting");
                 foreach (ManagementObject DcomInfoObj in objSearcher.Get()) {
+                    DcomInfoTbl = new DCOM();
                     if (DcomInfoObj["AppID"] != null)
                     {
                         DcomInfoTbl.AppID = DcomInfoObj["AppID"].ToString();
