@@ -304,18 +304,18 @@ namespace Alvovio.Diag.Os
 				osType = OsType.Os_XP;
 				return "XP";
 			} else if (vs.Minor == 2) {
-				// Index 89 is passed to GetSystemMetrics, and any positive result is treated as
-				// plain 2003. Otherwise a workstation product type gives XP, and every remaining
-				// case becomes 2003 R2.
+				// Index 89 (SM_SERVERR2) is passed to GetSystemMetrics, and any positive result is
+				// treated as 2003 R2. Otherwise a workstation product type gives XP, and every
+				// remaining case becomes plain 2003.
 				if( OsApi.GetSystemMetrics(89) > 0 ) {
-					osType = OsType.Os_2003;
-					return "2003";
+					osType = OsType.Os_2003_R2;
+					return "2003 R2";
 				} else if( fSuccess && osVersionInfo.wProductType == VER_NT_WORKSTATION ) {
 					osType = OsType.Os_XP;
 					return "XP Professional";
 				} else {
-					osType = OsType.Os_2003_R2;
-					return "2003 R2";
+					osType = OsType.Os_2003;
+					return "2003";
 				}
 			}
 
