@@ -353,8 +353,7 @@ namespace Alvovio.Diag.Os
                     domainName = computerName;
 
                 // The server value is the qualified account name passed as username to
-                // NetUserGetLocalGroups. A name that already has a backslash keeps the original
-                // form, so it gets the domain prefixed twice.
+                // NetUserGetLocalGroups. A name that already has a backslash is passed as it is.
                 serverName = string.Format(@"{0}\{1}", domainName, UserName); ;
 
                 if (UserName.Contains("@"))
@@ -368,6 +367,7 @@ namespace Alvovio.Diag.Os
                 {
                     domainName = UserName.Split(new string[] { @"\" }, StringSplitOptions.None)[0];
                     uid = UserName.Split(new string[] { @"\" }, StringSplitOptions.None)[1];
+                    serverName = UserName;
                 }
 
                 List<string> domainGroups = new List<string>();
