@@ -214,13 +214,13 @@ namespace Alvovio.Diag.Framework
 				match = !value.Equals(userValue);
 				break;
 			case ConditionType.GreaterThan:
-				// GreaterThan means the configured Value is greater than the user value, for
-				// example Value "10" matches userValue 5.
-				match = value.CompareTo(userValue) > 0;
+				// GreaterThan means the user value is greater than the configured Value, for
+				// example Value "10" matches userValue 15.
+				match = userValue.CompareTo(value) > 0;
 				break;
 			case ConditionType.LessThan:
-				// LessThan likewise means the configured Value is less than the user value.
-				match = value.CompareTo(userValue) < 0;
+				// LessThan likewise means the user value is less than the configured Value.
+				match = userValue.CompareTo(value) < 0;
 				break;
 			}
 

@@ -52,6 +52,23 @@ namespace Alvovio.Diag.Tests
 			}
 		}
 
+		// A script's report tests a collected value against its conditions in turn: GreaterThan holds when the value is greater
+		// than the condition's, LessThan when it is less; the first that holds gives the report its status.
+		[Fact]
+		public void ReportTestsARegistryValueAgainstItsConditions()
+		{
+			TestApp app = TestApp.New();
+			TestScript.Run(@"<Script.Collectors><os:ScRegValues><os:ScRegValue Name='Spa' Value='HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\SMSMSE\6.5\Server\AntiSpam/SPAEnabled' /></os:ScRegValues></Script.Collectors>
+				<Script.Reporters><Report RptSource='Tests.SpaEnabled'><Report.TestList><RegValue ForName='Spa'>
+				<IfMatchValue Condition='LessThan' Value='0' Status='Fail' /><IfMatchValue Condition='GreaterThan' Value='0' Status='Pass' />
+				</RegValue></Report.TestList></Report></Script.Reporters>");
+
+			using (Db db = app.Sdb.OpenDb())
+			{
+				Assert.Equal(SdRptTbl.StatusType.Pass, SdRpt.LookupList(db).Single().Status);
+			}
+		}
+
 		[Fact]
 		public void TextFileFromARegistryPathIsCollectedWithItsFilesAndFolder()
 		{
