@@ -31,13 +31,12 @@ namespace Alvovio.Diag.Os {
             // Each WMI instance gets a row object of its own. Each field is assigned only when WMI
             // returns a value for it, so the null checks below must stay in front of every
             // ToString call.
-            DCOM DcomInfoTbl = new DCOM();
 			// Wrap managed code to catch possible excpetions
 			try {
                 ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(@"root\CIMV2",
                                                                               "SELECT * FROM Win32_DCOMApplicationSetting");
                 foreach (ManagementObject DcomInfoObj in objSearcher.Get()) {
-                    DcomInfoTbl = new DCOM();
+                    DCOM DcomInfoTbl = new DCOM();
                     if (DcomInfoObj["AppID"] != null)
                     {
                         DcomInfoTbl.AppID = DcomInfoObj["AppID"].ToString();
