@@ -29,8 +29,8 @@ namespace Alvovio.Diag.Products
                 //File value write out as local date and then synchronize it
                 // to UTC. This is done to remove any timezone information.
                DateTime utcFileTime = localFileTime.ToUniversalTime();
-               // The UTC wall-clock fields are labelled as UTC, so converting them again leaves
-               // them as they are: at UTC+2, a local 12:00 is stored as 10:00.
+               // The UTC wall-clock fields are labelled as UTC: at UTC+2, a local 12:00 is stored
+               // as 10:00.
                DtUpdate = new DateTime(utcFileTime.Year,
                   utcFileTime.Month,
                   utcFileTime.Day,
@@ -39,8 +39,6 @@ namespace Alvovio.Diag.Products
                   utcFileTime.Second,
                   DateTimeKind.Utc
                   );
-
-               DtUpdate = DtUpdate.ToUniversalTime();
                LocalStatus = SdCmdTbl.Status.Success;
             }
          }
