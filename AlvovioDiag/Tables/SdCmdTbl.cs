@@ -52,6 +52,7 @@ namespace Alvovio.Diag.Tables
             AddNewProperties = Success,
 
             Warning,
+            CollectedWithErrors = Warning,
 
             Error,
             Failed = Error,

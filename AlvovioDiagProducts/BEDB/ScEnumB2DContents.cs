@@ -68,7 +68,8 @@ namespace Alvovio.Diag.Products.BEDB
 			catch( Exception Ex )
 			{
 				// On failure an empty or partial list is returned, so EnumB2DPaths simply collects
-				// fewer folders.
+				// fewer folders, and the run is reported as CollectedWithErrors.
+				_CmdStatus = SdCmdTbl.Status.CollectedWithErrors;
 				Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.Error,
 						"Exception Caught in GetB2DFolders(): " + Ex.ToString() + Environment.NewLine + Ex.StackTrace));
 			}
@@ -104,6 +105,7 @@ namespace Alvovio.Diag.Products.BEDB
 			}
 			catch( Exception Ex )
 			{
+				_CmdStatus = SdCmdTbl.Status.CollectedWithErrors;
 				Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.Error,
 						"Exception Caught in EnumB2DPaths(): " + Ex.ToString() + Environment.NewLine + Ex.StackTrace));
 			}
