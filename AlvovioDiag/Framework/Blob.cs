@@ -32,9 +32,21 @@ namespace Alvovio.Diag.Framework
                 return EncodingType.Binary;
         }
 
+        /// <summary>
+        /// Big-endian when the data starts with its byte order mark or, without one, when more of its
+        /// zero bytes stand at even positions than at odd ones, as DetectEncoding counts them.
+        /// </summary>
         internal static System.Text.Encoding UnicodeFor(byte[] d)
         {
-            return (d.Length > 1 && d[0] == 0xfe && d[1] == 0xff) ? UTF8Encoding.BigEndianUnicode : UTF8Encoding.Unicode;
+            int evenMinusOddNuls = 0;
+            for (int i = 0; i < d.Length; i++)
+            {
+                if (d[i] == 0)
+                {
+                    evenMinusOddNuls += (i & 1) == 0 ? 1 : -1;
+                }
+            }
+            return ((d.Length > 1 && d[0] == 0xfe && d[1] == 0xff) || evenMinusOddNuls > 0) ? UTF8Encoding.BigEndianUnicode : UTF8Encoding.Unicode;
         }
 
         /// <summary>

@@ -46,6 +46,7 @@ namespace Alvovio.Diag.Os
         /// Stays NotApplicable unless registration or a collected file sets Fail or InvalidParam.
         /// </summary>
         private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.NotApplicable;
+        internal SdCmdTbl.Status CmdStatus { get { return _CmdStatus; } }
         public ScFile()
         {
             this.FileIdList = new List<long>();

@@ -17,8 +17,8 @@ namespace Alvovio.Diag.Os
             this.Files = new System.Collections.Generic.List<ScFile>();
         }
         /// <summary>
-        /// Collects every item inside one transaction; NotApplicable is turned into NotPresent
-        /// before it is returned.
+        /// Collects every item inside one transaction. The status is that of the last item that
+        /// failed; with none it is Ok.
         /// </summary>
         public override SdCmdTbl.Status Run()
         {
@@ -31,11 +31,13 @@ namespace Alvovio.Diag.Os
                 // Exceptions from one item are not caught here, so they end the loop before
                 // TransactionEnd runs.
                 file.Collect(fileCollector, this);
+                if (file.CmdStatus != SdCmdTbl.Status.NotApplicable)
+                    this._CmdStatus = file.CmdStatus;
             }            
             Sql.TransactionEnd(this.Db);
             if (this._CmdStatus == SdCmdTbl.Status.NotApplicable)
             {
-                this._CmdStatus = SdCmdTbl.Status.NotPresent;
+                this._CmdStatus = SdCmdTbl.Status.Ok;
             }
             return this._CmdStatus;
         }

@@ -36,6 +36,8 @@ namespace Alvovio.Diag.Os
                 try
                 {
                     file.Collect(fileCollector, this);                    
+                    if (file.CmdStatus != SdCmdTbl.Status.NotApplicable)
+                        this._CmdStatus = file.CmdStatus;
                     //If file is already collected as one in the given path
                     if (file.FileId != 0)
                     {
@@ -58,10 +60,10 @@ namespace Alvovio.Diag.Os
                 }
             }
             Sql.TransactionEnd(this.Db);
-            // _CmdStatus is never changed in this method, so it always returns NotPresent.
+            // The status is that of the last file that failed; with none it is Ok.
             if (this._CmdStatus == SdCmdTbl.Status.NotApplicable)
             {
-                this._CmdStatus = SdCmdTbl.Status.NotPresent;
+                this._CmdStatus = SdCmdTbl.Status.Ok;
             }
             return this._CmdStatus;
         }

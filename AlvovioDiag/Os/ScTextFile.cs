@@ -41,6 +41,7 @@ namespace Alvovio.Diag.Os
         public long FileId { get; private set; }
 
         private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.NotApplicable;
+        internal SdCmdTbl.Status CmdStatus { get { return _CmdStatus; } }
 
         public ScTextFile()
         {

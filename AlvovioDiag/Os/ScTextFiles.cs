@@ -25,7 +25,8 @@ namespace Alvovio.Diag.Os
             this.Views = new System.Collections.Generic.List<ViewTextFileList>();
         }
         /// <summary>
-        /// Collects every item and writes the list views inside a single transaction.
+        /// Collects every item and writes the list views inside a single transaction. The status
+        /// is that of the last item that failed; with none it is Ok.
         /// </summary>
         public override SdCmdTbl.Status Run()
         {
@@ -41,6 +42,8 @@ namespace Alvovio.Diag.Os
                     // them again.
                     file.Groups.AddRange(this.Groups);
                     file.Collect(fileCollector, this);
+                    if (file.CmdStatus != SdCmdTbl.Status.NotApplicable)
+                        this._CmdStatus = file.CmdStatus;
                 }
                 catch (Exception exc)
                 {
@@ -57,7 +60,7 @@ namespace Alvovio.Diag.Os
             Sql.TransactionEnd(this.Db);
             if (this._CmdStatus == SdCmdTbl.Status.NotApplicable)
             {
-                this._CmdStatus = SdCmdTbl.Status.NotPresent;
+                this._CmdStatus = SdCmdTbl.Status.Ok;
             }
             return this._CmdStatus;
         }

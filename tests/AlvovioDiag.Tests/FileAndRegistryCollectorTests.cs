@@ -73,11 +73,14 @@ namespace Alvovio.Diag.Tests
 		public void TextFileFromARegistryPathIsCollectedWithItsFilesAndFolder()
 		{
 			TestApp app = TestApp.New();
-			TestScript.DriveC(SqlLog + "ERRORLOG", "2026-12-13 Server started\r\n", SqlLog + "log_1.trc", "trace");
+			string root = TestScript.DriveC(SqlLog + "ERRORLOG", "2026-12-13 Server started\r\n", SqlLog + "log_1.trc", "trace");
+			// A big-endian UTF-16 log without a byte order mark, of 200 bytes or more: shorter Unicode is kept as binary.
+			string oldLog = string.Concat(Enumerable.Repeat("2026-12-12 Server started\r\n", 4));
+			System.IO.File.WriteAllBytes(root + "/" + SqlLog.Substring(3).Replace('\\', '/') + "ERRORLOG.1", System.Text.Encoding.BigEndianUnicode.GetBytes(oldLog));
 			string logDir = "%" + @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL10_50.MSSQLSERVER\CPE\ErrorDumpDir" + "%";
 			Script script = TestScript.Run(@"<Script.Collectors>
-				<os:ScTextFiles><os:ScTextFile File='" + logDir + @"\ERRORLOG' ExpandBy='RegExactValue' /></os:ScTextFiles>
-				<os:ScFiles><os:ScFile File='" + SqlLog + @"log_1.trc' /></os:ScFiles>
+				<os:ScTextFiles><os:ScTextFile File='" + logDir + @"\ERRORLOG' ExpandBy='RegExactValue' /><os:ScTextFile File='" + SqlLog + @"ERRORLOG.1' /></os:ScTextFiles>
+				<os:ScFiles><os:ScFile File='" + SqlLog + @"log_1.trc' /><os:ScFile File='" + SqlLog + @"log_2.trc' AutoError='ErrorNotPresent' /></os:ScFiles>
 				<os:ScDirs><os:ScDir Path='" + SqlLog + @"' Collect='DirOnly' /></os:ScDirs>
 				</Script.Collectors>", "MsftSQL");
 
@@ -85,6 +88,10 @@ namespace Alvovio.Diag.Tests
 			{
 				long textId = ((ScTextFiles)script.Collectors[0]).Files[0].FileId;
 				Assert.Equal("2026-12-13 Server started\r\n", TextFileCollector.GetFile(db, textId));
+				Assert.Equal(oldLog, TextFileCollector.GetFile(db, ((ScTextFiles)script.Collectors[0]).Files[1].FileId));
+				// The commands report their items: all text files were collected, and a missing file fails the file command.
+				Assert.Equal(SdCmdTbl.Status.Ok, TestScript.CmdStatus(db, "Alvovio.Diag.Os.ScTextFiles"));
+				Assert.Equal(SdCmdTbl.Status.InvalidParam, TestScript.CmdStatus(db, "Alvovio.Diag.Os.ScFiles"));
 				FileInfo trace = FileInfo.LookupByPath(db, SqlLog + "log_1.trc", SystemView.Native);
 				Assert.True(trace.IsPresent());
 				Assert.Equal(5UL, (ulong)trace.Size);
