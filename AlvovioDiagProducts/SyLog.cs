@@ -1833,17 +1833,16 @@ namespace Alvovio.Diag.Products
                     ReadAnsiString(ref position, limit);
                     string data = ReadBinaryData(ref position, limit, n_bytes);
 
-                    // The column list puts remote host and remote address first, yet the user
-                    // string, then the local address and port, then the remote pair are passed in
-                    // that order.
+                    // The user string stands in the remote host column; the remote pair comes
+                    // before the local pair, as in the column list.
                     var result = new LogEntry(ToDateTime(time),LogName,
                         ToBoolean(block, "SyLog_Traffic_Blocked_LT", "SyLog_Traffic_Allowed_LT"),
                         ToEnumValue(direction, typeof(Direction), "SyLog_Direction_"),
                                         user,
-                                        ToIPAddress(local_ip),
-                                        local_port.ToString(),
                                         ToIPAddress(remote_ip),
                                         remote_port.ToString(),
+                                        ToIPAddress(local_ip),
+                                        local_port.ToString(),
                                         ToYesNo(alert),
                                         data
                         );

@@ -100,14 +100,17 @@ namespace Alvovio.Diag.Tests
 		public void ClientLogsAreParsedIntoLogEntries()
 		{
 			TestApp app = TestApp.New();
-			string syslog = SyLogFile(0, "65", "8", "Security Engine", "The client security engine has started.");
+			string syslog = SyLogFile(0, "65", "0", "8", "1", "Security Engine", "The client security engine has started.");
+			// A raw packet from 10.0.0.2 port 80 to 10.0.0.1 port 50000: event, remote and local address (low byte first), remote and
+			// local port, size, direction, blocked, alert, user, unused, data.
+			string rawlog = SyLogFile(3, "1", "200000A", "100000A", "50", "C350", "4", "1", "0", "0", "PC02", "", "GET ");
 			TestScript.DriveC(EpData + @"Logs\AV\12132026.Log",
 				"380B0D0F1E00,5,1,2,PC01,Support,EICAR Test String,\"C:\\Users\\Support\\Downloads\\eicar.com\",4,4,5,256,0,\"Real Time Scan\",0\r\n" +
 				"380B0D0F1E00,200,1,2,PC01,Support,,,4,4,5,256,0,\"Real Time Scan\",0\r\n",
-				EpData + @"Logs\syslog.log", syslog);
+				EpData + @"Logs\syslog.log", syslog, EpData + @"Logs\rawlog.log", rawlog);
 			TestScript.Run(@"<Script.Collectors>
 				<pp:ScParseAVLogs><os:ScTextFile File='" + EpData + @"Logs\AV\*.log' /></pp:ScParseAVLogs>
-				<pp:ScParseSyLogs><os:ScTextFile File='" + EpData + @"Logs\sys*.log' /></pp:ScParseSyLogs>
+				<pp:ScParseSyLogs><os:ScTextFile File='" + EpData + @"Logs\sys*.log' /><os:ScTextFile File='" + EpData + @"Logs\raw*.log' /></pp:ScParseSyLogs>
 				</Script.Collectors>", "EPClient");
 
 			using (Db db = app.Sdb.OpenDb())
@@ -123,16 +126,18 @@ namespace Alvovio.Diag.Tests
 				Assert.StartsWith("SyLog_System_SecurityEngineStarted_LT,0,SyLog_System_Info_LT,Security Engine,The client security engine has started.", sys.Fields);
 				// The system log's column names are in the order of its fields: the source before the description.
 				Assert.Contains("SyLog_Source_LTH,SyLog_Description_LTH", LogType.Lookup(db, "EPClient_SystemLog_LT").Columns);
+				// The raw log's remote pair stands under its remote columns, the local pair under its local ones.
+				Assert.Contains("SyLog_RemoteIP_LTH,SyLog_RemotePort_LTH,SyLog_LocalIP_LTH,SyLog_LocalPort_LTH", LogType.Lookup(db, "EPClient_RawLog_LT").Columns);
+				Assert.Contains(",PC02,10.0.0.2,80,10.0.0.1,50000,", LogEntry.LookupList(db, "EPClient_RawLog_LT").Single().Fields);
 			}
 		}
 
 		/// <summary>A Sylink log of one entry: a 72-byte header (type, unused, empty block size, count, first id), then the entry, each
-		/// field a tab-separated hex number or text, the entry starting with its own length.</summary>
-		static string SyLogFile(int type, string eventId, string severity, string source, string description)
+		/// field a tab-separated hex number or text, the entry starting with its own length and time.</summary>
+		static string SyLogFile(int type, params string[] fields)
 		{
 			string header = type + "\t0\t0\t1\t0\t";
-			string entry = "\t" + new DateTime(2026, 12, 13, 15, 30, 0, DateTimeKind.Utc).ToFileTimeUtc().ToString("X") + "\t" + eventId + "\t0\t" + severity +
-				"\t1\t" + source + "\t" + description + "\t\0";
+			string entry = "\t" + new DateTime(2026, 12, 13, 15, 30, 0, DateTimeKind.Utc).ToFileTimeUtc().ToString("X") + "\t" + string.Join("\t", fields) + "\t\0";
 			return header.PadRight(72) + (entry.Length + 4).ToString("X4") + entry;
 		}
 	}
