@@ -252,12 +252,12 @@ namespace Alvovio.Diag.Products
                 }
                 else if (SP >= 2500)
                 {
-                    ServerName = "Microsoft SQL Server 2008 SP1";
+                    ServerName = "Microsoft SQL Server 2008 R2 SP1";
                     return Versions.SQL_2008_R2_SP1;
                 }
                 else
                 {
-                    ServerName = "Microsoft SQL Server 2008";
+                    ServerName = "Microsoft SQL Server 2008 R2";
                     return Versions.SQL_2008_R2;
                 }
             }
@@ -477,6 +477,9 @@ namespace Alvovio.Diag.Products
             case "10":
                 VersionRegCode = "100";
                 break;
+            case "11":
+                VersionRegCode = "110";
+                break;
             // Majors that are not listed map to "00", so the ClientSetup lookup points at a folder
             // named "00".
             default:
@@ -525,9 +528,8 @@ namespace Alvovio.Diag.Products
         private void SetServerInstallDir()
         {
             string actualPath = string.Empty;
-            // This key is built from the instance name, while SetStatus uses the instance ID and
-            // the WOW flag.
-            string path = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Microsoft SQL Server\" + InstanceName + @"\Setup";
+            // This key is built from the instance ID and the WOW flag, as in SetStatus.
+            string path = string.Format("{0}\\{1}\\Setup", IsWowNode ? MsftSQLVar.Key.BaseWow : MsftSQLVar.Key.Base, InstanceID);
             try
             {
                 DirectoryInfo dir = DirectoryInfo.LookupFromRegistryValue(Db, path, "SQLPath", SystemView.Source);

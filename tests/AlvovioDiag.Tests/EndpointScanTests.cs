@@ -127,6 +127,9 @@ namespace Alvovio.Diag.Tests
 				Assert.Equal(new object[] { SdProdTbl.ProductStatus.Installed, "14.3.558.0000" }, new object[] { console.Status, console.Version });
 				Assert.Equal(8099L, Sql.ExecuteScalar<long>(db, "SELECT Port_LTH FROM SEPMConfigPortsTbl WHERE PortName_LTH = 'Client Communication'"));
 				Assert.Equal(8443L, Sql.ExecuteScalar<long>(db, "SELECT Port_LTH FROM SEPMConfigPortsTbl WHERE PortName_LTH = 'Remote Management Console'"));
+				// Version 10.50.1600 is the R2 release.
+				Assert.Contains(SdRow.LookupList(db, reports["RPI_SQLServerStatus"].Source).Select(row => SdVarClass.Lookup<RptTest>(db, row.VarClassRowId, app.ExecutionDir)).OfType<RptTestSingleCol>(),
+					t => t.Col1.Id.Contains("|Microsoft SQL Server 2008 R2|"));
 			}
 			Assert.Equal(new[] { "RHC_ConfigPorts", "RHC_ConsoleSecurityAdvisories.EPConsole_SecurityAdvisories", "RHC_ConsoleServices.RHC_ConsoleServices",
 				"RHC_IISStatus", "RHC_ManagerSelfCommunications", "RHC_SybaseService.Sybase", "RPI_SQLServerStatus" }, reports.Keys.OrderBy(k => k, StringComparer.Ordinal));

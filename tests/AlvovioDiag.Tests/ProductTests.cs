@@ -50,6 +50,8 @@ namespace Alvovio.Diag.Tests
 				Assert.Equal(EpData + "Config", FsRegMap.GetPath(db, "EPClient.Folder.ConfigDir"));
 				Assert.Equal(SqlRoot + @"MSSQL10_50.MSSQLSERVER\MSSQL\Log", FsRegMap.GetPath(db, "MsftSQL.Folder.ServerLogsDir.MSSQLSERVER"));
 				Assert.Equal(SqlRoot + @"100\Tools", FsRegMap.GetPath(db, "MsftSQL.Folder.ClientToolsDir.MSSQLSERVER"));
+				// The Setup key of the instance is found under its ID.
+				Assert.Equal(SqlRoot + @"MSSQL10_50.MSSQLSERVER\MSSQL", FsRegMap.GetPath(db, "MsftSQL.Folder.ServerInstallDir.MSSQLSERVER"));
 				Assert.Equal(0L, Sql.ExecuteScalar<long>(db, "SELECT COUNT(*) FROM SdCmdLogTbl WHERE EntryType_LTH='Error'"));
 			}
 		}
