@@ -151,16 +151,15 @@ namespace Alvovio.Diag.Products
                 TableRow<IISProperty, IISPropertyTbl>.LookupList(Db, new SqlWhere("Name in ('ServerBindings', 'SecureBindings')"));
                 foreach (IISProperty IISProp in IISProps)
                 {
-                    // Bindings are stored as colon-separated text, and empty pieces are dropped.
-                    // For example, ":8014:" splits to { "8014" }, so values[0] is the port whether
-                    // or not a leading IP part was empty.
-                    string[] values = IISProp.Value.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (values != null && values.Length >= 1)
+                    // Bindings are stored as colon-separated text, IP:port:host. Empty pieces are
+                    // kept, so ":8014:" and "10.0.0.1:8014:" both give the port in values[1].
+                    string[] values = IISProp.Value.Split(new char[] { ':' });
+                    if (values != null && values.Length >= 2)
                     {
-                        // A non-numeric first piece makes int.Parse throw. The catch below then
+                        // A non-numeric port piece makes int.Parse throw. The catch below then
                         // ends the whole scan, so no "IISWebsite" test is added and SEPMSites
                         // keeps only the sites found so far.
-                        int port = int.Parse(values[0]);
+                        int port = int.Parse(values[1]);
                         if (port == sepmPorts.Port)
                         {
                             bPortChanged = true;
@@ -604,11 +603,11 @@ namespace Alvovio.Diag.Products
                     AuthFlags authFlags = (AuthFlags)IISProp.GetIntValue();
                     // Bit 1 of the metabase AuthFlags value is anonymous authentication. Either
                     // outcome is reported as Good, and the user name is shown only when it is
-                    // enabled.
+                    // enabled and stored on the directory.
                     if ((1 & (int)authFlags) == 1)
                     {
                         IISProp = IISVDir.LookupProperty(Db, "AnonymousUserName", false);
-                        newTest.AddTestRow(new TestRow(SdRptTbl.StatusType.Good, strPath, "Enabled", IISProp.Value));
+                        newTest.AddTestRow(new TestRow(SdRptTbl.StatusType.Good, strPath, "Enabled", IISProp == null ? "" : IISProp.Value));
                     }
                     else
                     {
