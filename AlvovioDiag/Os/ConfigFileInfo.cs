@@ -17,8 +17,8 @@ namespace Alvovio.Diag.Os
     public class ConfigFileInfo
     {
         /// <summary>
-        /// Returns the text after the first '=' on the first line that starts with PropertyName, or
-        /// null. The match is a prefix test, so "Port" also matches a line "PortRange=5". Null or
+        /// Returns the text after the first '=' on the first line whose name, the text before its
+        /// first '=', is PropertyName, or null. "Port" does not match a line "PortRange=5". Null or
         /// empty arguments and any read failure give null.
         /// </summary>
         public static string LookupProperty(string FileName, string PropertyName)
@@ -34,9 +34,9 @@ namespace Alvovio.Diag.Os
                     while (FileReader.Peek() >= 0)
                     {
                         string aliasline = FileReader.ReadLine();
-                        // The first line that starts with the name decides the result; later lines
-                        // are never read, even when this one has no '='.
-                        if (aliasline != null && aliasline.StartsWith(PropertyName))
+                        // The first line with the name decides the result; later lines are never
+                        // read, even when this one has no '='.
+                        if (aliasline != null && aliasline.Split('=')[0].TrimEnd() == PropertyName)
                         {
                             int equalPosition = aliasline.IndexOf('=');
                             // When '=' is missing (-1) or is the first character (0), the length
