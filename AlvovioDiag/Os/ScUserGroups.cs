@@ -336,9 +336,8 @@ namespace Alvovio.Diag.Os
                 {
                     UserName = Environment.GetEnvironmentVariable("UserName");
                 }
-                // Any name containing "user" is replaced with the current login name, not only a
-                // placeholder.
-                if (UserName.ToLower().Contains("user"))
+                // The placeholder %UserName% is replaced with the current login name.
+                if (UserName.ToLower() == "%username%")
                 {
                     UserName = Environment.GetEnvironmentVariable("UserName");
                 }
