@@ -191,7 +191,7 @@ namespace Alvovio.Diag.Os
             sql.AddField(Tables.WinFw1Services.UID_LTH, this.UID);
             sql.AddField(Tables.WinFw1Services.IpVersion_LTHD, (int)this.IpVersion);
             sql.AddField(Tables.WinFw1Services.ScopeI_LTHD, (int)this.Scope);
-            sql.AddField(Tables.WinFw1AuthorizedApps.Scope_LTH, this.Scope.ToString());
+            sql.AddField(Tables.WinFw1Services.Scope_LTH, this.Scope.ToString());
             sql.AddField(Tables.WinFw1Services.RemoteAddresses_LTH, Utilities.BuildString(this.RemoteAddresses, ';'));
             sql.AddField(Tables.WinFw1Services.Enabled_LTHD, this.Enabled);
             sql.AddField(Tables.WinFw1Services.Customized_LTHD, this.Customized);
