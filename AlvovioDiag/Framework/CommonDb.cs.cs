@@ -221,8 +221,8 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>
-        /// Closes and disposes the connection but keeps the reference, so State still reads it
-        /// afterwards.
+        /// Closes and disposes the connection and drops the reference, so State reads Closed and
+        /// the next Open creates a new connection.
         /// </summary>
         public void Close()
         {
@@ -230,6 +230,7 @@ namespace Alvovio.Diag.Framework
             {
                 m_ConnDB.Close();
                 m_ConnDB.Dispose();
+                m_ConnDB = null;
             }
         }
         /// <summary>

@@ -73,6 +73,10 @@ namespace Alvovio.Diag.Tests
 			{
 				Assert.True(Sql.IsValidTable(t.Db, "NoteTbl"));
 				t.Db.Close();
+				// The same instance opens again after Close.
+				t.Db.Open();
+				Assert.True(Sql.IsValidTable(t.Db, "NoteTbl"));
+				t.Db.Close();
 
 				using (Db reopened = new Db(t.File, new ObjectName(this)))
 				{
