@@ -195,11 +195,10 @@ namespace Alvovio.Diag.Products
 
         public EpGeneralModel Clone()
         {
-            // ConvertAll copies the list but keeps the same RegValueUi objects, so edits on the
-            // clone's entries also show in this model.
+            // Each RegValueUi is copied, so edits on the clone's entries leave this model as it was.
             return new EpGeneralModel
             {
-                RegValuesList = RegValuesList.ConvertAll(input => input),
+                RegValuesList = RegValuesList.ConvertAll(input => input.Clone()),
                 _IsAdvancedAdded = _IsAdvancedAdded
             };
         }

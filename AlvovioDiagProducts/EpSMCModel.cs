@@ -174,8 +174,8 @@ namespace Alvovio.Diag.Products
         {
             return new EpSMCModel
             {
-                UserUiList = UserUiList.ConvertAll(input => input),
-                _NotDisplayedList = _NotDisplayedList.ConvertAll(input => input)
+                UserUiList = UserUiList.ConvertAll(input => input.Clone()),
+                _NotDisplayedList = _NotDisplayedList.ConvertAll(input => input.Clone())
             };
         }
     }

@@ -120,8 +120,8 @@ namespace Alvovio.Diag.Products
         {
             return new EpSyLinkModel
             {
-                RegValueList = RegValueList.ConvertAll(input => input),
-                _NotDisplayedList = _NotDisplayedList.ConvertAll(input => input)
+                RegValueList = RegValueList.ConvertAll(input => input.Clone()),
+                _NotDisplayedList = _NotDisplayedList.ConvertAll(input => input.Clone())
             };
         }
         #endregion

@@ -206,6 +206,14 @@ namespace Alvovio.Diag.Ui
         }
 
         /// <summary>
+        /// A copy of this value, so edits on the copy leave this one as it was.
+        /// </summary>
+        public RegValueUi Clone()
+        {
+            return (RegValueUi)MemberwiseClone();
+        }
+
+        /// <summary>
         /// Matches the full stored name, including any "__" prefix, against the enum's name;
         /// returns null if nothing matches.
         /// </summary>
