@@ -40,6 +40,7 @@ namespace Alvovio.Diag.Tests
 			Assert.False(RegKey.TryGetValue(path, "Name", SystemView.Native, out count));
 			Assert.True(WritableRegKey.DeleteKey(path, SystemView.Native));
 			Assert.Null(RegKey.Open(path, SystemView.Native));
+			Assert.Throws<System.ComponentModel.Win32Exception>(() => WritableRegKey.DeleteValue(path, "Count", SystemView.Native));
 		}
 
 		[Fact]

@@ -524,6 +524,8 @@ namespace Alvovio.Diag.Framework.Win
 		DeleteValue (RegPath path, String value_name, SystemView view)
 		{
 			using (var key = Open(path, view, WritableRegKey.DesiredAccess.Full)) {
+				if (key == null)
+					throw new Win32Exception((Int32)WinError.ERROR_FILE_NOT_FOUND);
 				key.DeleteValue(value_name);
 			}
 		}
